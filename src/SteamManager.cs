@@ -1,0 +1,7 @@
+using UnityEngine;
+using Steamworks;
+
+[DisallowMultipleComponent]
+class SteamManager : MonoBehaviour {
+
+}
