@@ -3,5 +3,6 @@ using Steamworks;
 
 [DisallowMultipleComponent]
 class SteamManager : MonoBehaviour {
-
+	void Awake() { SteamAPI.Init(); }
+	void Update() { SteamAPI.RunCallbacks(); }
 }

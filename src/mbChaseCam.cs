@@ -195,7 +195,7 @@ public class mbChaseCam : MonoBehaviour {
 			}
 		}
 
-		if (Main.mState == Main.State.MENU)
+		if (Main.mState == Main.eGameState.MENU)
 		{
 			if (!mIsSpectator)
 			{
@@ -237,7 +237,7 @@ public class mbChaseCam : MonoBehaviour {
 
 	void FixedUpdate () 
 	{
-		if (mIsSpectator ||  (Main.mState == Main.State.MENU))
+		if (mIsSpectator ||  (Main.mState == Main.eGameState.MENU))
 		{
 			SpectatorViewUpdate();
 		}

@@ -445,10 +445,10 @@ public class mbGarageNew : MonoBehaviour {
         if(wheelUpgrades.Count > 0){
           previewGo.SetUpgrades(chassisUpgrades[0].id, 
                                 engineUpgrades[0].id,
-                                wheelUpgrades[0].id);
+                                wheelUpgrades[0].id, null, null, null, null, null, null, null, null);
         } else{
           previewGo.SetUpgrades(chassisUpgrades[0].id, 
-                                engineUpgrades[0].id);
+                                engineUpgrades[0].id, null, null, null, null, null, null, null, null, null);
         }
 
       }

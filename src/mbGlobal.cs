@@ -120,7 +120,7 @@ public class mbGlobal : MonoBehaviour
     /// </summary>
     public string CheckForCarUnlocks()
     {
-        RaceEvent currentRace = RaceEvent.GetCurrentRace();
+        RaceEvent.tRaces currentRace = RaceEvent.GetCurrentRace();
         return currentRace.unlockedCar;
     }
 

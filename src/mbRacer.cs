@@ -589,7 +589,7 @@ public class mbRacer : MonoBehaviour
 
 		AmmendStartBoost();
 
-		if (!IsPlayerControlled() && !remotelyControlled && !locallyControlled || Main.mState == Main.RacingState.Overview) {
+		if (!IsPlayerControlled() && !remotelyControlled && !locallyControlled || Main.mState == Main.eGameState.Overview) {
 			AiUpdate();
 		}
 		else {

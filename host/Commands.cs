@@ -1,0 +1,109 @@
+// Typed commands, one a line (blank lines and lines starting with # are skipped):
+//   press KEY      key down for one frame, then up for one frame (KEY: a UnityEngine.KeyCode name)
+//   hold KEY / release KEY
+//   frames N / seconds S   run N frames / S seconds of frames (60 a second)
+//   click NAME     click an active UI element by GameObject name (or, failing that, by its label text)
+//   screen         print the active menu screens and the texts of the active UI Text elements
+//   quit           (also at the end of the input, or when the game quits)
+using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+public static class Commands
+{
+	public static void Run(TextReader input, TextWriter output)
+	{
+		string line;
+		while (!EngineHost.QuitRequested && (line = input.ReadLine()) != null)
+		{
+			line = line.Trim();
+			if (line.Length == 0 || line.StartsWith("#")) continue;
+			output.WriteLine("> " + line);
+			string[] parts = line.Split(new[] { ' ' }, 2);
+			string arg = parts.Length > 1 ? parts[1].Trim() : "";
+			switch (parts[0])
+			{
+				case "press":
+					if (!Key(arg, output, out KeyCode pressed)) break;
+					EngineHost.SetKey(pressed, true);
+					Frames(1);
+					EngineHost.SetKey(pressed, false);
+					Frames(1);
+					break;
+				case "hold":
+				case "release":
+					if (Key(arg, output, out KeyCode key)) EngineHost.SetKey(key, parts[0] == "hold");
+					break;
+				case "frames":
+					Frames(int.Parse(arg, CultureInfo.InvariantCulture));
+					break;
+				case "seconds":
+					Frames((int)Math.Round(float.Parse(arg, CultureInfo.InvariantCulture) * 60f));
+					break;
+				case "click":
+					Click(arg, output);
+					break;
+				case "screen":
+					Screen(output);
+					break;
+				case "quit":
+					return;
+				case "dbg":
+					DebugState.Print(output);
+					break;
+				default:
+					output.WriteLine("unknown command: " + parts[0]);
+					break;
+			}
+		}
+	}
+
+	static bool Key(string name, TextWriter output, out KeyCode key)
+	{
+		if (Enum.TryParse(name, true, out key) && Enum.IsDefined(typeof(KeyCode), key)) return true;
+		output.WriteLine("unknown key: " + name);
+		return false;
+	}
+
+	static void Frames(int n)
+	{
+		for (int i = 0; i < n && !EngineHost.QuitRequested; i++) EngineHost.Frame();
+	}
+
+	// As a mouse would: the press selects the element, the click reaches its pointer-click handlers
+	// (a Button's onClick, a Toggle's flip...). Then one frame runs.
+	static void Click(string name, TextWriter output)
+	{
+		GameObject[] ui = EngineHost.AllObjects().Where(o => o.activeInHierarchy && o.GetComponent<Selectable>() != null).ToArray();
+		GameObject go = ui.FirstOrDefault(o => o.name == name)
+			?? ui.FirstOrDefault(o => o.GetComponentsInChildren<Text>().Any(t => t.text == name));
+		if (go == null)
+		{
+			output.WriteLine("no active element named " + name);
+			return;
+		}
+		EventSystem events = EventSystem.current;
+		if (events != null) events.SetSelectedGameObject(go);
+		if (go.GetComponent<Selectable>().interactable)
+			ExecuteEvents.Execute(go, new PointerEventData(events), ExecuteEvents.pointerClickHandler);
+		Frames(1);
+	}
+
+	// The active menu screens (objects named after Main.eScreens values) and the active UI texts.
+	static void Screen(TextWriter output)
+	{
+		string[] screens = Enum.GetNames(typeof(Main.eScreens));
+		GameObject[] all = EngineHost.AllObjects().Where(o => o.activeInHierarchy).ToArray();
+		output.WriteLine("screens: " + string.Join(", ", all.Where(o => screens.Contains(o.name)).Select(o => o.name)));
+		foreach (GameObject o in all)
+		{
+			Text text = o.GetComponent<Text>();
+			if (text != null && text.enabled && !string.IsNullOrEmpty(text.text))
+				output.WriteLine("  " + o.name + ": " + text.text.Replace("\n", " | "));
+		}
+	}
+}

@@ -1,0 +1,29 @@
+// The scenes the game loads, registered by name as the build settings would list them.
+using UnityEngine;
+
+public static class Scenes
+{
+	public static readonly string[] Locations = { "Day", "Night", "Space" };
+
+	public static void Register()
+	{
+		EngineHost.RegisterScene("Loader", () => B.Go("Loader").AddComponent<Loader>());
+		EngineHost.RegisterScene("GameScene", GameScene.Build);
+		foreach (string name in Locations)
+			EngineHost.RegisterScene("Locations/" + name, () => Location(name));
+		EngineHost.RegisterScene("EyeballTalk", EyeballScene.Build);
+	}
+
+	// A location sub-scene: its lighting (Location, three sky colours) and a light.
+	static void Location(string name)
+	{
+		GameObject root = B.Go(name);
+		Location loc = root.AddComponent<Location>();
+		bool space = name == "Space";
+		Color sky = space ? Color.black : name == "Night" ? new Color(0.05f, 0.05f, 0.2f) : new Color(0.5f, 0.7f, 1f);
+		loc.skyColors = new[] { sky, space ? new Color(0.1f, 0f, 0.2f) : Color.grey, Color.black };
+		loc.ambientIntensity = name == "Day" ? 1f : 0.5f;
+		B.Add<Light>("Sun", root.transform);
+		B.Placeholders(root);
+	}
+}

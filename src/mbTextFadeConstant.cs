@@ -1,0 +1,37 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+/// <summary>
+/// WakeUp shows a message in a colour, holds it for waitForFade seconds, then fades the Text alpha
+/// out over fadeLength seconds. Unlike TextFadeOut the object stays, ready for the next message.
+/// </summary>
+public class mbTextFadeConstant : MonoBehaviour {
+	public float waitForFade = 1.5f;
+	float w = 0f;
+	public float fadeLength = 1f;
+	float t = 0f;
+	Text text;
+	Color colour;
+
+	public void WakeUp (string message, Color inColour) {
+		text = GetComponent<Text>();
+		text.text = message;
+		colour = inColour;
+		text.color = colour;
+		w = 0f;
+		t = 0f;
+	}
+
+	void Update () {
+		if (text == null || t >= fadeLength)
+			return;
+		if (w < waitForFade)
+		{
+			w += Time.deltaTime;
+			return;
+		}
+		t += Time.deltaTime;
+		colour.a = 1f - Mathf.Clamp01(t / fadeLength);
+		text.color = colour;
+	}
+}

@@ -1,0 +1,12 @@
+// Stand-in for the engine's log: writes messages to standard output; lines and rays draw nothing.
+using System;
+
+namespace UnityEngine
+{
+    public static class Debug
+    {
+        public static void Log(object message) => Console.WriteLine(message);
+        public static void LogError(object message) => Console.WriteLine("Error: " + message);
+        public static void LogException(Exception e) => Console.WriteLine("Exception: " + e);
+    }
+}

@@ -1,0 +1,145 @@
+// Stand-in for the engine's physics: gravity, raycasts against box/sphere/mesh colliders, body integration,
+// and trigger/collision messages from collider overlap. Draws nothing; no contact response.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public struct RaycastHit
+    {
+        public Vector3 point { get; set; }
+        public Vector3 normal { get; set; }
+        public float distance { get; set; }
+        public Collider collider { get; set; }
+    }
+
+    public struct ContactPoint
+    {
+        public Vector3 point { get; set; }
+        public Vector3 normal { get; set; }
+    }
+
+    // What one side of a touching pair is told about the other side.
+    public class Collision
+    {
+        public Collider collider { get; internal set; }
+        public Rigidbody rigidbody => collider?.attachedRigidbody;
+        public GameObject gameObject => rigidbody != null ? rigidbody.gameObject : collider?.gameObject;
+        public Vector3 relativeVelocity { get; internal set; }
+        public ContactPoint[] contacts { get; internal set; }
+    }
+
+    public static class Physics
+    {
+        public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
+
+        static readonly Dictionary<(Collider, Collider), bool> touching = new Dictionary<(Collider, Collider), bool>();
+
+        internal static bool AabbOverlap(Vector3 a0, Vector3 a1, Vector3 b0, Vector3 b1) =>
+            a0.x <= b1.x && b0.x <= a1.x && a0.y <= b1.y && b0.y <= a1.y && a0.z <= b1.z && b0.z <= a1.z;
+
+        internal static bool RayAabb(Vector3 o, Vector3 d, float maxDist, Vector3 min, Vector3 max)
+        {
+            float t0 = 0, t1 = maxDist;
+            for (int i = 0; i < 3; i++)
+            {
+                if (Math.Abs(d[i]) < 1e-12f) { if (o[i] < min[i] || o[i] > max[i]) return false; continue; }
+                float a = (min[i] - o[i]) / d[i], b = (max[i] - o[i]) / d[i];
+                if (a > b) (a, b) = (b, a);
+                t0 = Math.Max(t0, a); t1 = Math.Min(t1, b);
+                if (t0 > t1) return false;
+            }
+            return true;
+        }
+
+        static IEnumerable<Collider> Active() => Collider.all.Where(c => c.Live && !(c is WheelCollider));
+
+        // The nearest collider on the ray's layers (triggers included, as the engine's default), within maxDistance.
+        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
+        {
+            hitInfo = default;
+            var d = direction.normalized;
+            if (d == Vector3.zero) return false;
+            float best = maxDistance; bool found = false;
+            foreach (var c in Active())
+            {
+                if ((layerMask & (1 << c.go.layer)) == 0) continue;
+                if (!c.Ray(origin, d, best, out float t, out Vector3 n)) continue;
+                best = t; found = true;
+                hitInfo = new RaycastHit { point = origin + d * t, normal = n, distance = t, collider = c };
+            }
+            return found;
+        }
+
+        // One fixed step: move the bodies, then report which collider pairs started, kept or stopped touching.
+        internal static void Step(float dt)
+        {
+            Rigidbody.all.RemoveAll(r => !r || r.go.destroyed);
+            Collider.all.RemoveAll(c => !c || c.go.destroyed);
+            var bodies = Rigidbody.all.Where(r => !r.go.prefab && r.go.activeInHierarchy).ToList();
+            foreach (var rb in bodies) rb.Integrate(dt);
+
+            // Colliders that move with a body, and the rest (static).
+            var moving = new List<(Collider c, Rigidbody rb)>();
+            foreach (var rb in bodies)
+                foreach (var c in rb.GetComponentsInChildren<Collider>())
+                    if (c.Live && !(c is WheelCollider) && c.attachedRigidbody == rb) moving.Add((c, rb));
+            var movingSet = new HashSet<Collider>(moving.Select(m => m.c));
+            var others = moving.Concat(Active().Where(c => !movingSet.Contains(c)).Select(c => (c, (Rigidbody)null))).ToList();
+            var boxes = new Dictionary<Collider, (Vector3, Vector3)>();
+            (Vector3, Vector3) Box(Collider c) { if (!boxes.TryGetValue(c, out var b)) { c.GetAabb(out var lo, out var hi); boxes[c] = b = (lo, hi); } return b; }
+
+            var now = new Dictionary<(Collider, Collider), bool>();
+            for (int i = 0; i < moving.Count; i++)
+                for (int j = i + 1; j < others.Count; j++)
+                {
+                    var (a, ra) = moving[i]; var (b, rb) = others[j];
+                    if (ra == rb) continue;
+                    bool trigger = a.isTrigger || b.isTrigger;
+                    // Contacts (not triggers) need a moving body on one side.
+                    if (!trigger && ra.isKinematic && (rb == null || rb.isKinematic)) continue;
+                    var (a0, a1) = Box(a); var (b0, b1) = Box(b);
+                    if (!AabbOverlap(a0, a1, b0, b1)) continue;
+                    // A mesh tests its triangles against the other's box; other shapes compare boxes.
+                    Vector3 p, n;
+                    bool hit = b is MeshCollider ? b.Touches(a0, a1, out p, out n) : a.Touches(b0, b1, out p, out n);
+                    if (!hit) continue;
+                    if (!(b is MeshCollider)) n = -n; // normal points from b towards a
+                    var key = (a, b);
+                    now[key] = trigger;
+                    if (trigger) Tell(a, b, touching.ContainsKey(key) ? "OnTriggerStay" : "OnTriggerEnter");
+                    else Contact(a, ra, b, rb, p, n, touching.ContainsKey(key) ? "OnCollisionStay" : "OnCollisionEnter");
+                }
+            foreach (var kv in touching)
+                if (!now.ContainsKey(kv.Key) && kv.Key.Item1 && kv.Key.Item2 && kv.Value)
+                    Tell(kv.Key.Item1, kv.Key.Item2, "OnTriggerExit");
+            touching.Clear();
+            foreach (var kv in now) touching[kv.Key] = kv.Value;
+        }
+
+        // The message goes to each side's object and, when different, to its body's object.
+        static void Send(Collider self, object arg, string message)
+        {
+            if (!self) return;
+            var rb = self.attachedRigidbody;
+            self.go.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
+            if (rb != null && rb.go != self.go) rb.go.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
+        }
+
+        static void Tell(Collider a, Collider b, string message)
+        {
+            Send(a, b, message);
+            Send(b, a, message);
+        }
+
+        static void Contact(Collider a, Rigidbody ra, Collider b, Rigidbody rb, Vector3 p, Vector3 n, string message)
+        {
+            Vector3 va = ra != null ? ra.GetPointVelocity(p) : Vector3.zero, vb = rb != null ? rb.GetPointVelocity(p) : Vector3.zero;
+            Send(a, new Collision { collider = b, relativeVelocity = va - vb,
+                contacts = new[] { new ContactPoint { point = p, normal = n } } }, message);
+            Send(b, new Collision { collider = a, relativeVelocity = vb - va,
+                contacts = new[] { new ContactPoint { point = p, normal = -n } } }, message);
+        }
+    }
+}
