@@ -40,7 +40,8 @@ public static class B
 		return i;
 	}
 
-	// A button with an Image and a label child "Text" (child 0); onClick is its event binding.
+	// A button with an Image, its label "<name>Label" (child 0) and its select sound (UISounds); onClick is its
+	// event binding.
 	public static Button Button(string name, Transform parent, UnityAction onClick, string label = null)
 	{
 		GameObject go = Ui(name, parent);
@@ -48,7 +49,23 @@ public static class B
 		Button b = go.AddComponent<Button>();
 		if (label != null) Text(name + "Label", go.transform, label);
 		if (onClick != null) b.onClick.AddListener(onClick);
+		AudioSource sound = go.AddComponent<AudioSource>();
+		sound.clip = Resources.Load<AudioClip>("Audio/UISelect");
+		sound.clip.length = 0.2f;
+		go.AddComponent<UISounds>();
+		Place(go);
 		return b;
+	}
+
+	// Lays the selectable elements of a panel out in columns (40 px apart, 12 a column), so that the event
+	// system's up/down/left/right navigation finds the neighbours.
+	static void Place(GameObject go)
+	{
+		Transform parent = go.transform.parent;
+		int i = 0;
+		for (int c = 0; c < parent.childCount && parent.GetChild(c) != go.transform; c++)
+			if (parent.GetChild(c).GetComponent<Selectable>() != null) i++;
+		go.transform.localPosition = new Vector3(200f * (i / 12), 240f - 40f * (i % 12), 0f);
 	}
 
 	public static Toggle Toggle(string name, Transform parent, bool isOn, UnityAction<bool> onChange)
@@ -56,6 +73,7 @@ public static class B
 		GameObject go = Ui(name, parent);
 		Toggle t = go.AddComponent<Toggle>();
 		t.isOn = isOn;
+		Place(go);
 		if (onChange != null) t.onValueChanged.AddListener(onChange);
 		return t;
 	}
@@ -66,6 +84,7 @@ public static class B
 		s.minValue = min;
 		s.maxValue = max;
 		if (onChange != null) s.onValueChanged.AddListener(onChange);
+		Place(s.gameObject);
 		return s;
 	}
 

@@ -60,6 +60,7 @@ public static class Car
 		mbRacer racer = root.AddComponent<mbRacer>();
 		B.Set(racer, "references.mWheelCol", cols);
 		B.Set(racer, "references.mWheelGeom", geom);
+		B.Set(racer, "references.nameTextFont", Resources.Load<Font>("Fonts/NameTag"));
 		B.Set(racer, "particles.mAfterburner", afterburner);
 		B.Set(racer, "particles.chassisParticles", new[] { B.Add<ParticleSystem>("ChassisSparks", body) });
 		B.Set(racer, "particles.slipStreamParticles", new[] { B.Add<ParticleSystem>("SlipstreamL", body), B.Add<ParticleSystem>("SlipstreamR", body) });

@@ -3,8 +3,12 @@
 //   hold KEY / release KEY
 //   frames N / seconds S   run N frames / S seconds of frames (60 a second)
 //   click NAME     click an active UI element by GameObject name (or, failing that, by its label text)
-//   screen         print the active menu screens and the texts of the active UI Text elements
+//   screen         print the active menu screens, the selected element, and the active UI elements on the
+//                  screen: texts, toggles ([x] NAME / [ ] NAME) and sliders (NAME = value)
+//   pad N CONTROL  press an InControl control (Action1, DPadRight...) on game pad N (plugged in on first use)
 //   quit           (also at the end of the input, or when the game quits)
+// Other commands come from the job parts of the host (Tools.Command: state, mouse X Y, mouseclick;
+// Options.Command).
 using System;
 using System.Globalization;
 using System.IO;
@@ -50,13 +54,17 @@ public static class Commands
 				case "screen":
 					Screen(output);
 					break;
+				case "pad":
+					Pads.Command(arg, output);
+					break;
 				case "quit":
 					return;
 				case "dbg":
 					DebugState.Print(output);
 					break;
 				default:
-					output.WriteLine("unknown command: " + parts[0]);
+					if (!Tools.Command(parts[0], arg, output) && !Options.Command(parts[0], arg, output))
+						output.WriteLine("unknown command: " + parts[0]);
 					break;
 			}
 		}
@@ -93,17 +101,32 @@ public static class Commands
 		Frames(1);
 	}
 
-	// The active menu screens (objects named after Main.eScreens values) and the active UI texts.
+	// The active menu screens (the panels of UIMainMenu's screens and its upgrade garage), the element the
+	// event system has selected, and the active UI elements on the screen (inside the screen rectangle, not
+	// faded out; the options panels slide in from off screen): texts, toggles and sliders. UI elements are the
+	// ones with a RectTransform (blank placeholders of unreached fields are plain objects).
 	static void Screen(TextWriter output)
 	{
-		string[] screens = Enum.GetNames(typeof(Main.eScreens));
 		GameObject[] all = EngineHost.AllObjects().Where(o => o.activeInHierarchy).ToArray();
-		output.WriteLine("screens: " + string.Join(", ", all.Where(o => screens.Contains(o.name)).Select(o => o.name)));
+		UIMainMenu menu = Main.mGlobal != null ? Main.mGlobal.uiMainMenu : null;
+		var panels = menu == null ? Enumerable.Empty<GameObject>()
+			: menu.screens.Select(s => s.panel).Append(menu.mUpgradeGarage.gameObject).Where(p => p != null && p.activeInHierarchy).Distinct();
+		output.WriteLine("screens: " + string.Join(", ", panels.Select(p => p.name)));
+		GameObject selected = EventSystem.current != null ? EventSystem.current.currentSelectedGameObject : null;
+		output.WriteLine("selected: " + (selected != null ? selected.name : "none"));
 		foreach (GameObject o in all)
 		{
+			Vector3 p = o.transform.position;
+			if (!(o.transform is RectTransform) || p.x < -1f || p.x > UnityEngine.Screen.width + 1f || p.y < -1f || p.y > UnityEngine.Screen.height + 1f) continue;
 			Text text = o.GetComponent<Text>();
-			if (text != null && text.enabled && !string.IsNullOrEmpty(text.text))
+			if (text != null && text.enabled && text.color.a > 0f && !string.IsNullOrEmpty(text.text))
 				output.WriteLine("  " + o.name + ": " + text.text.Replace("\n", " | "));
+			Toggle toggle = o.GetComponent<Toggle>();
+			if (toggle != null && toggle.enabled)
+				output.WriteLine("  [" + (toggle.isOn ? "x" : " ") + "] " + o.name);
+			Slider slider = o.GetComponent<Slider>();
+			if (slider != null && slider.enabled)
+				output.WriteLine("  " + o.name + " = " + slider.value.ToString("0.00", CultureInfo.InvariantCulture));
 		}
 	}
 }

@@ -1,7 +1,7 @@
 // The developer panel (mbDevPanel, opened with the pad shortcut Back + left stick button: Tab held, S
 // pressed on the keyboard): frame readouts, the cheat menu (SaveManagerUIHook's car, upgrade and cup
-// toggles and cc buttons), achievements, particle cap, sun shafts and bloom, GfxToggle, and the upgrade
-// debug dropdowns of mbGlobal.
+// toggles and cc buttons), achievements, particle cap, sun shafts and bloom, GfxToggle, the upgrade
+// debug dropdowns of mbGlobal, and the numeric field and carousel (Tools.DevTools).
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -24,13 +24,15 @@ public static class DevPanel
 		B.Set(dev, "racesWonCounter", B.Text("RacesWon", c));
 
 		Dropdown achievements = B.Ui("AchievementDropdown", c).AddComponent<Dropdown>();
-		achievements.captionText = B.Text("Label", achievements.transform);
+		achievements.captionText = B.Text("AchievementLabel", achievements.transform);
 		achievements.AddOptions(new List<string> { "ACH_FALL_OFF_TRACK", "ACH_FIRST_WIN", "ACH_DRIFT" });
 		B.Set(dev, "achievementDropdown", achievements);
 		GameUI.Btn("UnlockAchievementButton", c, dev.UnlockAchievement, "UNLOCK ACHIEVEMENT");
 
-		Slider particles = B.Slider("ParticleSlider", c, 0f, 500f, v => dev.UpdateParticles());
+		Slider particles = B.Slider("ParticleSlider", c, 0f, 500f);
 		particles.wholeNumbers = true;
+		particles.value = 300f;
+		particles.onValueChanged.AddListener(v => dev.UpdateParticles());
 		B.Set(dev, "particleSlider", particles);
 		B.Set(dev, "sunShaftsToggle", B.Toggle("SunShaftsToggle", c, true, dev.ToggleSunShafts));
 		B.Set(dev, "bloomToggle", B.Toggle("BloomToggle", c, true, dev.ToggleBloom));
@@ -46,6 +48,7 @@ public static class DevPanel
 
 		CheatMenu(dev, c);
 		UpgradeDebug(global, c);
+		Tools.DevTools(c);
 	}
 
 	static void CheatMenu(mbDevPanel dev, Transform parent)
@@ -106,7 +109,6 @@ public static class DevPanel
 	{
 		Toggle t = B.Toggle(id, parent, false, null);
 		t.onValueChanged.AddListener(on => handler(t));
-		B.Text("Label", t.transform, id);
 		return t;
 	}
 
@@ -125,7 +127,7 @@ public static class DevPanel
 	static Dropdown Drop(string name, Transform parent)
 	{
 		Dropdown d = B.Ui(name, parent).AddComponent<Dropdown>();
-		d.captionText = B.Text("Label", d.transform);
+		d.captionText = B.Text(name + "Label", d.transform);
 		return d;
 	}
 }

@@ -30,6 +30,7 @@ public static class GameScene
 		Effects(global);
 		Pickups.Wire(global);
 		GameUI.Build(global);
+		Tools.Place(global);
 
 		foreach (GameObject root in UnityEngine.SceneManagement.SceneManager.GetActiveScene().GetRootGameObjects())
 			B.Placeholders(root);

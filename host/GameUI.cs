@@ -13,6 +13,8 @@ public static class GameUI
 		GameObject ui = B.Go("UI");
 		ui.AddComponent<RectTransform>();
 		ui.AddComponent<Canvas>();
+		// A screen space canvas: its centre is the screen's, and a UI element's position is in pixels.
+		ui.transform.position = new Vector3(UnityEngine.Screen.width / 2f, UnityEngine.Screen.height / 2f, 0f);
 		Canvas = ui.transform;
 		UIMainMenu menu = B.Go("MainMenu", Canvas).AddComponent<UIMainMenu>();
 		LanguageManager lm = B.Go("LanguageManager", Canvas).AddComponent<LanguageManager>();

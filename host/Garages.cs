@@ -21,6 +21,7 @@ public static class Garages
 		B.Set(g, "EdgeCam", B.Go("EdgeCam", t, false));
 		B.Set(g, "selectorPointer", B.Ui("SelectorPointer", t).transform);
 		g.padlock = B.Ui("Padlock", t, false);
+		B.Text("PadlockText", g.padlock.transform, "LOCKED");
 		g.infoText = B.Text("InfoText", t).gameObject.AddComponent<mbTextFadeConstant>();
 		B.Set(g, "classText", B.Text("ClassText", t));
 		B.Set(g, "playerChangingText", B.Text("PlayerChanging", t));
@@ -34,17 +35,17 @@ public static class Garages
 		Arrows(colour, "Colour", g.PrevColour, g.NextColour);
 		Transform engine = Row(t, "EngineRow", g, "engineSelector", lm, out lm.garageEngineText);
 		B.Set(g, "engineName", B.Text("EngineName", engine));
-		B.Set(g, "newEngineUpgradeIcon", B.Ui("NewEngineIcon", engine, false));
+		B.Set(g, "newEngineUpgradeIcon", NewIcon("NewEngineIcon", engine));
 		Arrows(engine, "Engine", g.PrevEngine, g.NextEngine);
 		Text slipLabel;
 		Transform slip = Row(t, "SlipstreamRow", g, "slipstreamSelector", lm, out slipLabel);
 		slipLabel.text = "SLIPSTREAM";
 		B.Set(g, "slipstreamName", B.Text("SlipstreamName", slip));
-		B.Set(g, "newSlipstreamUpgradeIcon", B.Ui("NewSlipstreamIcon", slip, false));
+		B.Set(g, "newSlipstreamUpgradeIcon", NewIcon("NewSlipstreamIcon", slip));
 		Arrows(slip, "Slipstream", g.PrevSlipstream, g.NextSlipstream);
 		Transform wheels = Row(t, "WheelsRow", g, "wheelSelector", lm, out lm.garageWheelsText);
 		B.Set(g, "wheelName", B.Text("WheelName", B.Ui("WheelNamePanel", wheels).transform));
-		B.Set(g, "newWheelUpgradeIcon", B.Ui("NewWheelsIcon", wheels, false));
+		B.Set(g, "newWheelUpgradeIcon", NewIcon("NewWheelsIcon", wheels));
 		Arrows(wheels, "Wheels", g.PrevWheels, g.NextWheels);
 
 		Button apply = GameUI.Btn("ApplyButton", t, g.ApplyButtonPress);
@@ -61,8 +62,16 @@ public static class Garages
 	{
 		GameObject row = B.Image(name, parent).gameObject;
 		B.Set(g, field, row);
-		label = B.Text("Label", row.transform);
+		label = B.Text(name + "Label", row.transform);
 		return row.transform;
+	}
+
+	// The "new upgrade" badge of a row, off until mbGarage shows it.
+	static GameObject NewIcon(string name, Transform row)
+	{
+		GameObject icon = B.Image(name, row, false).gameObject;
+		B.Text("NewText", icon.transform, "NEW");
+		return icon;
 	}
 
 	static void Arrows(Transform row, string what, UnityEngine.Events.UnityAction prev, UnityEngine.Events.UnityAction next)
@@ -88,7 +97,7 @@ public static class Garages
 		for (int i = 0; i < 4; i++)
 		{
 			Transform bar = B.Ui(stats[i] + "Bar", bars).transform;
-			barLabels[i] = B.Text("Label", bar);
+			barLabels[i] = B.Text(stats[i] + "Label", bar);
 			foreach (string suffix in new[] { "", "_Base", "_Minus" })
 				B.Set(g, "sliders." + stats[i] + "Slider" + suffix, B.Slider(stats[i] + "Slider" + suffix, bar, 0f, max[i]));
 		}

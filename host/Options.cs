@@ -106,11 +106,13 @@ public static class Options
 			int index = i;
 			Button item = GameUI.Btn("Language_" + langs[i], content, () => lm.ChangeLanguage(index), langs[i]);
 			item.gameObject.AddComponent<LanguageItem>().snapper = snap;
+			item.transform.localPosition = new Vector3(0f, -40f * i, 0f);
 			if (i == 0) o.lang.topItem = item.GetComponent<RectTransform>();
 		}
 		Dropdown drop = B.Ui("LanguageDropdown", l).AddComponent<Dropdown>();
-		drop.captionText = B.Text("Label", drop.transform);
+		drop.captionText = B.Text("LanguageDropdownLabel", drop.transform);
 		drop.AddOptions(new System.Collections.Generic.List<string>(langs));
+		drop.value = System.Array.IndexOf(langs, Language.CurrentLanguage().ToString());
 		drop.onValueChanged.AddListener(lm.ChangeLanguage);
 		lm.languageDrop = drop;
 		o.lang.backBtn = GameUI.Btn("LanguageBackButton", l, () => o.SetSelectedScreen(o.graphicsPanel));
@@ -118,6 +120,9 @@ public static class Options
 		lm.BackOneButtonText = new[] { GameUI.Label(back), GameUI.Label(o.audio.backBtn), GameUI.Label(o.controls.backBtn), GameUI.Label(o.lang.backBtn) };
 		return p;
 	}
+
+	// The options job's own commands (none yet): true when the command was one of them.
+	public static bool Command(string name, string arg, System.IO.TextWriter output) => false;
 
 	static OptionsScreen Screen(string name, Transform parent) => B.Ui(name, parent).AddComponent<OptionsScreen>();
 

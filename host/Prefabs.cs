@@ -17,14 +17,14 @@ public static class Prefabs
 		EngineHost.RegisterPrefab("Tickets/Ticket", Ticket);
 		EngineHost.RegisterPrefab("Tickets/Locked", root => { Ui(root); root.AddComponent<Image>(); B.Text("Text", root.transform, "LOCKED"); });
 		EngineHost.RegisterPrefab("Upgrades/JetcarWheels", root => Wheels(root));
-		EngineHost.RegisterPrefab("Prefabs/Lock", root => { Ui(root); root.AddComponent<Image>(); });
+		EngineHost.RegisterPrefab("Prefabs/Lock", root => { Ui(root); root.AddComponent<Image>(); B.Text("LockText", root.transform, "LOCKED"); });
 		EngineHost.RegisterPrefab("Prefabs/ChoiceButton", root =>
 		{
 			Ui(root);
 			root.AddComponent<Image>();
 			root.AddComponent<Button>();
 			root.AddComponent<HorizontalLayoutGroup>();
-			B.Text("Text", root.transform);
+			B.Text("ChoiceLabel", root.transform);
 		});
 		foreach (mbGarageNew.Upgrade u in UpgradeList().upgrades)
 			foreach (string car in u.cars)

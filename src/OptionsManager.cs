@@ -320,6 +320,7 @@ public class OptionsManager : MonoBehaviour
                     else if (selectedGraphicsOption == graphics.backButton.gameObject)
                     {
                         selectedGraphicsOption = graphics.minimap.gameObject;
+                        graphics.minimap.isActive = true;
                     }
                 }
             }

@@ -87,7 +87,7 @@ public static class SaveManager
             {
                 string savedString = PlayerPrefs.GetString("MultiplayerSetup_" + playerID);
                 MultiplayerUpgradeSetup setup = JsonUtility.FromJson<MultiplayerUpgradeSetup>(savedString);
-                
+                if (setup.selectedCar != carID) setup = new MultiplayerUpgradeSetup();
                 if (String.IsNullOrEmpty(setup.selectedChassis) == false)
                 {
                     upgrades[0] = setup.selectedChassis;
@@ -150,15 +150,14 @@ public static class SaveManager
 
         /// <summary>
         /// Player 0 writes straight into the saved car. Any other player writes to a PlayerPrefs
-        /// JSON setup instead. That setup starts fresh on every call, so it keeps only this call's
-        /// part plus selectedCar. upgradeType must equal the upgrade type name exactly; an
-        /// unmatched string changes nothing.
+        /// JSON setup instead, which keeps that player's earlier parts for the same car.
+        /// upgradeType must equal the upgrade type name exactly; an unmatched string changes nothing.
         /// </summary>
         public void SetCarUpgrade(int currentPlayer, string carID, string upgradeID, string upgradeType)
         {
             //Set for local opponent
-            MultiplayerUpgradeSetup setup = new MultiplayerUpgradeSetup();
-            
+            MultiplayerUpgradeSetup setup = JsonUtility.FromJson<MultiplayerUpgradeSetup>(PlayerPrefs.GetString("MultiplayerSetup_" + currentPlayer, "{}"));
+            if (setup.selectedCar != carID) setup = new MultiplayerUpgradeSetup();
             foreach (var car in unlockedCars)
             {
                 if (car.id == carID)
@@ -280,7 +279,6 @@ public static class SaveManager
                 }
             }
 
-            // This runs even if carID was not found, storing a setup that has only selectedCar.
             if (currentPlayer > 0)
             {
                 setup.selectedCar = carID;
@@ -795,6 +793,7 @@ public static class SaveManager
             
             string saveString = Convert.ToBase64String(arrBytes);
             PlayerPrefs.SetString("GameSave", saveString);
+            SteamCloudManager.Save("GameSave", saveString);
         }
 
         private bool HasSave()
@@ -947,14 +946,8 @@ public static class SaveManager
 
     [NonSerialized] public static GameSave gameSave;
 
-    /// <summary>
-    /// The local key is deleted before loading. So unless there is a conflict with the cloud,
-    /// LoadFromLocal finds no save and builds a new one.
-    /// </summary>
     public static void SetupSave()
     {
-        PlayerPrefs.DeleteKey("GameSave");
-        
         gameSave = new GameSave();
         gameSave.Load();
     }

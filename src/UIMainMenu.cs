@@ -89,6 +89,8 @@ public class UIMainMenu : MonoBehaviour
     bool upgradeGarageChosen;
     bool storyShown;
     bool[] playerReady = new bool[4];
+    // Each slot's last car: the attract race's cars overwrite PlayerInfo's between races.
+    int[] pickedCar = new int[4];
     int shownFrame = -1;
 
     void Start()
@@ -236,6 +238,7 @@ public class UIMainMenu : MonoBehaviour
     public void OpenGarage()
     {
         upgradeGarageChosen = false;
+        Main.gPlayerInfo[0].raceCarTemplate = pickedCar[0];
         SetCurrentScreen("GarageScreen");
     }
 
@@ -414,9 +417,16 @@ public class UIMainMenu : MonoBehaviour
         return -1;
     }
 
+    /// <summary>
+    /// Each garage runs the pre-race setup on its own save: mbGarage on the player profile, the
+    /// upgrade garage on SaveManager's save for the current cc level.
+    /// </summary>
     bool CarUnlocked(int car)
     {
-        return SaveManager.gameSave.HasCar(Main.ccLevel, Main.gCarList[car].mCarID);
+        string id = Main.gCarList[car].mCarID;
+        if (upgradeGarageChosen)
+            return SaveManager.gameSave.HasCar(Main.ccLevel, id);
+        return cPlayerProfile.gCurrent.mCarsUnlocked.Contains(id);
     }
 
     void JoinPlayer(InputDevice device)
@@ -427,8 +437,8 @@ public class UIMainMenu : MonoBehaviour
         playerReady[player] = false;
 
         // The player keeps the car picked last time while it is still unlocked.
-        int car = Main.gPlayerInfo[player].raceCarTemplate;
-        if (car < 0 || car >= Main.gCarList.Count || !CarUnlocked(car))
+        int car = pickedCar[player];
+        if (!CarUnlocked(car))
         {
             car = 0;
             while (car < Main.gCarList.Count - 1 && !CarUnlocked(car))
@@ -439,6 +449,7 @@ public class UIMainMenu : MonoBehaviour
 
     void SetCar(int player, int car)
     {
+        pickedCar[player] = car;
         Main.gPlayerInfo[player].raceCarTemplate = car;
         Main.gPlayerInfo[player].selectedCar = Main.gCarList[car].mCarID;
         ShowSlot(player);
@@ -526,6 +537,7 @@ public class UIMainMenu : MonoBehaviour
             if (device.Action4.WasPressed)
             {
                 playerReady[player] = !playerReady[player];
+                readyWarning.SetActive(false);
                 ShowSlot(player);
             }
             if (device.Action1.WasPressed)

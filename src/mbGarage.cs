@@ -350,6 +350,7 @@ public class mbGarage : MonoBehaviour
 		// The setter hides car 0 and shows the player's race car. Running it twice in a row leaves
 		// the same result.
 		selectedCarID = selectedCarID = playerCarID;
+		selectedCarUnlocked = cPlayerProfile.gCurrent.mCarsUnlocked.Contains(carRenders[selectedCarID].refID);
 
 		SetEngineVisual(carRenders[selectedCarID].selectedEngine);
 		SetWheelsVisual(carRenders[selectedCarID].selectedWheels);
@@ -372,14 +373,13 @@ public class mbGarage : MonoBehaviour
 				applyButton.transform.GetChild(0).GetComponent<Text>().text = Language.Get("RACE");
 			}
 
-			// ready only becomes true through SetReady, which is scheduled only on the race garage
-			// screen. The short delay keeps a press held from the previous screen from being acted
-			// on.
+			// The short delay keeps a press held from the previous screen from being acted on.
 			Invoke("SetReady", 0.1f);
 		}
 		else
 		{
 			applyButton.transform.GetChild(0).GetComponent<Text>().text = Language.Get("APPLY");
+			ready = true;
 
 			nextCarButton.SetActive(true);
 			prevCarButton.SetActive(true);

@@ -265,8 +265,8 @@ public class mbGarageNew : MonoBehaviour {
           } else{
             bottom[i-10].upgrade = newList[i];
           }
-          // Every item retargets the bars here, but the final thisColumn = 0 below retargets them
-          // again to the first item.
+          // Every item retargets the bars here, but the cursor set below retargets them again to
+          // the fitted item.
           UpdateSliders(newList[i]);
           upgradeImages[i].gameObject.SetActive(true);
           upgradeImages[i].texture = 
@@ -279,8 +279,10 @@ public class mbGarageNew : MonoBehaviour {
       // This must be stored before thisColumn is set, because SpawnPrefab builds the resource path
       // and picks the save category from upgradeScreen.
       upgradeScreen_ = value;
-      thisRow = Row.Top;
-      thisColumn = 0;
+      // The cursor starts on the fitted part, so opening a tab keeps the pick it saves again.
+      int fitted = Mathf.Max(0, newList.FindIndex(u => u.id == SaveManager.gameSave.GetSelectedUpgrade(Main.ccLevel, Main.gCarList[selectedCar_].mCarID, Main.playerEditingCar)[(int)value]));
+      thisRow = (Row)(fitted / 5);
+      thisColumn = fitted % 5;
     }
   }
 
@@ -426,6 +428,7 @@ public class mbGarageNew : MonoBehaviour {
     set{
       if(previewGo != null){ Destroy(previewGo.gameObject); }
       previewGo = Instantiate(Resources.Load<GameObject>("NewCars/" + Main.gCarList[value].mCarID)).GetComponent<mbCarUpgrade>();
+      previewGo.GetComponent<mbRacer>().enabled = false; // a preview, not a racer in the race
       previewGo.transform.SetParent(carPos);
       previewGo.transform.localEulerAngles = previewRot;
       previewGo.transform.localPosition = Vector3.zero;
@@ -436,8 +439,6 @@ public class mbGarageNew : MonoBehaviour {
       UpdateUpgrades();
       // Re-applies the current tab so the grid shows the new car's items in the same category.
       SetScreen(upgradeScreen.ToString());
-      thisRow = Row.Top;
-      thisColumn = 0;
       previewGo.SetID(Main.gCarList[value].mCarID);
       // Fits the first listed chassis, engine and, if present, wheels. Init then overrides these
       // with saved choices through FindDefaults.
@@ -470,8 +471,6 @@ public class mbGarageNew : MonoBehaviour {
     SetupUpgrades();
     UpdateUpgrades();
     upgradeScreen = UpgradeScreen.Chassis;
-    thisRow = Row.Top;
-    thisColumn = 0;
 
     selectedCar = startingCar;
     // This must run after selectedCar, because it needs the new preview and car ID.

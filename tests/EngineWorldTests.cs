@@ -35,7 +35,7 @@ public class EngineWorldTests
 		Assert.True(Vector3.Distance(new Vector3(1, 1, 2), hit.point) < 1e-4f);
 		Assert.True(Vector3.Distance(Vector3.up, hit.normal) < 1e-4f);
 		Assert.Equal(4f, hit.distance, 4);
-		Assert.Same(road.transform, hit.transform);
+		Assert.Same(road, hit.collider.gameObject);
 
 		Assert.False(Physics.Raycast(new Vector3(1, 5, 2), Vector3.down, out hit, 10f, 1 << 8));
 		Assert.False(Physics.Raycast(new Vector3(1, 5, 2), Vector3.down, out hit, 3f, 1 << 9));

@@ -75,6 +75,26 @@ public class UIMainMenuTests
 		Assert.Equal(Main.eScreens.AttractScreen, menu.GetCurrentScreen());
 	}
 
+	// J3 and J4 through the host: attract, main menu, the career story, a keyboard player joins and must
+	// be ready to start, the pre-race garage, events (Back returns to the garage), the race, pause and
+	// resume, and quit to attract.
+	[Fact]
+	public void TheMenuPathRunsFromAttractToARaceWithBackPauseAndQuit()
+	{
+		string output = HostRun.Run(string.Join("\n",
+			"frames 135", "press Return", "press Return", "frames 3", "press Return", "frames 2", "press Return", "frames 3",
+			"press Return", "press Return", "screen", "press Space", "press Return", "frames 20", "press Return", "frames 5", "screen",
+			"press C", "frames 20", "screen", "press Return", "frames 10", "press Return", "frames 10", "screen",
+			"press Escape", "screen", "press Escape", "screen", "press Escape", "click Quit", "screen", ""));
+
+		string[] screens = output.Split('\n').Where(l => l.StartsWith("screens:")).ToArray();
+		Assert.Equal(new[] { "CarSelectScreen", "EventsScreen", "GarageScreen", "RaceScreen", "EscapeScreen", "RaceScreen", "AttractScreen" },
+			screens.Select(l => l.Substring("screens:".Length).Trim()));
+		string carSelect = output.Split("> screen")[1];
+		Assert.Contains("P1Car: Morris", carSelect);
+		Assert.Contains("WarningText:", carSelect);
+	}
+
 	[Fact]
 	public void CarListLoadsEveryCarInOrderWithItsTemplateAndBaseUpgradesFromTheUpgradeList()
 	{

@@ -1,4 +1,4 @@
-// Stand-in for the engine's log: writes messages to standard output; lines and rays draw nothing.
+// Stand-in for the engine's log: writes messages to standard output.
 using System;
 
 namespace UnityEngine

@@ -57,6 +57,8 @@ namespace UnityEngine
                 components[components.IndexOf(tr)] = nt; tr = nt;
                 return nt;
             }
+            foreach (RequireComponent req in type.GetCustomAttributes(typeof(RequireComponent), true))
+                if (GetComponent(req.type) == null) AddComponent(req.type);
             var c = (Component)Activator.CreateInstance(type, true);
             c.go = this;
             SerializedDefaults.Fill(c);

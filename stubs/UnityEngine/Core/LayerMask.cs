@@ -1,4 +1,4 @@
-// Stand-in for the engine's layers: a name table (the engine's built-in names; the host may add more) and a bit mask.
+// Stand-in for the engine's layer names: the engine's built-in names; the host adds the project's (EngineHost.LayerNames).
 using System;
 
 namespace UnityEngine

@@ -1,6 +1,5 @@
 // Stand-in engine internals: finds methods by name (public or private, cached per type) and calls them as the engine does.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
 
@@ -39,12 +38,10 @@ namespace UnityEngine
             }
         }
 
-        // A lifecycle message; an IEnumerator-returning Start runs as a coroutine.
         internal static void Call(MonoBehaviour mb, string name)
         {
             var m = Find(mb.GetType(), name, 0);
-            if (m == null) return;
-            if (Invoke(m, mb, null) is IEnumerator r) mb.StartCoroutine(r);
+            if (m != null) Invoke(m, mb, null);
         }
 
         internal static bool Send(GameObject go, string name, object value)
@@ -52,13 +49,13 @@ namespace UnityEngine
             bool any = false;
             foreach (var c in go.components.ToArray())
             {
-                if (!(c is MonoBehaviour mb) || c.destroyed) continue;
+                if (!(c is MonoBehaviour) || c.destroyed) continue;
                 var m = (value != null ? Find(c.GetType(), name, 1) : null) ?? Find(c.GetType(), name, -1);
                 if (m == null) continue;
                 any = true;
                 var ps = m.GetParameters();
                 object arg = ps.Length == 1 && value == null && ps[0].ParameterType.IsValueType ? Activator.CreateInstance(ps[0].ParameterType) : value;
-                if (Invoke(m, c, arg) is IEnumerator r) mb.StartCoroutine(r);
+                Invoke(m, c, arg);
             }
             return any;
         }

@@ -1,5 +1,5 @@
 // Stand-in for the engine's Resources folder: text files from EngineHost.ResourcesDir, prefabs from the host's registry,
-// and a blank placeholder (named after the path) for any other asset type.
+// a blank placeholder (named after the path) for any other asset type; also TextAsset and ScriptableObject.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -67,10 +67,9 @@ namespace UnityEngine
 
     public class ScriptableObject : Object
     {
-        public static T CreateInstance<T>() where T : ScriptableObject => (T)CreateInstance(typeof(T));
-        public static ScriptableObject CreateInstance(Type type)
+        public static T CreateInstance<T>() where T : ScriptableObject
         {
-            var o = (ScriptableObject)Activator.CreateInstance(type, true);
+            var o = (T)Activator.CreateInstance(typeof(T), true);
             SerializedDefaults.Fill(o);
             return o;
         }

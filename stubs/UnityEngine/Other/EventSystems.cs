@@ -50,6 +50,7 @@ namespace UnityEngine.EventSystems
         public static EventFunction<IMoveHandler> moveHandler => (h, d) => h.OnMove((AxisEventData)d);
         public static EventFunction<ISelectHandler> selectHandler => (h, d) => h.OnSelect(d);
         public static EventFunction<IDeselectHandler> deselectHandler => (h, d) => h.OnDeselect(d);
+        public static EventFunction<IPointerClickHandler> pointerClickHandler => (h, d) => h.OnPointerClick((PointerEventData)d);
 
         // Calls the handler on every enabled component of the target that implements T; true if any did.
         public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
@@ -71,8 +72,10 @@ namespace UnityEngine.EventSystems
     public class EventSystem : MonoBehaviour
     {
         static readonly List<EventSystem> systems = new List<EventSystem>();
+        bool started;
 
         public static EventSystem current { get { systems.RemoveAll(s => !s); return systems.Count > 0 ? systems[0] : null; } }
+        public GameObject firstSelectedGameObject;
         public GameObject currentSelectedGameObject { get; private set; }
 
         void OnEnable() { if (!systems.Contains(this)) systems.Add(this); }
@@ -93,6 +96,7 @@ namespace UnityEngine.EventSystems
             if (current != this) return;
             var module = GetComponents<BaseInputModule>().FirstOrDefault(m => m.isActiveAndEnabled);
             if (module == null) return;
+            if (!started) { started = true; if (currentSelectedGameObject == null) SetSelectedGameObject(firstSelectedGameObject); }
             module.Process();
         }
 

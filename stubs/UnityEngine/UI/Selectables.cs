@@ -72,14 +72,16 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Button : Selectable, ISubmitHandler
+    public class Button : Selectable, ISubmitHandler, IPointerClickHandler
     {
         public UnityEvent onClick { get; set; } = new UnityEvent();
 
-        public void OnSubmit(BaseEventData eventData) { if (CanUse) onClick.Invoke(); }
+        void Press() { if (CanUse) onClick.Invoke(); }
+        public void OnSubmit(BaseEventData eventData) => Press();
+        public void OnPointerClick(PointerEventData eventData) => Press();
     }
 
-    public class Toggle : Selectable, ISubmitHandler
+    public class Toggle : Selectable, ISubmitHandler, IPointerClickHandler
     {
         bool on = true;
         public UnityEvent<bool> onValueChanged { get; set; } = new UnityEvent<bool>();
@@ -90,7 +92,9 @@ namespace UnityEngine.UI
             set { if (on == value) return; on = value; onValueChanged.Invoke(value); }
         }
 
-        public void OnSubmit(BaseEventData eventData) { if (CanUse) isOn = !isOn; }
+        void Flip() { if (CanUse) isOn = !isOn; }
+        public void OnSubmit(BaseEventData eventData) => Flip();
+        public void OnPointerClick(PointerEventData eventData) => Flip();
     }
 
     public class Slider : Selectable
@@ -128,7 +132,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class Dropdown : Selectable, ISubmitHandler, ICancelHandler
+    public class Dropdown : Selectable, ISubmitHandler, ICancelHandler, IPointerClickHandler
     {
         public class OptionData
         {
@@ -170,6 +174,7 @@ namespace UnityEngine.UI
             highlighted = -1;
             value = pick;
         }
+        public void OnPointerClick(PointerEventData eventData) => OnSubmit(eventData);
         public void OnCancel(BaseEventData eventData) => highlighted = -1;
         public override void OnMove(AxisEventData eventData)
         {

@@ -1,6 +1,7 @@
 // Stand-in for the engine's colliders: shapes kept as plain state, with the ray and overlap tests Physics uses.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -19,15 +20,32 @@ namespace UnityEngine
         internal virtual void GetAabb(out Vector3 min, out Vector3 max) { min = max = transform.position; }
         // Distance along a unit-direction ray to the first front-facing hit, or false.
         internal virtual bool Ray(Vector3 o, Vector3 d, float maxDist, out float dist, out Vector3 normal) { dist = 0; normal = Vector3.zero; return false; }
-        // Overlap with another collider's world box; gives a contact point and a normal pointing away from this shape.
-        internal virtual bool Touches(Vector3 min, Vector3 max, out Vector3 point, out Vector3 normal)
+        // The shape's centre and how far it reaches from there along unit direction n.
+        internal virtual float Reach(Vector3 n, out Vector3 c)
         {
             GetAabb(out var a, out var b);
+            c = (a + b) * 0.5f; var h = (b - a) * 0.5f;
+            return Math.Abs(n.x) * h.x + Math.Abs(n.y) * h.y + Math.Abs(n.z) * h.z;
+        }
+
+        // Directions the shape's faces point to (world space).
+        internal virtual Vector3[] Axes() => new[] { Vector3.right, Vector3.up, Vector3.forward };
+
+        // Overlap with another convex shape (its world box given): no gap along either shape's face directions or the
+        // line between centres. Gives a contact point and a normal pointing away from this shape.
+        internal virtual bool Touches(Collider other, Vector3 min, Vector3 max, out Vector3 point, out Vector3 normal)
+        {
             point = normal = Vector3.zero;
-            if (!Physics.AabbOverlap(a, b, min, max)) return false;
-            Vector3 c = (a + b) * 0.5f, oc = (min + max) * 0.5f;
-            point = Vector3.Min(Vector3.Max(oc, a), b);
-            normal = (oc - c).normalized;
+            Reach(Vector3.up, out var ca); other.Reach(Vector3.up, out var cb);
+            float least = float.MaxValue;
+            foreach (var axis in Axes().Concat(other.Axes()).Append((cb - ca).normalized))
+            {
+                if (axis == Vector3.zero) continue;
+                float gap = Math.Abs(Vector3.Dot(cb - ca, axis)) - Reach(axis, out _) - other.Reach(axis, out _);
+                if (gap > 0) return false;
+                if (-gap < least) { least = -gap; normal = Vector3.Dot(cb - ca, axis) >= 0 ? axis : -axis; }
+            }
+            point = cb - normal * other.Reach(normal, out _);
             return true;
         }
 
@@ -48,6 +66,15 @@ namespace UnityEngine
         public Vector3 size { get; set; } = Vector3.one;
 
         internal override void GetAabb(out Vector3 min, out Vector3 max) => BoxAabb(transform, center, size * 0.5f, out min, out max);
+        internal override Vector3[] Axes() { var r = transform.rotation; return new[] { r * Vector3.right, r * Vector3.up, r * Vector3.forward }; }
+        internal override float Reach(Vector3 n, out Vector3 c)
+        {
+            var t = transform; var h = size * 0.5f;
+            c = t.TransformPoint(center);
+            float r = 0;
+            for (int i = 0; i < 3; i++) { var e = Vector3.zero; e[i] = h[i]; r += Math.Abs(Vector3.Dot(n, t.TransformPoint(center + e) - c)); }
+            return r;
+        }
 
         // Slab test in the box's own space (scale included), so rotated and scaled boxes are exact.
         internal override bool Ray(Vector3 o, Vector3 d, float maxDist, out float dist, out Vector3 normal)
@@ -79,6 +106,8 @@ namespace UnityEngine
         public float radius { get; set; } = 0.5f;
 
         internal float WorldRadius { get { var s = transform.lossyScale; return radius * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z))); } }
+        internal override Vector3[] Axes() => new Vector3[0];
+        internal override float Reach(Vector3 n, out Vector3 c) { c = transform.TransformPoint(center); return WorldRadius; }
         internal override void GetAabb(out Vector3 min, out Vector3 max)
         {
             var c = transform.TransformPoint(center); float r = WorldRadius;
@@ -115,7 +144,7 @@ namespace UnityEngine
             if (mesh == null) { world = new Vector3[0]; wMin = wMax = t.position; return; }
             if (meshVersion == mesh.version && t.position == tPos && t.rotation == tRot && t.lossyScale == tScale) return;
             meshVersion = mesh.version; tPos = t.position; tRot = t.rotation; tScale = t.lossyScale;
-            var v = mesh.vertices;
+            var v = mesh.Verts;
             world = new Vector3[v.Length];
             wMin = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue); wMax = -wMin;
             for (int i = 0; i < v.Length; i++) { world[i] = t.TransformPoint(v[i]); wMin = Vector3.Min(wMin, world[i]); wMax = Vector3.Max(wMax, world[i]); }
@@ -130,7 +159,7 @@ namespace UnityEngine
             dist = 0; normal = Vector3.zero;
             Refresh();
             if (mesh == null || !Physics.RayAabb(o, d, maxDist, wMin, wMax)) return false;
-            var tri = mesh.triangles; bool hit = false; float best = maxDist;
+            var tri = mesh.Tris; bool hit = false; float best = maxDist;
             for (int i = 0; i + 2 < tri.Length; i += 3)
             {
                 Vector3 a = world[tri[i]], e1 = world[tri[i + 1]] - a, e2 = world[tri[i + 2]] - a;
@@ -150,19 +179,19 @@ namespace UnityEngine
             return hit;
         }
 
-        // Touches when the box meets a triangle's box and straddles (or reaches) the triangle's plane.
-        internal override bool Touches(Vector3 min, Vector3 max, out Vector3 point, out Vector3 normal)
+        // Touches when the other's box meets a triangle's box and the other shape reaches the triangle's plane.
+        internal override bool Touches(Collider other, Vector3 min, Vector3 max, out Vector3 point, out Vector3 normal)
         {
             point = normal = Vector3.zero;
             Refresh();
             if (mesh == null || !Physics.AabbOverlap(wMin, wMax, min, max)) return false;
-            var tri = mesh.triangles; Vector3 c = (min + max) * 0.5f, h = (max - min) * 0.5f;
+            var tri = mesh.Tris;
             for (int i = 0; i + 2 < tri.Length; i += 3)
             {
                 Vector3 a = world[tri[i]], b = world[tri[i + 1]], e = world[tri[i + 2]];
                 if (!Physics.AabbOverlap(Vector3.Min(a, Vector3.Min(b, e)), Vector3.Max(a, Vector3.Max(b, e)), min, max)) continue;
                 var n = Vector3.Cross(b - a, e - a).normalized;
-                float dist = Vector3.Dot(c - a, n), reach = Math.Abs(n.x) * h.x + Math.Abs(n.y) * h.y + Math.Abs(n.z) * h.z;
+                float reach = other.Reach(n, out var c), dist = Vector3.Dot(c - a, n);
                 if (Math.Abs(dist) > reach) continue;
                 point = c - n * dist; normal = dist >= 0 ? n : -n;
                 return true;

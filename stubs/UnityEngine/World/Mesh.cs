@@ -28,6 +28,9 @@ namespace UnityEngine
 
         public void Clear() { verts = new Vector3[0]; norms = new Vector3[0]; uvs = new Vector2[0]; tris = new int[0]; version++; }
 
+        internal int[] Tris => tris;
+        internal Vector3[] Verts => verts;
+
         internal Mesh Copy() => new Mesh { name = name + " Instance", verts = verts, norms = norms, uvs = uvs, tris = tris };
     }
 }

@@ -24,7 +24,7 @@ namespace UnityEngine
     public class Collision
     {
         public Collider collider { get; internal set; }
-        public Rigidbody rigidbody => collider?.attachedRigidbody;
+        Rigidbody rigidbody => collider?.attachedRigidbody;
         public GameObject gameObject => rigidbody != null ? rigidbody.gameObject : collider?.gameObject;
         public Vector3 relativeVelocity { get; internal set; }
         public ContactPoint[] contacts { get; internal set; }
@@ -103,7 +103,7 @@ namespace UnityEngine
                     if (!AabbOverlap(a0, a1, b0, b1)) continue;
                     // A mesh tests its triangles against the other's box; other shapes compare boxes.
                     Vector3 p, n;
-                    bool hit = b is MeshCollider ? b.Touches(a0, a1, out p, out n) : a.Touches(b0, b1, out p, out n);
+                    bool hit = b is MeshCollider ? b.Touches(a, a0, a1, out p, out n) : a.Touches(b, b0, b1, out p, out n);
                     if (!hit) continue;
                     if (!(b is MeshCollider)) n = -n; // normal points from b towards a
                     var key = (a, b);
@@ -118,10 +118,10 @@ namespace UnityEngine
             foreach (var kv in now) touching[kv.Key] = kv.Value;
         }
 
-        // The message goes to each side's object and, when different, to its body's object.
+        // The message goes to each side's object and, when different, to its body's object; inactive objects hear nothing.
         static void Send(Collider self, object arg, string message)
         {
-            if (!self) return;
+            if (!self || !self.go.activeInHierarchy) return;
             var rb = self.attachedRigidbody;
             self.go.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
             if (rb != null && rb.go != self.go) rb.go.SendMessage(message, arg, SendMessageOptions.DontRequireReceiver);
