@@ -1,7 +1,6 @@
 // Small helpers the scene and prefab builders use: objects with components, UI elements with their
 // event bindings, private serialized fields set by name, and blank placeholders for references no job reaches.
 using System;
-using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.Events;
@@ -34,11 +33,7 @@ public static class B
 		return t;
 	}
 
-	public static Image Image(string name, Transform parent, bool active = true)
-	{
-		Image i = Ui(name, parent, active).AddComponent<Image>();
-		return i;
-	}
+	public static Image Image(string name, Transform parent, bool active = true) => Ui(name, parent, active).AddComponent<Image>();
 
 	// A button with an Image, its label "<name>Label" (child 0) and its select sound (UISounds); onClick is its
 	// event binding.
@@ -145,7 +140,10 @@ public static class B
 		{
 			if (type.Assembly.GetName().Name == "Game" || type.IsAbstract) return null;
 			if (type == typeof(Transform)) return Go(name, owner.transform).transform;
-			return Go(name, owner.transform).AddComponent(type);
+			Component c = Go(name, owner.transform).AddComponent(type);
+			// A blank UI control is not usable: the event system's navigation passes it by.
+			if (c is Selectable selectable) selectable.interactable = false;
+			return c;
 		}
 		if (type.IsAbstract) return null;
 		try

@@ -205,6 +205,9 @@ public static class GameScene
 			Prefabs.Mesh(B.Go("PandaBanner", banners[i]));
 			Prefabs.Mesh(B.Go("TigerBanner", banners[i]));
 		}
+		GameObject sign = B.Go("StartSign", start.transform);
+		sign.transform.localPosition = new Vector3(0f, 14f, 0f);
+		sign.AddComponent<LocalizedTextMesh>().keyValue = "START";
 		global.sceneReferences.startObjects = start;
 		global.sceneReferences.startLineBanners = banners;
 		global.sceneReferences.normalStartLine = B.Go("NormalStartLine", start.transform);

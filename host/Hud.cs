@@ -34,10 +34,10 @@ public static class Hud
 		ui.slipstreamSliders = new Slider[4];
 		for (int i = 0; i < 4; i++) ui.slipstreamSliders[i] = B.Slider("SlipstreamSlider" + (i + 1), t, 0f, 1f);
 		ui.manualOverrideSingle = B.Ui("ManualOverrideSingle", t, false);
-		ui.manualOverrideTwo = Marks("ManualOverrideTwo", t, 2, true);
-		ui.manualOverrideFour = Marks("ManualOverrideFour", t, 4, true);
-		menu.twoWayResults = Children(Marks("TwoWayResults", t, 2, false));
-		menu.fourWayResults = Children(Marks("FourWayResults", t, 4, false));
+		ui.manualOverrideTwo = Marks("ManualOverrideTwo", t, 2);
+		ui.manualOverrideFour = Marks("ManualOverrideFour", t, 4);
+		menu.twoWayResults = Children(Marks("TwoWayResults", t, 2));
+		menu.fourWayResults = Children(Marks("FourWayResults", t, 4));
 		global.sceneReferences.weaponsControlContext = B.Text("WeaponsControlContext", t, "PRESS SPACE TO FIRE");
 		global.sceneReferences.weaponsControlContext.gameObject.SetActive(false);
 		ui.debugText = B.Text("DebugText", t);
@@ -50,7 +50,7 @@ public static class Hud
 	}
 
 	// A holder whose children are per-player marks, off at start.
-	static GameObject Marks(string name, Transform parent, int count, bool active)
+	static GameObject Marks(string name, Transform parent, int count)
 	{
 		GameObject holder = B.Ui(name, parent);
 		for (int i = 0; i < count; i++) B.Image(name + "P" + (i + 1), holder.transform, false);

@@ -1,6 +1,7 @@
 // The options screen: the mobile OptionsManager (GUIManager keeps it, and destroys the PC and console
 // ones) with its graphics, audio, controls and language panels; the music player's volume sliders; the
-// language list (LanguageItem, LanguageSnapTo) and dropdown.
+// language list (LanguageItem, LanguageSnapTo) and dropdown; the "settings" command.
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -106,7 +107,6 @@ public static class Options
 			int index = i;
 			Button item = GameUI.Btn("Language_" + langs[i], content, () => lm.ChangeLanguage(index), langs[i]);
 			item.gameObject.AddComponent<LanguageItem>().snapper = snap;
-			item.transform.localPosition = new Vector3(0f, -40f * i, 0f);
 			if (i == 0) o.lang.topItem = item.GetComponent<RectTransform>();
 		}
 		Dropdown drop = B.Ui("LanguageDropdown", l).AddComponent<Dropdown>();
@@ -121,8 +121,23 @@ public static class Options
 		return p;
 	}
 
-	// The options job's own commands (none yet): true when the command was one of them.
-	public static bool Command(string name, string arg, System.IO.TextWriter output) => false;
+	// "settings": what the screen print does not show of the settings jobs: the music player's source, the
+	// mixer volumes, the other sounds playing (UI select sounds) and how far the language list is scrolled.
+	public static bool Command(string name, string arg, System.IO.TextWriter output)
+	{
+		if (name != "settings") return false;
+		mbMusicPlayer music = Object.FindObjectOfType<mbMusicPlayer>();
+		if (music == null) return true;
+		AudioSource source = music.GetComponent<AudioSource>();
+		output.WriteLine("music: " + (source.clip != null ? source.clip.name : "none") + (source.isPlaying ? ", playing" : ", stopped") + ", volume " + F(source.volume));
+		output.WriteLine("mixer:" + string.Concat(new[] { "masterVolume", "musicVolume", "fxVolume" }.Select(v => " " + v + " " + (music.mainMixer.GetFloat(v, out float f) ? F(f) : "unset"))));
+		output.WriteLine("playing: " + string.Join(", ", Object.FindObjectsOfType<AudioSource>().Where(s => s != source && s.isPlaying).Select(s => s.name)));
+		LanguageSnapTo list = Object.FindObjectOfType<LanguageSnapTo>();
+		if (list != null) output.WriteLine("language list: y " + F(list.contentPanel.anchoredPosition.y));
+		return true;
+	}
+
+	static string F(float f) => f.ToString("0.00", System.Globalization.CultureInfo.InvariantCulture);
 
 	static OptionsScreen Screen(string name, Transform parent) => B.Ui(name, parent).AddComponent<OptionsScreen>();
 

@@ -7,12 +7,19 @@ public static class Scenes
 
 	public static void Register()
 	{
-		EngineHost.RegisterScene("Loader", () => B.Go("Loader").AddComponent<Loader>());
-		EngineHost.RegisterScene("GameScene", GameScene.Build);
+		Scene("Loader", () => B.Go("Loader").AddComponent<Loader>());
+		Scene("GameScene", GameScene.Build);
 		foreach (string name in Locations)
-			EngineHost.RegisterScene("Locations/" + name, () => Location(name));
-		EngineHost.RegisterScene("EyeballTalk", EyeballScene.Build);
+			Scene("Locations/" + name, () => Location(name));
+		Scene("EyeballTalk", EyeballScene.Build);
 	}
+
+	// A scene's builder, which says in the log when the scene loads.
+	static void Scene(string name, System.Action build) => EngineHost.RegisterScene(name, () =>
+	{
+		System.Console.WriteLine("[scene " + name + " loaded at frame " + Time.frameCount + "]");
+		build();
+	});
 
 	// A location sub-scene: its lighting (Location, three sky colours) and a light.
 	static void Location(string name)

@@ -103,7 +103,7 @@ public static class Tools
 		{
 			GameObject[] dirty = all.Where(g => g.GetComponent<DirtyReflection>() != null).ToArray();
 			o.WriteLine("quality " + QualitySettings.GetQualityLevel() + ": particles " + Main.MaxParticles + ", start line " + Main.MaxStartLineParticles
-				+ ", dirty reflections " + On(Main.showDirtyReflection) + " (" + dirty.Count(g => g.activeInHierarchy) + " of " + dirty.Length + " shown)");
+				+ ", dirty reflections " + On(Main.showDirtyReflection) + " (" + dirty.Count(g => g.activeInHierarchy && g.GetComponent<MeshRenderer>().enabled) + " of " + dirty.Length + " shown)");
 		}
 		foreach (GameObject g in live.Where(g => g.GetComponent<mbChaseCam>() != null && g.GetComponent<SunShafts>() != null))
 			o.WriteLine(g.name + ": fov " + F(g.GetComponent<Camera>().fieldOfView) + ", bloom " + On(On(g.GetComponent<BloomOptimized>()))

@@ -242,7 +242,7 @@ public static class Main
 	static int gStartFrame;
 	static int gLightsShown;
 	static int gNumFinished;
-	static bool gEndGame;
+	static bool gLastStretch;
 	static float gOverviewStart;
 	static float gPacerDeathTime;
 	static StartParticlesTrigger gStartLights;
@@ -435,7 +435,7 @@ public static class Main
 
 	/// <summary>
 	/// The pacer keeps ahead of the leader by a lead that shrinks over the race's duration; after
-	/// that it slows to be caught, and in the end game it bursts.
+	/// that (the last stretch) it slows to be caught.
 	/// </summary>
 	static void UpdatePacing()
 	{
@@ -455,10 +455,9 @@ public static class Main
 		float gap = Vector3.Distance(leader.transform.position, mPacer.transform.position) / Mathf.Max(speed, 1.0f);
 		mPacer.AdjustSpeed(Mathf.Clamp(1.0f + (lead - gap) * kPacingRate, kMinPacing, kMaxPacing), speed);
 
-		if (!gEndGame && duration > 0 && RaceTime() > duration)
+		if (!gLastStretch && duration > 0 && RaceTime() > duration)
 		{
-			gEndGame = true;
-			mPacer.EnterEndGame();
+			gLastStretch = true;
 			if (mGlobal.audioRefs.lastStretchAudio != null)
 				mGlobal.audioRefs.lastStretchAudio.Play();
 		}
@@ -544,7 +543,7 @@ public static class Main
 		raceResults = false;
 		gLightsShown = 0;
 		gNumFinished = 0;
-		gEndGame = false;
+		gLastStretch = false;
 
 		if (!attract)
 		{

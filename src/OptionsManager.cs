@@ -206,13 +206,12 @@ public class OptionsManager : MonoBehaviour
 
     private void Update()
     {
-        // This runs once per connected device, so the keyboard keys A and S are handled once per
-        // device in the same frame; with no devices attached, nothing here runs, keyboard
-        // included.
+        // This runs once per connected device; the keyboard keys A and S count for the active
+        // device only. With no devices attached, nothing here runs, keyboard included.
         foreach (InputDevice device in InputManager.Devices)
         {
             //Change screen
-            if (device.LeftBumper.WasPressed || Input.GetKeyDown(KeyCode.A))
+            if (device.LeftBumper.WasPressed || Input.GetKeyDown(KeyCode.A) && device == InputManager.ActiveDevice)
             {
                 if (selectedScreen == graphicsPanel)
                 {
@@ -223,7 +222,7 @@ public class OptionsManager : MonoBehaviour
                     selectedScreen = graphicsPanel;
                 }
             }
-            if (device.RightBumper.WasPressed || Input.GetKeyDown(KeyCode.S))
+            if (device.RightBumper.WasPressed || Input.GetKeyDown(KeyCode.S) && device == InputManager.ActiveDevice)
             {
                 if (selectedScreen == graphicsPanel)
                 {

@@ -120,12 +120,12 @@ public class PerformanceSetup : MonoBehaviour
 
     void ShowDirtyReflections()
     {
-        // Only active objects are found, so once hidden, reflections are not found again by
-        // ShowDirtyReflections.
-        DirtyReflection[] refls = UnityEngine.Object.FindObjectsOfType<DirtyReflection>();
+        DirtyReflection[] refls = UnityEngine.Object.FindObjectsOfType<DirtyReflection>(true);
         foreach(var refl in refls)
         {
             refl.enabled = true;
+            // DirtyReflection.Start turns the renderer off on a car that starts at a low quality level.
+            refl.GetComponent<MeshRenderer>().enabled = true;
             refl.gameObject.SetActive(true);
         }
     }

@@ -280,7 +280,7 @@ public class mbGarageNew : MonoBehaviour {
       // and picks the save category from upgradeScreen.
       upgradeScreen_ = value;
       // The cursor starts on the fitted part, so opening a tab keeps the pick it saves again.
-      int fitted = Mathf.Max(0, newList.FindIndex(u => u.id == SaveManager.gameSave.GetSelectedUpgrade(Main.ccLevel, Main.gCarList[selectedCar_].mCarID, Main.playerEditingCar)[(int)value]));
+      int fitted = Mathf.Max(0, newList.FindIndex(u => u.id == SaveManager.gameSave.GetSelectedUpgrade(Main.ccLevel, Main.gCarList[selectedCar].mCarID, Main.playerEditingCar)[(int)value]));
       thisRow = (Row)(fitted / 5);
       thisColumn = fitted % 5;
     }
@@ -750,6 +750,7 @@ public class mbGarageNew : MonoBehaviour {
           }
           break;
       }
+      SaveManager.gameSave.Save();
     }
 
   }

@@ -17,10 +17,10 @@ namespace UnityEngine
 
         internal static IEnumerable<GameObject> Live() => objects.Where(g => !g.destroyed && !g.prefab);
 
-        internal static IEnumerable<Object> FindObjects(Type type)
+        internal static IEnumerable<Object> FindObjects(Type type, bool includeInactive = false)
         {
-            if (typeof(GameObject).IsAssignableFrom(type)) return Live().Where(g => g.activeInHierarchy);
-            return Live().Where(g => g.activeInHierarchy).SelectMany(g => g.components).Where(c => type.IsInstanceOfType(c) && !c.destroyed);
+            if (typeof(GameObject).IsAssignableFrom(type)) return Live().Where(g => includeInactive || g.activeInHierarchy);
+            return Live().Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.components).Where(c => type.IsInstanceOfType(c) && !c.destroyed);
         }
 
         // ---- lifecycle ----

@@ -37,7 +37,7 @@ namespace UnityEngine
 
         public static void Destroy(Object obj) => Engine.Destroy(obj);
         public static T FindObjectOfType<T>() where T : Object => (T)Engine.FindObjects(typeof(T)).FirstOrDefault();
-        public static T[] FindObjectsOfType<T>() where T : Object => Engine.FindObjects(typeof(T)).Cast<T>().ToArray();
+        public static T[] FindObjectsOfType<T>(bool includeInactive = false) where T : Object => Engine.FindObjects(typeof(T), includeInactive).Cast<T>().ToArray();
         public static Object[] FindObjectsOfType(Type type)
         {
             var found = Engine.FindObjects(type).ToArray();
