@@ -5,10 +5,11 @@
 //   click NAME     click an active UI element by GameObject name (or, failing that, by its label text)
 //   screen         print the active menu screens, the selected element, and the active UI elements on the
 //                  screen: texts, toggles ([x] NAME / [ ] NAME) and sliders (NAME = value)
+//   race           print the race running in the world (event, clock, pacer, racers, camera)
 //   pad N CONTROL  press an InControl control (Action1, DPadRight...) on game pad N (plugged in on first use)
 //   quit           (also at the end of the input, or when the game quits)
 // Other commands come from the job parts of the host (Tools.Command: state, mouse X Y, mouseclick;
-// Options.Command).
+// Options.Command: settings).
 using System;
 using System.Globalization;
 using System.IO;
@@ -59,8 +60,8 @@ public static class Commands
 					break;
 				case "quit":
 					return;
-				case "dbg":
-					DebugState.Print(output);
+				case "race":
+					Race.Print(output);
 					break;
 				default:
 					if (!Tools.Command(parts[0], arg, output) && !Options.Command(parts[0], arg, output))

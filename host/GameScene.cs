@@ -19,7 +19,7 @@ public static class GameScene
 		B.Go("SteamManager").AddComponent(typeof(Main).Assembly.GetType("SteamManager"));
 
 		Cameras(global);
-		mbRoadGen road = Road();
+		Road();
 		Pacer();
 		StartLine(global);
 		GameObject map = B.Go("MiniMap");

@@ -340,6 +340,8 @@ public static class Main
 
 		mbRacer.UpdateSlipStreams();
 		UpdatePacing();
+		if (gNumHumans > 0 && gPlayerInfo[0].raceCar != null)
+			mbDevPanel.SetCarTelemetry("Speed " + gPlayerInfo[0].raceCar.GetComponent<Rigidbody>().velocity.magnitude.ToString("F1") + "\nTrack " + gPlayerInfo[0].raceCar.mTrackPosition.ToString("F3"));
 
 		float duration = gRace.GetDuration();
 		if (roadMat != null && duration > 0)
@@ -612,6 +614,7 @@ public static class Main
 			mbReplayable.BeginRecording();
 		}
 
+		Debug.Log("Race start: " + def.id + " race " + gRace.id + ", " + gNumPlayers + " racers, " + gNumHumans + " humans" + (attract ? " (attract)" : ""));
 		gResetting = false;
 	}
 
@@ -831,6 +834,8 @@ public static class Main
 			if (!string.IsNullOrEmpty(car) && !SaveManager.gameSave.HasCar(ccLevel, car))
 			{
 				SaveManager.gameSave.AddCar(0, ccLevel, car);
+				if (!cPlayerProfile.gCurrent.mCarsUnlocked.Contains(car))
+					cPlayerProfile.gCurrent.mCarsUnlocked.Add(car);
 				mGlobal.uiMainMenu.raceUnlockPanel.SetActive(true);
 			}
 			if (gRace.unlockedUpgrades != null)
@@ -860,6 +865,7 @@ public static class Main
 		if (lead.raceCar != null)
 			mCam[0].SetTarget(lead.raceCar.gameObject);
 
+		Debug.Log("Race finished: " + RaceEvent.GetCurrentEventDef().id + ", player 1 placed " + lead.Placing() + " in " + lead.finishTime.ToString("F2") + " s");
 		mGlobal.uiMainMenu.SetCurrentScreen("ResultsScreen");
 	}
 

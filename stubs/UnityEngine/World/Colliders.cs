@@ -8,7 +8,7 @@ namespace UnityEngine
     public class Collider : Component
     {
         internal static readonly List<Collider> all = new List<Collider>();
-        internal Collider() { all.Add(this); }
+        internal Collider() { all.Add(this); Physics.liveStep = -1; }
 
         public bool enabled { get; set; } = true;
         public bool isTrigger { get; set; }
@@ -131,19 +131,19 @@ namespace UnityEngine
 
     public class MeshCollider : Collider
     {
-        Mesh mesh; int meshVersion = -1;
+        Mesh mesh; int meshVersion = -1, step = -1;
         Vector3 tPos, tScale; Quaternion tRot;
         Vector3[] world = new Vector3[0]; Vector3 wMin, wMax;
 
         public Mesh sharedMesh { get => mesh; set { mesh = value; meshVersion = -1; } }
 
-        // The mesh's vertices in world space and their box, rebuilt when the mesh or the transform changes.
+        // The mesh's vertices in world space and their box, rebuilt when the mesh or the transform changes (looked at once a step).
         void Refresh()
         {
             var t = transform;
             if (mesh == null) { world = new Vector3[0]; wMin = wMax = t.position; return; }
-            if (meshVersion == mesh.version && t.position == tPos && t.rotation == tRot && t.lossyScale == tScale) return;
-            meshVersion = mesh.version; tPos = t.position; tRot = t.rotation; tScale = t.lossyScale;
+            if (meshVersion == mesh.version && (step == Physics.steps || t.position == tPos && t.rotation == tRot && t.lossyScale == tScale)) { step = Physics.steps; return; }
+            meshVersion = mesh.version; step = Physics.steps; tPos = t.position; tRot = t.rotation; tScale = t.lossyScale;
             var v = mesh.Verts;
             world = new Vector3[v.Length];
             wMin = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue); wMax = -wMin;

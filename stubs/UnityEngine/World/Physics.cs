@@ -53,6 +53,10 @@ namespace UnityEngine
             return true;
         }
 
+        // Scene queries see the colliders live at the last step (turned on or off since: from the next), and new ones.
+        internal static int steps, liveStep = -1;
+        static readonly List<Collider> live = new List<Collider>();
+
         static IEnumerable<Collider> Active() => Collider.all.Where(c => c.Live && !(c is WheelCollider));
 
         // The nearest collider on the ray's layers (triggers included, as the engine's default), within maxDistance.
@@ -62,9 +66,10 @@ namespace UnityEngine
             var d = direction.normalized;
             if (d == Vector3.zero) return false;
             float best = maxDistance; bool found = false;
-            foreach (var c in Active())
+            if (liveStep != steps) { liveStep = steps; live.Clear(); live.AddRange(Active()); }
+            foreach (var c in live)
             {
-                if ((layerMask & (1 << c.go.layer)) == 0) continue;
+                if ((layerMask & (1 << c.go.layer)) == 0 || c.destroyed) continue;
                 if (!c.Ray(origin, d, best, out float t, out Vector3 n)) continue;
                 best = t; found = true;
                 hitInfo = new RaycastHit { point = origin + d * t, normal = n, distance = t, collider = c };
@@ -75,6 +80,7 @@ namespace UnityEngine
         // One fixed step: move the bodies, then report which collider pairs started, kept or stopped touching.
         internal static void Step(float dt)
         {
+            steps++;
             Rigidbody.all.RemoveAll(r => !r || r.go.destroyed);
             Collider.all.RemoveAll(c => !c || c.go.destroyed);
             var bodies = Rigidbody.all.Where(r => !r.go.prefab && r.go.activeInHierarchy).ToList();

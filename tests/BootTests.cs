@@ -1,0 +1,38 @@
+using System.Globalization;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+public class BootTests
+{
+	// J1, J2 and J3's first step: the Loader waits 120 frames and loads GameScene, the start-up runs with no
+	// exception, the attract screen shows with the attract race running behind it (the cars have left the
+	// grid), and Return (the pad's Action1) goes on to the main menu.
+	[Fact]
+	public void BootsToTheAttractScreenWithItsRaceAndAKeyOpensTheMainMenu()
+	{
+		string output = HostRun.Run("frames 119\nscreen\nframes 2\nscreen\nseconds 5\nrace\npress Return\nscreen\n");
+
+		string[] parts = output.Split("> screen");
+		Assert.Contains("screens: \n", parts[1]);
+		Assert.Contains("[scene GameScene loaded at frame 120]", parts[1]);
+		Assert.Contains("screens: AttractScreen", parts[2]);
+		string race = parts[2].Substring(parts[2].IndexOf("> race"));
+		Assert.Contains("race: attract Banger race 0, MENU", race);
+		Assert.Contains("0 humans", race);
+		float[] track = Regex.Matches(race, @"track (\d+\.\d+)").Select(m => float.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture)).ToArray();
+		Assert.True(track.Length >= 4 && track.All(t => t > 0f), race);
+		Assert.Contains("screens: MainMenuScreen", parts[3]);
+		Assert.DoesNotContain("Exception", output);
+		Assert.DoesNotContain("Error:", output);
+	}
+
+	// The click reaches the button as a mouse would: its onClick opens the main menu.
+	[Fact]
+	public void ClickingTheStartButtonOpensTheMainMenu()
+	{
+		string output = HostRun.Run("frames 125\nclick StartButton\nscreen\n");
+
+		Assert.Contains("screens: MainMenuScreen", output);
+	}
+}

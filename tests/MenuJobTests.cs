@@ -1,0 +1,161 @@
+// J3-J7 through the host, each run from the start on typed keys, clicks and pads: the steps back through
+// the menu, players joining on the keyboard and pads, both garages and the event tickets.
+using System;
+using System.IO;
+using System.Linq;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+[Collection("Engine")]
+public class MenuJobTests
+{
+	// Attract -> main menu -> the career story -> car select.
+	const string ToCarSelect = "frames 135\npress Return\npress Return\nframes 3\npress Return\nframes 2\npress Return\nframes 3\n";
+
+	// A PlayerPrefs file holding an earlier profile (SaveSlot1): Morris and Jaguar unlocked, Morris's
+	// engine at the given tier.
+	static string ProfileWithEngineTier(int tier)
+	{
+		string prefs = HostRun.NewPrefsFile();
+		JObject profile = new JObject { ["mCarsUnlocked"] = new JArray("Morris1", "Jaguar"),
+			["carUpgrades"] = new JArray(new JObject { ["engine"] = tier }), ["mEventStates"] = new JObject { ["c"] = new JArray() } };
+		File.WriteAllText(prefs, new JObject { ["SaveSlot1"] = profile.ToString() }.ToString());
+		return prefs;
+	}
+
+	static JObject Prefs(string file) => JObject.Parse(File.ReadAllText(file));
+
+	static MenuJobTests() => AppContext.SetSwitch("System.Runtime.Serialization.EnableUnsafeBinaryFormatterSerialization", true);
+
+	static string[] Screens(string output) => output.Split('\n').Where(l => l.StartsWith("screens:")).Select(l => l.Substring(8).Trim()).ToArray();
+
+	// J3: Back (C, the pad's Action2) from the main menu, from car select with nobody joined (to the story,
+	// then the main menu), and from the pre-race garage (to car select, the players cleared).
+	[Fact]
+	public void BackReturnsAScreenFromEachStep()
+	{
+		string output = HostRun.Run("frames 135\npress Return\npress C\nscreen\n" + ToCarSelect.Substring("frames 135\n".Length)
+			+ "press C\nscreen\npress C\nscreen\npress Return\nframes 3\npress Return\nframes 2\npress Return\nframes 3\n"
+			+ "press Return\npress Space\npress Return\nframes 20\nscreen\npress C\nscreen\n");
+
+		Assert.Equal(new[] { "AttractScreen", "DialogueScreen", "MainMenuScreen", "GarageScreen", "CarSelectScreen" }, Screens(output));
+		Assert.Equal(4, output.Split("> screen").Last().Split("Press to join").Length - 1);
+		Assert.DoesNotContain("Exception", output);
+	}
+
+	// J4 and J5's pre-race turns: the keyboard and three pads join; a pad's Back clears everyone; they join
+	// again, one pad picks the Jaguar, all get ready; the garage takes each player in turn, then events, and
+	// the race starts split four ways.
+	[Fact]
+	public void FourPlayersJoinOnTheKeyboardAndPadsAndEachPicksACar()
+	{
+		string output = HostRun.Run(ToCarSelect + "press Return\npad 1 Action1\npad 2 Action1\npad 3 Action1\nscreen\npad 2 Action2\nscreen\n"
+			+ "pad 1 Action1\npad 1 DPadRight\npress Return\npad 2 Action1\npad 3 Action1\n"
+			+ "pad 1 Action4\npress Space\npad 2 Action4\npad 3 Action4\nscreen\npress Return\nframes 20\nscreen\n"
+			+ "press Return\nframes 2\nscreen\npress Return\nframes 2\npress Return\nframes 2\npress Return\nframes 30\nscreen\npress Return\nframes 2\nscreen\nstate\n",
+			ProfileWithEngineTier(0));
+
+		string[] screens = output.Split("> screen");
+		Assert.Contains("P4Car: Morris", screens[1]);
+		Assert.Equal(4, screens[2].Split("Press to join").Length - 1);
+		Assert.Contains("P1Car: Jaguar", screens[3]);
+		Assert.Equal(4, screens[3].Split("ReadyText: Ready").Length - 1);
+		Assert.Contains("PlayerChanging: P1", screens[4]);
+		Assert.Contains("CarName: Jaguar", screens[4]);
+		Assert.Contains("PlayerChanging: P2", screens[5]);
+		Assert.Contains("CarName: Morris", screens[5]);
+		Assert.Equal(new[] { "CarSelectScreen", "CarSelectScreen", "CarSelectScreen", "GarageScreen", "GarageScreen", "EventsScreen", "RaceScreen" }, Screens(output));
+		// The race splits the screen four ways: each player's chase camera is on.
+		Assert.Equal(new[] { "Player1Cam", "Player2Cam", "Player3Cam", "Player4Cam" },
+			output.Split("> state").Last().Split('\n').Where(l => l.Contains(": fov")).Select(l => l.Substring(0, l.IndexOf(':'))));
+		Assert.DoesNotContain("Exception", output);
+	}
+
+	// J5: the garage from the main menu: a locked car shows the padlock and no Apply; Morris's second engine
+	// (owned at tier 1) shows the new upgrade badge and a better class; the third (not owned) is refused;
+	// Apply with the second engine and another colour saves the profile.
+	[Fact]
+	public void GarageShowsOwnedAndLockedTiersAndApplySavesTheProfile()
+	{
+		string prefs = ProfileWithEngineTier(1);
+		string output = HostRun.Run("frames 135\npress Return\nclick GarageButton\nframes 2\npress RightArrow\nscreen\npress LeftArrow\nscreen\n"
+			+ "press DownArrow\npress RightArrow\npress DownArrow\npress RightArrow\nscreen\n"
+			+ "press RightArrow\npress DownArrow\npress DownArrow\npress DownArrow\npress Return\nscreen\n"
+			+ "press UpArrow\npress UpArrow\npress UpArrow\npress LeftArrow\npress DownArrow\npress DownArrow\npress DownArrow\npress Return\nscreen\n", prefs);
+
+		string[] screens = output.Split("> screen");
+		Assert.Contains("CarName: Space Morris", screens[1]);
+		Assert.Contains("PadlockText: LOCKED", screens[1]);
+		Assert.DoesNotContain("ApplyButtonLabel", screens[1]);
+		Assert.Contains("ClassText: Class: G", screens[2]);
+		Assert.DoesNotContain("LOCKED", screens[2]);
+		Assert.Contains("EngineName: Engine 2", screens[3]);
+		Assert.Contains("NewText: NEW", screens[3]);
+		Assert.Contains("ClassText: Class: F", screens[3]);
+		Assert.Contains("EngineName: Engine 3", screens[4]);
+		Assert.Contains("InfoText: Not unlocked yet", screens[4]);
+		Assert.Contains("InfoText: Profile saved", screens[5]);
+		JObject saved = (JObject)JObject.Parse((string)Prefs(prefs)["SaveSlot1"])["carUpgrades"][0];
+		Assert.Equal(1, (int)saved["selectedEngine"]);
+		Assert.Equal(1, (int)saved["selectedColour"]);
+		Assert.DoesNotContain("Exception", output);
+	}
+
+	// J6: the upgrade garage shows the tabs of the parts Morris owns; the arrow keys move the cursor over the
+	// two engines and stop at the grid's filled edge; the pick is in the save and there again when the garage
+	// reopens. In the pre-race setup the second player (a pad) starts from the first one's parts and keeps its
+	// own pick in MultiplayerSetup_1.
+	[Fact]
+	public void UpgradeGarageKeepsEachPlayersPicks()
+	{
+		string prefs = ProfileWithEngineTier(2);
+		string output = HostRun.Run("frames 135\npress Return\nclick UpgradesButton\nframes 3\nscreen\nclick Engines\nscreen\n"
+			+ "press RightArrow\npress RightArrow\npress DownArrow\nscreen\nclick UpgradeBackButton\nclick UpgradesButton\nframes 3\nclick Engines\nscreen\n"
+			+ "click UpgradeBackButton\n" + ToCarSelect.Substring("frames 135\npress Return\n".Length)
+			+ "press Return\npad 1 Action1\npad 1 Action4\npress Space\npress Return\nframes 5\nscreen\nclick DoneButton\nclick Engines\nscreen\n"
+			+ "press LeftArrow\nclick DoneButton\nframes 3\nscreen\n", prefs);
+
+		string[] screens = output.Split("> screen");
+		Assert.Contains("ChassisLabel: Chassis", screens[1]);
+		Assert.Contains("WheelsLabel: Wheels", screens[1]);
+		Assert.DoesNotContain("GearboxLabel", screens[1]);
+		Assert.Contains("Title: Chassis", screens[1]);
+		Assert.Contains("ItemName: Engine Mk1", screens[2]);
+		Assert.Contains("ItemName: Engine Mk2", screens[3]);
+		Assert.Contains("ItemName: Engine Mk2", screens[4]);
+		Assert.Contains("DoneButtonLabel: Next", screens[5]);
+		Assert.Contains("ItemName: Engine Mk2", screens[6]);
+		Assert.StartsWith("screens: EventsScreen", screens[7].Trim());
+		SaveManager.GameSave save = SaveManager.ByteArrayToSaveFile(Convert.FromBase64String((string)Prefs(prefs)["GameSave"]));
+		Assert.Equal("MorrisEngine_1", save.cc50.GetCar(0).selectedEngine);
+		JObject second = JObject.Parse((string)Prefs(prefs)["MultiplayerSetup_1"]);
+		Assert.Equal("Morris1", (string)second["selectedCar"]);
+		Assert.Equal("MorrisEngine_0", (string)second["selectedEngine"]);
+		Assert.DoesNotContain("Exception", output);
+	}
+
+	// J7: a ticket per event with its name, the lock on the two locked events, the info text following
+	// left and right; submit on the second ticket starts the Sports race, and the events screen opens on it
+	// next time.
+	[Fact]
+	public void EventTicketsChooseTheRace()
+	{
+		const string ToEvents = "press Return\npress Space\npress Return\nframes 20\npress Return\nframes 30\n";
+		string output = HostRun.Run(ToCarSelect + ToEvents + "screen\n" + string.Concat(Enumerable.Repeat("press RightArrow\n", 11)) + "frames 30\nscreen\n"
+			+ string.Concat(Enumerable.Repeat("press LeftArrow\n", 10)) + "screen\npress Return\nframes 2\nscreen\n"
+			+ "press Escape\nclick QuitButton\n" + ToCarSelect.Substring("frames 135\n".Length) + ToEvents + "screen\n");
+
+		string[] screens = output.Split("> screen");
+		Assert.Contains("Name: Banger Cup", screens[1]);
+		Assert.Contains("Name: Sports Cup", screens[1]);
+		Assert.DoesNotContain("LOCKED", screens[1]);
+		Assert.Contains("EventInfo: Random pacer", screens[2]);
+		Assert.Contains("Name: Crazy Stock", screens[2]);
+		Assert.Equal(2, screens[2].Split("LockText: LOCKED").Length - 1);
+		Assert.Contains("EventInfo: A faster tiger", screens[3]);
+		Assert.StartsWith("screens: RaceScreen", screens[4].Trim());
+		Assert.Contains("Build Events, look for Sports", output);
+		Assert.Contains("EventInfo: A faster tiger", screens[5]);
+		Assert.DoesNotContain("Exception", output);
+	}
+}
