@@ -791,8 +791,9 @@ public static class Main
 		gPacerDeathTime = gGameTime;
 		if (mGlobal.audioRefs.mSpotFX != null)
 			mGlobal.audioRefs.mSpotFX.PlayOneShot(mGlobal.audioRefs.mKaboom);
-		if (killer != null)
-			Debug.Log("Pacer caught by " + gPlayerInfo[RacerToPlayerIdx(killer)].name);
+		int idx = RacerToPlayerIdx(killer);
+		if (idx >= 0)
+			Debug.Log("Pacer caught by " + gPlayerInfo[idx].name);
 	}
 
 	/// <summary>

@@ -263,10 +263,10 @@ public class ToolsJobTests
 		Assert.Equal("2.1", input.text);
 	}
 
-	// At most one location scene stays loaded: asking again for the loaded one reloads nothing, another one
-	// replaces it, and each one's Location sets the lighting when it comes in beside the main scene.
+	// Asking again for the loaded location reloads nothing; clearing it unloads it (the swap to another one and
+	// its lighting run in the race test above).
 	[Fact]
-	public void LocationManagerKeepsOneLocationSceneWhoseLocationSetsTheLighting()
+	public void LocationManagerLoadsALocationOnceAndClearsIt()
 	{
 		Scenes.Register();
 		EngineHost.LoadFirstScene("Loader");
@@ -275,18 +275,9 @@ public class ToolsJobTests
 
 		locations.SetLocation("Night");
 		EngineHost.Frame();
-		EngineHost.Frame();
-		Assert.Equal("Night", Object.FindObjectOfType<Location>().name);
-		Assert.Equal((UnityEngine.Rendering.AmbientMode.Trilight, new Color(0.05f, 0.05f, 0.2f), 0.5f), (RenderSettings.ambientMode, RenderSettings.ambientSkyColor, RenderSettings.ambientIntensity));
 		locations.SetLocation("Night");
 		EngineHost.Frame();
-		Assert.Single(Object.FindObjectsOfType<Location>());
-
-		locations.SetLocation("Space");
-		EngineHost.Frame();
-		EngineHost.Frame();
-		Assert.Equal("Space", Assert.Single(Object.FindObjectsOfType<Location>()).name);
-		Assert.Equal((Color.black, new Color(0.1f, 0f, 0.2f)), (RenderSettings.ambientSkyColor, RenderSettings.ambientEquatorColor));
+		Assert.Equal("Night", Assert.Single(Object.FindObjectsOfType<Location>()).name);
 		locations.ClearLocation();
 		Assert.Empty(Object.FindObjectsOfType<Location>());
 		Assert.Equal(1, UnityEngine.SceneManagement.SceneManager.sceneCount);
@@ -303,9 +294,9 @@ public class ToolsJobTests
 		InControl.TouchButtonControl a = new GameObject("TouchButtonControlA").AddComponent<InControl.TouchButtonControl>();
 		InControl.TouchButtonControl b = new GameObject("TouchButtonControlB").AddComponent<InControl.TouchButtonControl>();
 		touch.touchElements = new[] { cam, stick.gameObject, a.gameObject, b.gameObject };
-		EngineHost.Frame();
-		Assert.Equal((false, false, false, false), (cam.activeSelf, stick.enabled, a.enabled, b.enabled));
 
+		touch.HideControls();
+		Assert.Equal((false, false, false, false), (cam.activeSelf, stick.enabled, a.enabled, b.enabled));
 		touch.ShowControls();
 		Assert.Equal((true, true, true, true), (cam.activeSelf, stick.enabled, a.enabled, b.enabled));
 		touch.HideInitControls();

@@ -1,5 +1,6 @@
 // Stand-in for the engine's physics: gravity, raycasts against box/sphere/mesh colliders, body integration,
-// and trigger/collision messages from collider overlap. Draws nothing; no contact response.
+// and trigger/collision messages from collider overlap; a moving body stops at fixed colliders (no bounce, and
+// moving bodies pass through each other). Draws nothing.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -115,7 +116,17 @@ namespace UnityEngine
                     var key = (a, b);
                     now[key] = trigger;
                     if (trigger) Tell(a, b, touching.ContainsKey(key) ? "OnTriggerStay" : "OnTriggerEnter");
-                    else Contact(a, ra, b, rb, p, n, touching.ContainsKey(key) ? "OnCollisionStay" : "OnCollisionEnter");
+                    else
+                    {
+                        // A moving body is pushed out of a fixed or kinematic one and loses its speed into it.
+                        if (!ra.isKinematic && (rb == null || rb.isKinematic))
+                        {
+                            float depth = a.Reach(n, out Vector3 ca) - Vector3.Dot(ca - p, n), into = Vector3.Dot(ra.velocity, n);
+                            if (depth > 0) ra.transform.position += n * depth;
+                            if (into < 0) ra.velocity -= n * into;
+                        }
+                        Contact(a, ra, b, rb, p, n, touching.ContainsKey(key) ? "OnCollisionStay" : "OnCollisionEnter");
+                    }
                 }
             foreach (var kv in touching)
                 if (!now.ContainsKey(kv.Key) && kv.Key.Item1 && kv.Key.Item2 && kv.Value)
