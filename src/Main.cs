@@ -148,7 +148,7 @@ public static class Main
 	public const float kPi = 3.14159265f;
 
 	// gPlayerInfo holds one player per car the radar can show (mbCarRadar keeps 9 markers).
-	public const int kMaxPlayers = 9;
+	const int kMaxPlayers = 9;
 	const int kMaxHumans = 4;
 
 	// Countdown, in race-clock seconds: red, orange, then green ends starter's orders. A throttle
@@ -160,9 +160,9 @@ public static class Main
 
 	// Once every human is done the race plays on for this long, or until every car is done.
 	const float kOverviewTime = 4.0f;
-	// An attract race with the pacer dead is restarted after this long, and any attract race this
-	// long after its duration.
-	const float kAttractWindDown = 30.0f;
+	// A race is wound up this long after the pacer died, and an attract race this long after its
+	// duration at the latest.
+	const float kWindDown = 30.0f;
 	const float kAttractOvertime = 120.0f;
 
 	// Pacing: the pacer keeps kPacerLeadSecs ahead of the leader at the start, a lead that shrinks to
@@ -466,8 +466,8 @@ public static class Main
 	}
 
 	/// <summary>
-	/// Play turns to Overview when every human is done, and Overview to the results; an attract
-	/// race that is over starts the next one.
+	/// Play turns to Overview when every human is done (or the race winds down), and Overview to the
+	/// results; an attract race that is over starts the next one.
 	/// </summary>
 	static void UpdateRaceProgress()
 	{
@@ -478,9 +478,9 @@ public static class Main
 				allDone = false;
 		}
 
+		bool pacerGone = !mPacer.IsAlive() && gGameTime - gPacerDeathTime > kWindDown;
 		if (mState == eGameState.MENU)
 		{
-			bool pacerGone = !mPacer.IsAlive() && gGameTime - gPacerDeathTime > kAttractWindDown;
 			if (allDone || pacerGone || RaceTime() > gRace.GetDuration() + kAttractOvertime)
 				StartRace();
 		}
@@ -492,7 +492,7 @@ public static class Main
 				if (gPlayerInfo[i].GetResult() == -1)
 					humansDone = false;
 			}
-			if (humansDone)
+			if (humansDone || pacerGone)
 			{
 				mState = eGameState.Overview;
 				gOverviewStart = gGameTime;

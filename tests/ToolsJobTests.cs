@@ -90,40 +90,48 @@ public class ToolsJobTests
 		Assert.Contains("controls: accelerate UpArrow, reverse DownArrow, fire X,", second);
 	}
 
-	// J22 in its own scene: slides wrap both ways, three pandas drop (the first the freak) and space adds one, T
-	// grows the tentacles, down turns the floor off, the eyes turn to a point of interest, the cursor and the
-	// click marker follow the mouse, the floor's reflection probe mirrors the camera.
+	// J22 in its own scene: slides wrap both ways; three pandas drop (the first the freak) and rest on the floor;
+	// space adds one, T grows the tentacles, down takes the floor away and they fall; the eyes turn to a point of
+	// interest; the cursor and the click marker follow the mouse; the floor's reflection probe mirrors the camera;
+	// the swirlers drift (J20).
 	[Fact]
 	public void EyeballTalkSlidesPandasTentaclesFloorAndEyes()
 	{
 		string output = HostRun.Run(string.Join("\n", "frames 5", "screen", "press LeftArrow", "screen", "press RightArrow", "press RightArrow", "screen",
-			"state", "press Space", "press T", "press DownArrow", "mouse 960 540", "mouseclick", "seconds 1", "state", ""), scene: "EyeballTalk");
+			"seconds 1", "state", "press Space", "press T", "press DownArrow", "mouse 960 540", "mouseclick", "seconds 1", "state", ""), scene: "EyeballTalk");
 
 		Assert.Contains("Text: Eyeballs", Between(output, 1));
 		Assert.Contains("Text: Tentacles", Between(output, 2));
 		Assert.Contains("Text: Points of interest", Between(output, 3));
 		string[] states = States(output);
-		Assert.Contains("scale (0.03, 0.3, 0.03)", Line(states[0], "TentacleA"));
-		Assert.Equal(3, states[0].Split('\n').Count(l => l.StartsWith("Panda") && l.Contains(": at")));
+		string[] pandas = Pandas(states[0]);
+		Assert.Equal(3, pandas.Length);
+		Assert.All(pandas, p => Assert.Matches(@": at \([-0-9.]+, 20, ", p));
 		Assert.Contains("floor on", states[0]);
-		Assert.Equal(4, states[1].Split('\n').Count(l => l.StartsWith("Panda") && l.Contains(": at")));
-		Assert.Contains("scale (3, 3, 3)", Line(states[1], "TentacleA"));
+		Assert.Contains("scale (0.03, 0.3, 0.03)", Line(states[0], "TentacleA"));
+		Assert.Equal(4, Pandas(states[1]).Length);
+		Assert.Matches(@"PandaFreak\(Clone\): at \([-0-9.]+, -", states[1]);
 		Assert.Contains("floor off", states[1]);
+		Assert.Contains("scale (3, 3, 3)", Line(states[1], "TentacleA"));
 		Assert.Contains("Cursor: at (0, 150, -500)", states[1]);
 		Assert.Contains("ClickMarker: at (0, 150, 0)", states[1]);
 		Assert.Contains("FloorReflection: at (0, -149.9, -600)", states[1]);
 		Assert.Matches("eyes: on [^,]+, EyeL [0-9.]+ degrees off it", states[1]);
+		Assert.NotEqual(Line(states[0], "Swirler0"), Line(states[1], "Swirler0"));
 	}
 
-	// J20's FOV kick and J23's location scenes in a race: the Weapons War event (the fourth ticket) runs at Night,
-	// so its location replaces the attract race's Day and sets the lighting; at the green light the player's
-	// camera widens by 20 and a second after it narrows back.
+	static string[] Pandas(string state) => state.Split('\n').Where(l => l.StartsWith("Panda") && l.Contains(": at")).ToArray();
+
+	// In a race: J23's location scenes (the Weapons War event, the fourth ticket, runs at Night, so its location
+	// replaces the attract race's Day and sets the lighting); J20's FOV kick (at the green light the player's
+	// camera widens by 20, a second later it narrows back); J19's telemetry of the player's moving car.
 	[Fact]
-	public void ANightRaceSwapsTheLocationAndTheGreenLightKicksTheFov()
+	public void ARaceSwapsTheLocationKicksTheFovAndShowsTheTelemetry()
 	{
 		string output = HostRun.Run(string.Join("\n", "frames 135", "press Return", "press Return", "frames 3", "press Return", "frames 2",
 			"press Return", "frames 3", "press Return", "press Return", "press Space", "press Return", "frames 20", "press Return", "frames 5",
-			"press RightArrow", "press RightArrow", "press RightArrow", "frames 10", "press Return", "frames 5", "state", "seconds 3.4", "state", "seconds 1.2", "state", ""));
+			"press RightArrow", "press RightArrow", "press RightArrow", "frames 10", "press Return", "frames 5", "state", "hold UpArrow", "seconds 3.4", "state", "seconds 1.2", "state",
+			"hold Tab", "press S", "release Tab", "screen", ""));
 
 		string[] states = States(output);
 		Assert.Contains("[scene Locations/Night loaded", output);
@@ -132,6 +140,7 @@ public class ToolsJobTests
 		Assert.StartsWith("Player1Cam: fov 60,", Line(states[0], "Player1Cam"));
 		Assert.StartsWith("Player1Cam: fov 79", Line(states[1], "Player1Cam"));
 		Assert.StartsWith("Player1Cam: fov 60,", Line(states[2], "Player1Cam"));
+		Assert.Matches(@"CarTelemetry: Speed [1-9][0-9.]* \| Track 0\.[0-9]+", Between(output, 1));
 	}
 
 	// J23 in the dev panel: the numeric field steps and stops at its maximum; a carousel item eases the content to it.

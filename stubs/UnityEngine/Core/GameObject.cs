@@ -68,7 +68,11 @@ namespace UnityEngine
         }
 
         public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
-        public Component GetComponent(Type t) => components.FirstOrDefault(c => t.IsInstanceOfType(c) && !c.destroyed);
+        public Component GetComponent(Type t)
+        {
+            foreach (var c in components) if (t.IsInstanceOfType(c) && !c.destroyed) return c;
+            return null;
+        }
         public T[] GetComponents<T>() => GetComponents(typeof(T)).Cast<T>().ToArray();
         public Component[] GetComponents(Type t) => components.Where(c => t.IsInstanceOfType(c) && !c.destroyed).ToArray();
 
@@ -84,8 +88,18 @@ namespace UnityEngine
             GetComponentsInChildren(t, includeInactive).FirstOrDefault();
         public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => GetComponentsInChildren(typeof(T), includeInactive).Cast<T>().ToArray();
-        public Component[] GetComponentsInChildren(Type t, bool includeInactive = false) =>
-            SelfAndDescendants(includeInactive).SelectMany(g => g.GetComponents(t)).ToArray();
+        public Component[] GetComponentsInChildren(Type t, bool includeInactive = false)
+        {
+            var found = new List<Component>();
+            if (includeInactive || activeInHierarchy) Collect(t, includeInactive, found);
+            return found.ToArray();
+        }
+        // Own components, then each child's subtree in order (an active parent's child is active when it is active itself).
+        void Collect(Type t, bool includeInactive, List<Component> found)
+        {
+            foreach (var c in components) if (t.IsInstanceOfType(c) && !c.destroyed) found.Add(c);
+            foreach (var ch in tr.children) if (includeInactive || ch.go.activeSelfFlag) ch.go.Collect(t, includeInactive, found);
+        }
         public T GetComponentInParent<T>()
         {
             for (var p = tr; p != null; p = p.parent)

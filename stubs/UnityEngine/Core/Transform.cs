@@ -8,18 +8,22 @@ namespace UnityEngine
         internal Transform parentTr;
         internal readonly List<Transform> children = new List<Transform>();
         Vector3 lp; Quaternion lr = Quaternion.identity; Vector3 ls = Vector3.one;
+        // Every local change or reparenting takes a new number, so world shapes cached from it know when to rebuild.
+        internal static long stamps;
+        internal long stamp;
+        internal long WorldStamp() { long s = stamp; for (var p = parentTr; p != null; p = p.parentTr) s = System.Math.Max(s, p.stamp); return s; }
 
         internal void CopyFrom(Transform o)
         {
-            lp = o.lp; lr = o.lr; ls = o.ls; parentTr = o.parentTr;
+            lp = o.lp; lr = o.lr; ls = o.ls; parentTr = o.parentTr; stamp = ++stamps;
             if (parentTr != null) parentTr.children[parentTr.children.IndexOf(o)] = this;
             children.AddRange(o.children);
             foreach (var c in children) c.parentTr = this;
         }
 
-        public Vector3 localPosition { get => lp; set => lp = value; }
-        public Quaternion localRotation { get => lr; set => lr = value.normalized; }
-        public Vector3 localScale { get => ls; set => ls = value; }
+        public Vector3 localPosition { get => lp; set { lp = value; stamp = ++stamps; } }
+        public Quaternion localRotation { get => lr; set { lr = value.normalized; stamp = ++stamps; } }
+        public Vector3 localScale { get => ls; set { ls = value; stamp = ++stamps; } }
         public Vector3 localEulerAngles { get => lr.eulerAngles; set => localRotation = Quaternion.Euler(value); }
 
         public Vector3 position
@@ -71,7 +75,7 @@ namespace UnityEngine
             bool was = go.activeInHierarchy;
             Vector3 wp = position; Quaternion wr = rotation; Vector3 wsc = lossyScale;
             parentTr?.children.Remove(this);
-            parentTr = p;
+            parentTr = p; stamp = ++stamps;
             p?.children.Add(this);
             if (worldPositionStays)
             {

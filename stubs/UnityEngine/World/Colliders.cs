@@ -18,6 +18,20 @@ namespace UnityEngine
 
         // World-space axis-aligned box around the shape.
         internal virtual void GetAabb(out Vector3 min, out Vector3 max) { min = max = transform.position; }
+
+        // The same box, kept until the transform or the shape changes; and the one a physics step took at first use.
+        internal long boxStamp = -1; int boxStep = -1;
+        Vector3 boxMin, boxMax, stepMin, stepMax;
+        internal virtual void Box(out Vector3 min, out Vector3 max)
+        {
+            if (transform.WorldStamp() > boxStamp) { GetAabb(out boxMin, out boxMax); boxStamp = Transform.stamps; }
+            min = boxMin; max = boxMax;
+        }
+        internal void StepBox(out Vector3 min, out Vector3 max)
+        {
+            if (boxStep != Physics.steps) { boxStep = Physics.steps; Box(out stepMin, out stepMax); }
+            min = stepMin; max = stepMax;
+        }
         // Distance along a unit-direction ray to the first front-facing hit, or false.
         internal virtual bool Ray(Vector3 o, Vector3 d, float maxDist, out float dist, out Vector3 normal) { dist = 0; normal = Vector3.zero; return false; }
         // The shape's centre and how far it reaches from there along unit direction n.
@@ -62,8 +76,9 @@ namespace UnityEngine
 
     public class BoxCollider : Collider
     {
-        public Vector3 center { get; set; }
-        public Vector3 size { get; set; } = Vector3.one;
+        Vector3 ctr, sz = Vector3.one;
+        public Vector3 center { get => ctr; set { ctr = value; boxStamp = -1; } }
+        public Vector3 size { get => sz; set { sz = value; boxStamp = -1; } }
 
         internal override void GetAabb(out Vector3 min, out Vector3 max) => BoxAabb(transform, center, size * 0.5f, out min, out max);
         internal override Vector3[] Axes() { var r = transform.rotation; return new[] { r * Vector3.right, r * Vector3.up, r * Vector3.forward }; }
@@ -102,8 +117,9 @@ namespace UnityEngine
 
     public class SphereCollider : Collider
     {
-        public Vector3 center { get; set; }
-        public float radius { get; set; } = 0.5f;
+        Vector3 ctr; float rad = 0.5f;
+        public Vector3 center { get => ctr; set { ctr = value; boxStamp = -1; } }
+        public float radius { get => rad; set { rad = value; boxStamp = -1; } }
 
         internal float WorldRadius { get { var s = transform.lossyScale; return radius * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z))); } }
         internal override Vector3[] Axes() => new Vector3[0];
@@ -152,6 +168,7 @@ namespace UnityEngine
         }
 
         internal override void GetAabb(out Vector3 min, out Vector3 max) { Refresh(); min = wMin; max = wMax; }
+        internal override void Box(out Vector3 min, out Vector3 max) => GetAabb(out min, out max);
 
         // Ray against each triangle (front faces only: the face normal is Cross(b-a, c-a)).
         internal override bool Ray(Vector3 o, Vector3 d, float maxDist, out float dist, out Vector3 normal)

@@ -3,7 +3,6 @@
 // moving bodies pass through each other). Draws nothing.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -35,7 +34,7 @@ namespace UnityEngine
     {
         public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
 
-        static readonly Dictionary<(Collider, Collider), bool> touching = new Dictionary<(Collider, Collider), bool>();
+        static Dictionary<(Collider, Collider), bool> touching = new Dictionary<(Collider, Collider), bool>(), spare = new Dictionary<(Collider, Collider), bool>();
 
         internal static bool AabbOverlap(Vector3 a0, Vector3 a1, Vector3 b0, Vector3 b1) =>
             a0.x <= b1.x && b0.x <= a1.x && a0.y <= b1.y && b0.y <= a1.y && a0.z <= b1.z && b0.z <= a1.z;
@@ -58,7 +57,11 @@ namespace UnityEngine
         internal static int steps, liveStep = -1;
         static readonly List<Collider> live = new List<Collider>();
 
-        static IEnumerable<Collider> Active() => Collider.all.Where(c => c.Live && !(c is WheelCollider));
+        static void Active(List<Collider> into)
+        {
+            into.Clear();
+            foreach (var c in Collider.all) if (c.Live && !(c is WheelCollider)) into.Add(c);
+        }
 
         // The nearest collider on the ray's layers (triggers included, as the engine's default), within maxDistance.
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
@@ -67,10 +70,15 @@ namespace UnityEngine
             var d = direction.normalized;
             if (d == Vector3.zero) return false;
             float best = maxDistance; bool found = false;
-            if (liveStep != steps) { liveStep = steps; live.Clear(); live.AddRange(Active()); }
+            if (liveStep != steps) { liveStep = steps; Active(live); }
+            // Colliders whose box is clear of the ray's box (with a margin for rounding) cannot be hit.
+            var end = origin + d * maxDistance;
+            bool cull = !float.IsNaN(end.x + end.y + end.z);
+            Vector3 lo = Vector3.Min(origin, end) - Vector3.one, hi = Vector3.Max(origin, end) + Vector3.one;
             foreach (var c in live)
             {
                 if ((layerMask & (1 << c.go.layer)) == 0 || c.destroyed) continue;
+                if (cull) { c.Box(out var b0, out var b1); if (!AabbOverlap(b0, b1, lo, hi)) continue; }
                 if (!c.Ray(origin, d, best, out float t, out Vector3 n)) continue;
                 best = t; found = true;
                 hitInfo = new RaycastHit { point = origin + d * t, normal = n, distance = t, collider = c };
@@ -84,20 +92,21 @@ namespace UnityEngine
             steps++;
             Rigidbody.all.RemoveAll(r => !r || r.go.destroyed);
             Collider.all.RemoveAll(c => !c || c.go.destroyed);
-            var bodies = Rigidbody.all.Where(r => !r.go.prefab && r.go.activeInHierarchy).ToList();
+            bodies.Clear();
+            foreach (var r in Rigidbody.all) if (!r.go.prefab && r.go.activeInHierarchy) bodies.Add(r);
             foreach (var rb in bodies) rb.Integrate(dt);
 
             // Colliders that move with a body, and the rest (static).
-            var moving = new List<(Collider c, Rigidbody rb)>();
+            moving.Clear(); movingSet.Clear();
             foreach (var rb in bodies)
                 foreach (var c in rb.GetComponentsInChildren<Collider>())
-                    if (c.Live && !(c is WheelCollider) && c.attachedRigidbody == rb) moving.Add((c, rb));
-            var movingSet = new HashSet<Collider>(moving.Select(m => m.c));
-            var others = moving.Concat(Active().Where(c => !movingSet.Contains(c)).Select(c => (c, (Rigidbody)null))).ToList();
-            var boxes = new Dictionary<Collider, (Vector3, Vector3)>();
-            (Vector3, Vector3) Box(Collider c) { if (!boxes.TryGetValue(c, out var b)) { c.GetAabb(out var lo, out var hi); boxes[c] = b = (lo, hi); } return b; }
+                    if (c.Live && !(c is WheelCollider) && c.attachedRigidbody == rb) { moving.Add((c, rb)); movingSet.Add(c); }
+            others.Clear(); others.AddRange(moving);
+            Active(statics);
+            foreach (var c in statics) if (!movingSet.Contains(c)) others.Add((c, null));
+            (Vector3, Vector3) Box(Collider c) { c.StepBox(out var lo, out var hi); return (lo, hi); }
 
-            var now = new Dictionary<(Collider, Collider), bool>();
+            var now = spare; now.Clear();
             for (int i = 0; i < moving.Count; i++)
                 for (int j = i + 1; j < others.Count; j++)
                 {
@@ -131,9 +140,12 @@ namespace UnityEngine
             foreach (var kv in touching)
                 if (!now.ContainsKey(kv.Key) && kv.Key.Item1 && kv.Key.Item2 && kv.Value)
                     Tell(kv.Key.Item1, kv.Key.Item2, "OnTriggerExit");
-            touching.Clear();
-            foreach (var kv in now) touching[kv.Key] = kv.Value;
+            spare = touching; touching = now;
         }
+        static readonly List<Rigidbody> bodies = new List<Rigidbody>();
+        static readonly List<(Collider c, Rigidbody rb)> moving = new List<(Collider, Rigidbody)>(), others = new List<(Collider, Rigidbody)>();
+        static readonly HashSet<Collider> movingSet = new HashSet<Collider>();
+        static readonly List<Collider> statics = new List<Collider>();
 
         // The message goes to each side's object and, when different, to its body's object; inactive objects hear nothing.
         static void Send(Collider self, object arg, string message)

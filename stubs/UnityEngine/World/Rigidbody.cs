@@ -54,7 +54,7 @@ namespace UnityEngine
                 foreach (var c in go.GetComponentsInChildren<Collider>())
                 {
                     if (c is WheelCollider || c is MeshCollider || c.attachedRigidbody != this) continue;
-                    c.GetAabb(out var a, out var b);
+                    c.Box(out var a, out var b);
                     Vector3 la = transform.InverseTransformPoint(a), lb = transform.InverseTransformPoint(b);
                     Vector3 lo = Vector3.Min(la, lb), hi = Vector3.Max(la, lb);
                     if (!any) { min = lo; max = hi; any = true; } else { min = Vector3.Min(min, lo); max = Vector3.Max(max, hi); }
