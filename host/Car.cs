@@ -15,6 +15,7 @@ public static class Car
 		rb.mass = 1000f;
 		rb.drag = 1f;
 		rb.angularDrag = 1f;
+		rb.useGravity = false; // mbRacer pulls the car towards the road itself
 		BoxCollider box = root.AddComponent<BoxCollider>();
 		box.size = new Vector3(2.2f, 1.2f, 4.2f);
 		box.center = new Vector3(0f, 0.9f, 0f);

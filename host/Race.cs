@@ -1,8 +1,9 @@
 // The command "race": prints the race running in the world, which the screen print does not show (the
-// attract race runs behind the menus): the event and race, the race clock, the pacer, every racer and what
-// the first camera follows.
+// attract race runs behind the menus): the event and race, the race clock, the pacer, every racer (and what
+// the player sees of it), the pickups on the road and the missiles flying, and what the first camera follows.
 using System.Globalization;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 
 public static class Race
@@ -24,11 +25,24 @@ public static class Race
 			mbRacer car = Main.gPlayerInfo[i].raceCar;
 			if (car == null) continue;
 			o.WriteLine("  " + Main.gPlayerInfo[i].name + " " + car.name + " at " + V(car.transform.position) + " speed " + F(car.GetComponent<Rigidbody>().velocity.magnitude)
-				+ " track " + car.mTrackPosition.ToString("0.000", CultureInfo.InvariantCulture) + (car.IsAlive() ? "" : " dead"));
+				+ " track " + car.mTrackPosition.ToString("0.000", CultureInfo.InvariantCulture) + (car.IsAlive() ? "" : " dead") + Seen(car));
 		}
+		o.WriteLine("  on the road: " + string.Join(", ", Main.mGlobal.pickupsInPlay.Where(p => p != null && p.activeInHierarchy).GroupBy(p => p.name).Select(g => g.Key + " " + g.Count()))
+			+ "; missiles " + Main.projectiles.Count);
 		mbChaseCam cam = Main.mCam != null ? Main.mCam[0] : null;
 		if (cam != null && cam.GetTarget() != null)
 			o.WriteLine("  camera " + cam.name + " follows " + cam.GetTarget().name + (cam.GetComponent<mbReplayCam>().enabled ? " (director)" : ""));
+	}
+
+	// What the player sees of a car: its lane (left of the road's centre is positive), race place, start
+	// boost flames, the pickup icons over it, its shield bubble and ghost look, and whether it is in the air.
+	static string Seen(mbRacer car)
+	{
+		string held = string.Join("+", new[] { "shield", "ghost", "missile", "minigun", "bomb" }.Where(n => B.Get<GameObject>(car, "references.iconRefs.frontIcons." + n + "Icon").activeSelf));
+		Transform shield = B.Get<Transform>(car, "shield");
+		return " lane " + F(car.mLanePosition) + " place " + car.racePos + (B.Get<GameObject>(car, "particles.startBoostParticles").activeSelf ? " boost" : "")
+			+ (held != "" ? " holds " + held : "") + (shield != null && shield.localScale.z > 0 ? " shielded" : "")
+			+ (car.gameObject.layer == Main.gGhostLayer ? " ghosted" : "") + (car.gameObject.layer == Main.gCarsAirborneLayer ? " in the air" : "");
 	}
 
 	static string F(float f) => f.ToString("0.0", CultureInfo.InvariantCulture);

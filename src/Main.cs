@@ -160,10 +160,10 @@ public static class Main
 
 	// Once every human is done the race plays on for this long, or until every car is done.
 	const float kOverviewTime = 4.0f;
-	// A race is wound up this long after the pacer died, and an attract race this long after its
-	// duration at the latest.
+	// A race is wound up this long after the pacer died, or this long after its duration at the
+	// latest.
 	const float kWindDown = 30.0f;
-	const float kAttractOvertime = 120.0f;
+	const float kOvertime = 120.0f;
 
 	// Pacing: the pacer keeps kPacerLeadSecs ahead of the leader at the start, a lead that shrinks to
 	// nothing at the race's duration; each second off that lead changes its pace by kPacingRate.
@@ -279,7 +279,8 @@ public static class Main
 		gAllCarsLayerMask = (1 << gCarsGroundedLayer) | (1 << gCarsAirborneLayer) | (1 << gGhostLayer);
 		gWheelLayerMask = 1 << gRoadsLayer;
 
-		mCam = new mbChaseCam[] { mGlobal.cameras.player1Cam, mGlobal.cameras.player2Cam, mGlobal.cameras.player3Cam, mGlobal.cameras.player4Cam };
+		mbGlobal.Cameras cams = mGlobal.cameras;
+		mCam = new mbChaseCam[] { cams.player1Cam, cams.player2Cam, cams.player3Cam, cams.player4Cam };
 		// The pacer's Start resets the road, so both are known before either starts.
 		mRoad = UnityEngine.Object.FindObjectOfType<mbRoadGen>();
 		mPacer = UnityEngine.Object.FindObjectOfType<mbPacer>();
@@ -478,10 +479,11 @@ public static class Main
 				allDone = false;
 		}
 
-		bool pacerGone = !mPacer.IsAlive() && gGameTime - gPacerDeathTime > kWindDown;
+		bool windUp = (!mPacer.IsAlive() && gGameTime - gPacerDeathTime > kWindDown)
+			|| RaceTime() > gRace.GetDuration() + kOvertime;
 		if (mState == eGameState.MENU)
 		{
-			if (allDone || pacerGone || RaceTime() > gRace.GetDuration() + kAttractOvertime)
+			if (allDone || windUp)
 				StartRace();
 		}
 		else if (mState == eGameState.Play)
@@ -492,7 +494,7 @@ public static class Main
 				if (gPlayerInfo[i].GetResult() == -1)
 					humansDone = false;
 			}
-			if (humansDone || pacerGone)
+			if (humansDone || windUp)
 			{
 				mState = eGameState.Overview;
 				gOverviewStart = gGameTime;

@@ -73,8 +73,9 @@ namespace UnityEngine
                 bool engineType = t.Assembly == typeof(Object).Assembly;
                 foreach (var f in t.GetFields(Inst))
                 {
-                    object v = f.GetValue(from);
-                    f.SetValue(to, engineType || SerializedDefaults.IsSerialized(f) ? Copy(v, map) : Remap(v, map));
+                    // The engine copies serialized fields only: the others keep what the new instance's initializers gave.
+                    if (!engineType && !SerializedDefaults.IsSerialized(f)) continue;
+                    f.SetValue(to, Copy(f.GetValue(from), map));
                 }
             }
         }

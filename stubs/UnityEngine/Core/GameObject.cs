@@ -35,7 +35,10 @@ namespace UnityEngine
         public string tag { get => tagName; set => tagName = value ?? "Untagged"; }
         public bool CompareTag(string t) => tagName == t;
         public bool activeSelf => activeSelfFlag;
-        public bool activeInHierarchy => activeSelfFlag && (tr.parent == null || tr.parent.gameObject.activeInHierarchy);
+        public bool activeInHierarchy
+        {
+            get { for (var t = tr; t != null; t = t.parentTr) if (!t.go.activeSelfFlag) return false; return true; }
+        }
         public bool isStatic { get; set; }
 
         public void SetActive(bool value)

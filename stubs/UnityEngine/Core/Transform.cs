@@ -11,19 +11,22 @@ namespace UnityEngine
         // Every local change or reparenting takes a new number, so world shapes cached from it know when to rebuild.
         internal static long stamps;
         internal long stamp;
+        // A transform under a collider that the physics' ray grid holds tells the physics when it changes.
+        internal int watch;
+        void Moved() { stamp = ++stamps; if (watch == Physics.watchEpoch) Physics.edits++; }
         internal long WorldStamp() { long s = stamp; for (var p = parentTr; p != null; p = p.parentTr) s = System.Math.Max(s, p.stamp); return s; }
 
         internal void CopyFrom(Transform o)
         {
-            lp = o.lp; lr = o.lr; ls = o.ls; parentTr = o.parentTr; stamp = ++stamps;
+            lp = o.lp; lr = o.lr; ls = o.ls; parentTr = o.parentTr; watch = o.watch; Moved();
             if (parentTr != null) parentTr.children[parentTr.children.IndexOf(o)] = this;
             children.AddRange(o.children);
             foreach (var c in children) c.parentTr = this;
         }
 
-        public Vector3 localPosition { get => lp; set { lp = value; stamp = ++stamps; } }
-        public Quaternion localRotation { get => lr; set { lr = value.normalized; stamp = ++stamps; } }
-        public Vector3 localScale { get => ls; set { ls = value; stamp = ++stamps; } }
+        public Vector3 localPosition { get => lp; set { lp = value; Moved(); } }
+        public Quaternion localRotation { get => lr; set { lr = value.normalized; Moved(); } }
+        public Vector3 localScale { get => ls; set { ls = value; Moved(); } }
         public Vector3 localEulerAngles { get => lr.eulerAngles; set => localRotation = Quaternion.Euler(value); }
 
         public Vector3 position
@@ -75,7 +78,7 @@ namespace UnityEngine
             bool was = go.activeInHierarchy;
             Vector3 wp = position; Quaternion wr = rotation; Vector3 wsc = lossyScale;
             parentTr?.children.Remove(this);
-            parentTr = p; stamp = ++stamps;
+            parentTr = p; Moved();
             p?.children.Add(this);
             if (worldPositionStays)
             {

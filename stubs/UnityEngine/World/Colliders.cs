@@ -27,6 +27,7 @@ namespace UnityEngine
             if (transform.WorldStamp() > boxStamp) { GetAabb(out boxMin, out boxMax); boxStamp = Transform.stamps; }
             min = boxMin; max = boxMax;
         }
+        internal void Reshaped() { boxStamp = -1; Physics.edits++; }
         internal void StepBox(out Vector3 min, out Vector3 max)
         {
             if (boxStep != Physics.steps) { boxStep = Physics.steps; Box(out stepMin, out stepMax); }
@@ -77,8 +78,8 @@ namespace UnityEngine
     public class BoxCollider : Collider
     {
         Vector3 ctr, sz = Vector3.one;
-        public Vector3 center { get => ctr; set { ctr = value; boxStamp = -1; } }
-        public Vector3 size { get => sz; set { sz = value; boxStamp = -1; } }
+        public Vector3 center { get => ctr; set { ctr = value; Reshaped(); } }
+        public Vector3 size { get => sz; set { sz = value; Reshaped(); } }
 
         internal override void GetAabb(out Vector3 min, out Vector3 max) => BoxAabb(transform, center, size * 0.5f, out min, out max);
         internal override Vector3[] Axes() { var r = transform.rotation; return new[] { r * Vector3.right, r * Vector3.up, r * Vector3.forward }; }
@@ -118,8 +119,8 @@ namespace UnityEngine
     public class SphereCollider : Collider
     {
         Vector3 ctr; float rad = 0.5f;
-        public Vector3 center { get => ctr; set { ctr = value; boxStamp = -1; } }
-        public float radius { get => rad; set { rad = value; boxStamp = -1; } }
+        public Vector3 center { get => ctr; set { ctr = value; Reshaped(); } }
+        public float radius { get => rad; set { rad = value; Reshaped(); } }
 
         internal float WorldRadius { get { var s = transform.lossyScale; return radius * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z))); } }
         internal override Vector3[] Axes() => new Vector3[0];
@@ -147,19 +148,21 @@ namespace UnityEngine
 
     public class MeshCollider : Collider
     {
-        Mesh mesh; int meshVersion = -1, step = -1;
+        Mesh mesh; int meshVersion = -1, step = -1; long tStamp = -1;
         Vector3 tPos, tScale; Quaternion tRot;
         Vector3[] world = new Vector3[0]; Vector3 wMin, wMax;
 
-        public Mesh sharedMesh { get => mesh; set { mesh = value; meshVersion = -1; } }
+        public Mesh sharedMesh { get => mesh; set { mesh = value; meshVersion = -1; Physics.edits++; } }
 
         // The mesh's vertices in world space and their box, rebuilt when the mesh or the transform changes (looked at once a step).
         void Refresh()
         {
             var t = transform;
             if (mesh == null) { world = new Vector3[0]; wMin = wMax = t.position; return; }
-            if (meshVersion == mesh.version && (step == Physics.steps || t.position == tPos && t.rotation == tRot && t.lossyScale == tScale)) { step = Physics.steps; return; }
-            meshVersion = mesh.version; step = Physics.steps; tPos = t.position; tRot = t.rotation; tScale = t.lossyScale;
+            if (meshVersion == mesh.version && step == Physics.steps) return;
+            // (a transform untouched since it was last found the same is still the same)
+            if (meshVersion == mesh.version && (t.WorldStamp() <= tStamp || t.position == tPos && t.rotation == tRot && t.lossyScale == tScale)) { step = Physics.steps; tStamp = Transform.stamps; return; }
+            meshVersion = mesh.version; step = Physics.steps; tPos = t.position; tRot = t.rotation; tScale = t.lossyScale; tStamp = Transform.stamps;
             var v = mesh.Verts;
             world = new Vector3[v.Length];
             wMin = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue); wMax = -wMin;

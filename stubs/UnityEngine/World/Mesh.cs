@@ -10,10 +10,11 @@ namespace UnityEngine
         int[] tris = new int[0];
         // Bumped on every geometry change so colliders know to rebuild.
         internal int version;
+        void Edited() { version++; Physics.edits++; }
         // The filter (or renderer) that made this copy for itself.
         internal object owner;
 
-        public Vector3[] vertices { get => (Vector3[])verts.Clone(); set { verts = (Vector3[])(value ?? new Vector3[0]).Clone(); version++; } }
+        public Vector3[] vertices { get => (Vector3[])verts.Clone(); set { verts = (Vector3[])(value ?? new Vector3[0]).Clone(); Edited(); } }
         public Vector3[] normals { get => (Vector3[])norms.Clone(); set => norms = (Vector3[])(value ?? new Vector3[0]).Clone(); }
         public Vector2[] uv { get => (Vector2[])uvs.Clone(); set => uvs = (Vector2[])(value ?? new Vector2[0]).Clone(); }
         public int[] triangles
@@ -22,11 +23,11 @@ namespace UnityEngine
             set
             {
                 foreach (int i in value) if (i < 0 || i >= verts.Length) { Debug.LogError("Mesh.triangles is out of bounds of the vertices"); return; }
-                tris = (int[])value.Clone(); version++;
+                tris = (int[])value.Clone(); Edited();
             }
         }
 
-        public void Clear() { verts = new Vector3[0]; norms = new Vector3[0]; uvs = new Vector2[0]; tris = new int[0]; version++; }
+        public void Clear() { verts = new Vector3[0]; norms = new Vector3[0]; uvs = new Vector2[0]; tris = new int[0]; Edited(); }
 
         internal int[] Tris => tris;
         internal Vector3[] Verts => verts;

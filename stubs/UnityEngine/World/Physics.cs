@@ -63,6 +63,43 @@ namespace UnityEngine
             foreach (var c in Collider.all) if (c.Live && !(c is WheelCollider)) into.Add(c);
         }
 
+        // The rays' broad phase: each live collider that no body carries is filed under the grid cells its box covers, and
+        // its transforms are watched; any change to them or to a shape or mesh (edits) files the grid anew before the next ray.
+        internal static int watchEpoch = 1, edits;
+        static int gridEdits;
+        const float Cell = 8f;
+        static readonly Dictionary<(int, int, int), List<int>> grid = new Dictionary<(int, int, int), List<int>>();
+        static readonly Stack<List<int>> spareCells = new Stack<List<int>>();
+        static readonly List<int> unfiled = new List<int>(), picks = new List<int>();
+
+        static bool Span(float lo, float hi, out int a, out int b)
+        {
+            bool ok = lo >= -1e6f && hi <= 1e6f;
+            a = ok ? (int)Math.Floor(lo / Cell) : 0; b = ok ? (int)Math.Floor(hi / Cell) : 0;
+            return ok && b - a < 8;
+        }
+
+        static void FileGrid()
+        {
+            watchEpoch++;
+            foreach (var cell in grid.Values) { cell.Clear(); spareCells.Push(cell); }
+            grid.Clear(); unfiled.Clear();
+            for (int k = 0; k < live.Count; k++)
+            {
+                var c = live[k];
+                c.Box(out var lo, out var hi);
+                if (movingSet.Contains(c) || !Span(lo.x, hi.x, out int x0, out int x1) || !Span(lo.y, hi.y, out int y0, out int y1) || !Span(lo.z, hi.z, out int z0, out int z1))
+                { unfiled.Add(k); continue; }
+                for (var t = c.transform; t != null && t.watch != watchEpoch; t = t.parentTr) t.watch = watchEpoch;
+                for (int x = x0; x <= x1; x++) for (int y = y0; y <= y1; y++) for (int z = z0; z <= z1; z++)
+                {
+                    if (!grid.TryGetValue((x, y, z), out var cell)) grid[(x, y, z)] = cell = spareCells.Count > 0 ? spareCells.Pop() : new List<int>();
+                    cell.Add(k);
+                }
+            }
+            gridEdits = edits;
+        }
+
         // The nearest collider on the ray's layers (triggers included, as the engine's default), within maxDistance.
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
         {
@@ -70,13 +107,26 @@ namespace UnityEngine
             var d = direction.normalized;
             if (d == Vector3.zero) return false;
             float best = maxDistance; bool found = false;
-            if (liveStep != steps) { liveStep = steps; Active(live); }
+            if (liveStep != steps) { liveStep = steps; Active(live); gridEdits = edits - 1; }
+            if (gridEdits != edits) FileGrid();
             // Colliders whose box is clear of the ray's box (with a margin for rounding) cannot be hit.
             var end = origin + d * maxDistance;
             bool cull = !float.IsNaN(end.x + end.y + end.z);
             Vector3 lo = Vector3.Min(origin, end) - Vector3.one, hi = Vector3.Max(origin, end) + Vector3.one;
-            foreach (var c in live)
+            // Look at the colliders filed in the cells the ray's box covers, and the unfiled ones, in the live order.
+            picks.Clear();
+            if (cull && Span(lo.x, hi.x, out int x0, out int x1) && Span(lo.y, hi.y, out int y0, out int y1) && Span(lo.z, hi.z, out int z0, out int z1) && (x1 - x0 + 1) * (y1 - y0 + 1) * (z1 - z0 + 1) <= 8)
             {
+                for (int x = x0; x <= x1; x++) for (int y = y0; y <= y1; y++) for (int z = z0; z <= z1; z++)
+                    if (grid.TryGetValue((x, y, z), out var cell)) picks.AddRange(cell);
+                picks.AddRange(unfiled);
+                picks.Sort();
+            }
+            else for (int k = 0; k < live.Count; k++) picks.Add(k);
+            for (int i = 0; i < picks.Count; i++)
+            {
+                if (i > 0 && picks[i] == picks[i - 1]) continue;
+                var c = live[picks[i]];
                 if ((layerMask & (1 << c.go.layer)) == 0 || c.destroyed) continue;
                 if (cull) { c.Box(out var b0, out var b1); if (!AabbOverlap(b0, b1, lo, hi)) continue; }
                 if (!c.Ray(origin, d, best, out float t, out Vector3 n)) continue;
@@ -105,11 +155,17 @@ namespace UnityEngine
             Active(statics);
             foreach (var c in statics) if (!movingSet.Contains(c)) others.Add((c, null));
             (Vector3, Vector3) Box(Collider c) { c.StepBox(out var lo, out var hi); return (lo, hi); }
+            // The static colliders' boxes are taken before the pairs; a moving one's when its own pairs come.
+            if (lows.Length < others.Count) { lows = new Vector3[others.Count * 2]; highs = new Vector3[others.Count * 2]; }
+            for (int k = moving.Count; k < others.Count; k++) others[k].c.StepBox(out lows[k], out highs[k]);
 
             var now = spare; now.Clear();
             for (int i = 0; i < moving.Count; i++)
+            {
+                moving[i].c.StepBox(out var m0, out var m1);
                 for (int j = i + 1; j < others.Count; j++)
                 {
+                    if (j >= moving.Count && !AabbOverlap(m0, m1, lows[j], highs[j])) continue;
                     var (a, ra) = moving[i]; var (b, rb) = others[j];
                     if (ra == rb) continue;
                     bool trigger = a.isTrigger || b.isTrigger;
@@ -137,6 +193,7 @@ namespace UnityEngine
                         Contact(a, ra, b, rb, p, n, touching.ContainsKey(key) ? "OnCollisionStay" : "OnCollisionEnter");
                     }
                 }
+            }
             foreach (var kv in touching)
                 if (!now.ContainsKey(kv.Key) && kv.Key.Item1 && kv.Key.Item2 && kv.Value)
                     Tell(kv.Key.Item1, kv.Key.Item2, "OnTriggerExit");
@@ -146,6 +203,7 @@ namespace UnityEngine
         static readonly List<(Collider c, Rigidbody rb)> moving = new List<(Collider, Rigidbody)>(), others = new List<(Collider, Rigidbody)>();
         static readonly HashSet<Collider> movingSet = new HashSet<Collider>();
         static readonly List<Collider> statics = new List<Collider>();
+        static Vector3[] lows = new Vector3[0], highs = new Vector3[0];
 
         // The message goes to each side's object and, when different, to its body's object; inactive objects hear nothing.
         static void Send(Collider self, object arg, string message)

@@ -1,0 +1,142 @@
+using System;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
+using Xunit;
+
+/// J8-J12 through the host, from the start, on typed input. The keyboard player drives as one watching the
+/// road would: every tenth of a second it reads its car's lane from the race print and steers back towards
+/// the middle of the road (longer key taps the further out and the faster it drifts).
+public class RaceJobTests
+{
+	// Start, main menu, the career story, car select (the keyboard joins and is ready), the garage: events.
+	const string ToEvents = "frames 135\npress Return\npress Return\nframes 3\npress Return\nframes 2\npress Return\nframes 3\n"
+		+ "press Return\npress Return\npress Space\npress Return\nframes 20\npress Return\nframes 5\n";
+	// The seventh event on: the drag race (30 s, 4 racers).
+	static readonly string DragRace = string.Concat(Enumerable.Repeat("press RightArrow\n", 7)) + "frames 5\npress Return\nframes 10\n";
+
+	// J8, J11, J12: racers spawned, the throttle pressed between orange and green (start boost), the pacer
+	// caught and the line crossed; the standings with their times, the record and plays; the replay under the
+	// director camera, whose results panel Action3 (C) hides and Escape brings back.
+	[Fact]
+	public void ADragRaceIsDrivenToTheFinishResultsAndReplay()
+	{
+		using (Player p = new Player())
+		{
+			p.Send(ToEvents + DragRace + "seconds 2\nhold UpArrow\nseconds 1\n");
+			string start = p.Send("race");
+			p.Drive(120f, "P1");
+			string results = p.Send("screen\nrace");
+			string hidden = p.Send("press C\nscreen");
+			string shown = p.Send("press Escape\nscreen");
+			string log = p.Log.ToString();
+
+			Assert.Contains("Race start: DragRace race 7, 4 racers, 1 humans", log);
+			Assert.Matches(@"P1 Morris1\(Clone\) .* boost", start);
+			Assert.Contains("Pacer caught by", log);
+			Assert.Matches(@"Race finished: DragRace, player 1 placed \d in \d+\.\d\d s", log);
+			Assert.DoesNotContain("Exception", log);
+
+			string[] standings = results.Split('\n').Where(l => l.Contains("Standing") && !l.Contains("Title")).ToArray();
+			Assert.Equal(4, standings.Length);
+			float[] times = standings.Select(l => Regex.Match(l, @"(\d+):(\d\d\.\d\d)")).Where(m => m.Success)
+				.Select(m => int.Parse(m.Groups[1].Value) * 60 + float.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture)).ToArray();
+			Assert.True(times.Length >= 2, results);
+			Assert.Equal(times.OrderBy(t => t), times);
+			string p1 = standings.Single(l => l.Contains(" P1 "));
+			Assert.Matches(@"RecordText: Record \d:\d\d\.\d\d  Best \d:\d\d\.\d\d  Plays 1", results);
+			if (Regex.IsMatch(p1, @"\d:\d\d\.\d\d"))
+				Assert.Contains("Record " + Regex.Match(p1, @"\d:\d\d\.\d\d").Value, results);
+
+			Assert.Contains("(director)", results);
+			Assert.DoesNotContain("Standing0", hidden);
+			Assert.Contains("Standing0", shown);
+		}
+	}
+
+	// Two players (the keyboard and a pad) race in split screen; Escape pauses the race and resumes it.
+	[Fact]
+	public void TwoPlayersRaceInSplitScreenAndEscapePauses()
+	{
+		using (Player p = new Player())
+		{
+			string race = p.Send(ToEvents.Replace("press Space\npress Return\n", "press Space\npad 1 Action1\npad 1 Action4\npress Return\n")
+				+ "press Return\nframes 5\n" + DragRace + "seconds 2\nhold UpArrow\npad 1 hold RightTrigger\nseconds 3\nrace");
+			string paused = p.Send("press Escape\nscreen\nrace\nseconds 1\nrace");
+			string resumed = p.Send("press Escape\nscreen\nseconds 1\nrace");
+
+			Assert.Contains("Race start: DragRace race 7, 4 racers, 2 humans", p.Log.ToString());
+			Assert.Matches(@"P2 Morris1\(Clone\) at .* speed [1-9]", race);
+			Assert.Contains("screens: EscapeScreen", paused);
+			string[] clocks = Regex.Matches(paused, @"clock (\d+\.\d)").Select(m => m.Groups[1].Value).ToArray();
+			Assert.Equal(clocks[0], clocks[1]);
+			Assert.Contains("screens: RaceScreen", resumed);
+			Assert.DoesNotContain("Exception", p.Log.ToString());
+		}
+	}
+
+	/// The host in a fresh process, fed a few commands at a time and read back.
+	sealed class Player : IDisposable
+	{
+		readonly Process host;
+		public readonly StringBuilder Log = new StringBuilder();
+
+		public Player()
+		{
+			ProcessStartInfo start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
+			start.ArgumentList.Add(typeof(Program).Assembly.Location);
+			start.ArgumentList.Add("--prefs");
+			start.ArgumentList.Add(HostRun.NewPrefsFile());
+			host = Process.Start(start);
+		}
+
+		// Runs the commands, then reads what they printed (up to the answer to an unknown command).
+		public string Send(string commands)
+		{
+			host.StandardInput.Write(commands + "\nsync\n");
+			host.StandardInput.Flush();
+			StringBuilder output = new StringBuilder();
+			string line;
+			while ((line = host.StandardOutput.ReadLine()) != null && line != "unknown command: sync")
+				output.AppendLine(line);
+			Log.Append(output);
+			return output.ToString();
+		}
+
+		// Steers the player's car until the race is over (or the time is up).
+		public void Drive(float seconds, string player)
+		{
+			float last = float.NaN;
+			for (int step = 0; step < seconds * 10; step++)
+			{
+				string view = Send("race");
+				if (view.Contains(", Results,"))
+					return;
+				Match m = Regex.Match(view, "  " + player + @" .* lane (-?\d+\.\d)");
+				if (!m.Success)
+				{
+					Send("frames 6");
+					continue;
+				}
+				float lane = float.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture);
+				float drift = float.IsNaN(last) ? 0f : (lane - last) / 0.1f;
+				last = lane;
+				float off = lane + 0.5f * drift;
+				int tap = Math.Min(6, (int)(Math.Abs(off) * 0.4f));
+				string key = off > 0 ? "RightArrow" : "LeftArrow";
+				Send(tap > 0 ? "hold " + key + "\nframes " + tap + "\nrelease " + key + "\nframes " + (6 - tap) : "frames 6");
+			}
+		}
+
+		public void Dispose()
+		{
+			host.StandardInput.WriteLine("quit");
+			host.StandardInput.Close();
+			host.StandardOutput.ReadToEnd();
+			host.WaitForExit();
+		}
+	}
+}
