@@ -5,8 +5,9 @@
 //   click NAME     click an active UI element by GameObject name (or, failing that, by its label text)
 //   screen         print the active menu screens, the selected element, and the active UI elements on the
 //                  screen: texts, toggles ([x] NAME / [ ] NAME) and sliders (NAME = value)
-//   race           print the race running in the world (event, clock, pacer, racers, camera)
-//   pad N CONTROL  press an InControl control (Action1, DPadRight...) on game pad N (plugged in on first use)
+//   race           print the race running in the world (event, clock, pacer, racers as seen, pickups, camera)
+//   pad N CONTROL  press an InControl control (Action1, DPadRight...) on game pad N (plugged in on first use);
+//                  pad N hold CONTROL / pad N release CONTROL keep it down / let it go
 //   quit           (also at the end of the input, or when the game quits)
 // Other commands come from the job parts of the host (Tools.Command: state, mouse X Y, mouseclick;
 // Options.Command: settings).

@@ -1,7 +1,7 @@
 // The host's part of jobs J19-J23 (graphics, dev panel, platform, eyeball talk, small tools).
 // Commands: "state" prints what these jobs change that the screen print does not show (quality, particle
 // caps and camera effects, the platform's achievements, the location lighting, and what moves, spins, fades
-// or crumbles in the world); "mouse X Y" puts the pointer on a screen point; "mouseclick" presses the left
+// or crumbles in the world, the story's portrait); "mouse X Y" puts the pointer on a screen point; "mouseclick" presses the left
 // button for a frame. Place puts into GameScene the props no other builder places, as the editor would:
 // the spinning signs by the start line; DevTools the dev panel's numeric field and carousel.
 using System.Globalization;
@@ -154,6 +154,8 @@ public static class Tools
 				o.WriteLine(g.name + ": \"" + text.text + "\" alpha " + F(text.color.a));
 			if (g.GetComponent<mbCrumble>())
 				o.WriteLine(g.name + ": " + (B.Get<GameObject>(g.GetComponent<mbCrumble>(), "staticModel").activeSelf ? "whole" : "crumbling"));
+			if (g.GetComponent<DialogueScreen>() is DialogueScreen talkScreen && B.Get<Image>(talkScreen, "characterImage") is Image portrait)
+				o.WriteLine(portrait.name + ": " + (portrait.sprite != null ? portrait.sprite.name : "none") + " " + On(portrait.gameObject.activeSelf));
 			if (g.GetComponent<DestroyAfterTimer>() is DestroyAfterTimer timed)
 				o.WriteLine(g.name + ": destroyed " + F(timed.timer) + " s after its start");
 		}

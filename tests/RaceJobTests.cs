@@ -40,7 +40,7 @@ public class RaceJobTests
 			Assert.Matches(@"Race finished: DragRace, player 1 placed \d in \d+\.\d\d s", log);
 			Assert.DoesNotContain("Exception", log);
 
-			string[] standings = results.Split('\n').Where(l => l.Contains("Standing") && !l.Contains("Title")).ToArray();
+			string[] standings = results.Split('\n').Where(l => Regex.IsMatch(l, @"^  Standing\d:")).ToArray();
 			Assert.Equal(4, standings.Length);
 			float[] times = standings.Select(l => Regex.Match(l, @"(\d+):(\d\d\.\d\d)")).Where(m => m.Success)
 				.Select(m => int.Parse(m.Groups[1].Value) * 60 + float.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture)).ToArray();
@@ -54,6 +54,24 @@ public class RaceJobTests
 			Assert.Contains("(director)", results);
 			Assert.DoesNotContain("Standing0", hidden);
 			Assert.Contains("Standing0", shown);
+		}
+	}
+
+	// J9: the weapons cup lays pickups of its own kinds only (Missile, Shield, Ghost, Bomb, Minigun) on the road.
+	[Fact]
+	public void TheWeaponsCupLaysItsOwnPickupsOnTheRoad()
+	{
+		using (Player p = new Player())
+		{
+			p.Send(ToEvents + "press RightArrow\npress RightArrow\nframes 5\npress Return\nframes 10\nseconds 2\nhold UpArrow\n");
+			p.Drive(15f, "P1");
+			string[] kinds = Regex.Matches(p.Log.ToString(), @"on the road: ([^;]*);").SelectMany(m => m.Groups[1].Value.Split(", ", StringSplitOptions.RemoveEmptyEntries))
+				.Select(k => k.Split(' ')[0]).Distinct().ToArray();
+
+			Assert.Contains("Race start: Weapons race 2, 8 racers, 1 humans", p.Log.ToString());
+			Assert.NotEmpty(kinds);
+			Assert.Empty(kinds.Except(new[] { "Missile", "Shield", "Ghost", "Bomb", "Minigun" }));
+			Assert.DoesNotContain("Exception", p.Log.ToString());
 		}
 	}
 

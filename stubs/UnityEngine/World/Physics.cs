@@ -3,6 +3,7 @@
 // moving bodies pass through each other). Draws nothing.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -55,7 +56,7 @@ namespace UnityEngine
 
         // Scene queries see the colliders live at the last step (turned on or off since: from the next), and new ones.
         internal static int steps, liveStep = -1;
-        static readonly List<Collider> live = new List<Collider>();
+        static readonly List<Collider> live = new List<Collider>(), gathered = new List<Collider>();
 
         static void Active(List<Collider> into)
         {
@@ -67,7 +68,7 @@ namespace UnityEngine
         // its transforms are watched; any change to them or to a shape or mesh (edits) files the grid anew before the next ray.
         internal static int watchEpoch = 1, edits;
         static int gridEdits;
-        const float Cell = 8f;
+        const float Cell = 32f;
         static readonly Dictionary<(int, int, int), List<int>> grid = new Dictionary<(int, int, int), List<int>>();
         static readonly Stack<List<int>> spareCells = new Stack<List<int>>();
         static readonly List<int> unfiled = new List<int>(), picks = new List<int>();
@@ -107,7 +108,11 @@ namespace UnityEngine
             var d = direction.normalized;
             if (d == Vector3.zero) return false;
             float best = maxDistance; bool found = false;
-            if (liveStep != steps) { liveStep = steps; Active(live); gridEdits = edits - 1; }
+            if (liveStep != steps)
+            {
+                liveStep = steps; Active(gathered);
+                if (!gathered.SequenceEqual(live)) { live.Clear(); live.AddRange(gathered); gridEdits = edits - 1; }
+            }
             if (gridEdits != edits) FileGrid();
             // Colliders whose box is clear of the ray's box (with a margin for rounding) cannot be hit.
             var end = origin + d * maxDistance;

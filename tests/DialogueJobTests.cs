@@ -1,0 +1,52 @@
+// J17 and J24's demo state through the host. (J24's achievement unlock is in ToolsJobTests' dev panel test;
+// the workshop publish and the cloud copy are in LibsTests.)
+using Xunit;
+
+[Collection("Engine")]
+public class DialogueJobTests
+{
+	const string Welcome = "Welcome to the track, rookie. You can't race on foot, so first you need a car.";
+
+	// J17: Race on a new profile (careerProgress 0) opens the career story: the mechanic's line grows letter by
+	// letter, his name and portrait show with the story's two choices; a choice plays on to Done, which opens car select.
+	[Fact]
+	public void CareerStoryTypesItsLineShowsTheSpeakerAndChoicesAndDoneOpensCarSelect()
+	{
+		string output = HostRun.Run("frames 125\nclick StartButton\nclick RaceButton\nframes 3\nscreen\nframes 5\nscreen\nstate\nseconds 3\nscreen\n"
+			+ "click Show me the cars.\nseconds 3\nscreen\nclick Done\nframes 3\nscreen\n");
+
+		string[] screens = output.Split("> screen");
+		string first = Line(screens[1], "DialogueText: "), second = Line(screens[2], "DialogueText: ");
+		Assert.True(first.Length > 0 && second.Length > first.Length && second.Length < Welcome.Length && Welcome.StartsWith(second), first + " / " + second);
+		Assert.Contains("screens: DialogueScreen", screens[3]);
+		Assert.Contains("SpeakerName: Mechanic", screens[3]);
+		Assert.Contains("Portrait: Mechanic on", screens[2].Substring(screens[2].IndexOf("> state")));
+		Assert.Contains("DialogueText: " + Welcome + "\n", screens[3]);
+		Assert.Contains("ChoiceLabel: Show me the cars.\n  ChoiceLabel: How do I win?\n", screens[3]);
+		Assert.Contains("DialogueText: Pick the one you like and I'll get it ready.\n  ChoiceLabel: Done\n", screens[4]);
+		Assert.DoesNotContain("How do I win?", screens[4]);
+		Assert.Contains("screens: CarSelectScreen", screens[5]);
+		Assert.DoesNotContain("Exception", output);
+	}
+
+	// J24: the platform answers "not bought": the attract screen shows the demo label, the main menu the demo
+	// text and the buy button.
+	[Fact]
+	public void UnboughtGameShowsTheDemoLabelAndBuyButton()
+	{
+		string output = HostRun.Run("frames 125\nscreen\nclick StartButton\nscreen\n");
+
+		string[] screens = output.Split("> screen");
+		Assert.Contains("screens: AttractScreen", screens[1]);
+		Assert.Contains("DemoLabel: Demo", screens[1]);
+		Assert.Contains("screens: MainMenuScreen", screens[2]);
+		Assert.Contains("BuyGameButtonLabel: Buy the game", screens[2]);
+		Assert.Contains("DemoText: Demo", screens[2]);
+	}
+
+	static string Line(string part, string label)
+	{
+		int at = part.IndexOf(label) + label.Length;
+		return part.Substring(at, part.IndexOf('\n', at) - at);
+	}
+}
