@@ -32,6 +32,7 @@ public class RaceJobTests
 			string results = p.Send("screen\nrace");
 			string hidden = p.Send("press C\nscreen");
 			string shown = p.Send("press Escape\nscreen");
+			string back = p.Send("click CupStandingsButton\nclick NextRaceButton\nframes 3\nscreen");
 			string log = p.Log.ToString();
 
 			Assert.Contains("Race start: DragRace race 7, 4 racers, 1 humans", log);
@@ -54,6 +55,9 @@ public class RaceJobTests
 			Assert.Contains("(director)", results);
 			Assert.DoesNotContain("Standing0", hidden);
 			Assert.Contains("Standing0", shown);
+			// J3: the drag race has one bout, so the next race is the attract race behind the attract screen.
+			Assert.Contains("screens: AttractScreen", back);
+			Assert.Contains("Race start: Banger race 0, 8 racers, 0 humans (attract)", back);
 		}
 	}
 
@@ -92,6 +96,27 @@ public class RaceJobTests
 			string[] clocks = Regex.Matches(paused, @"clock (\d+\.\d)").Select(m => m.Groups[1].Value).ToArray();
 			Assert.Equal(clocks[0], clocks[1]);
 			Assert.Contains("screens: RaceScreen", resumed);
+			Assert.DoesNotContain("Exception", p.Log.ToString());
+		}
+	}
+
+	// J10: through the drag race the minimap and overhead wires lay more of the road, the radar shows the three
+	// other cars, name tags show over the cars near the start, the start boost fills the slipstream bar and it
+	// drains, the FPS label counts, and the controls reminder stays hidden as the player went.
+	[Fact]
+	public void TheHudUpdatesThroughARace()
+	{
+		using (Player p = new Player())
+		{
+			p.Send(ToEvents + DragRace + "seconds 2\nhold UpArrow\nseconds 1\n");
+			Match[] hud = Regex.Matches(p.Send("race\nseconds 3\nrace"), @"hud P1: map (\d+) points 4 markers, radar 3 pips, names (\d), slip (\d\.\d+), reminder hidden, wires (\d+) points, FPS:[1-9]")
+				.ToArray();
+
+			Assert.Equal(2, hud.Length);
+			Assert.True(int.Parse(hud[1].Groups[1].Value) > int.Parse(hud[0].Groups[1].Value));
+			Assert.True(int.Parse(hud[1].Groups[4].Value) > int.Parse(hud[0].Groups[4].Value));
+			Assert.NotEqual("0", hud[0].Groups[2].Value);
+			Assert.NotEqual(hud[0].Groups[3].Value, hud[1].Groups[3].Value);
 			Assert.DoesNotContain("Exception", p.Log.ToString());
 		}
 	}
