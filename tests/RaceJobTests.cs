@@ -79,6 +79,25 @@ public class RaceJobTests
 		}
 	}
 
+	// J9: driven through the weapons cup the player's car picks a pickup up (its icon shows over the car), and
+	// the defence key (Z) sets it off: the car goes ghosted (or shielded).
+	[Fact]
+	public void APickupDrivenThroughIsHeldAndUsed()
+	{
+		using (Player p = new Player())
+		{
+			p.Send(ToEvents + "press RightArrow\npress RightArrow\nframes 5\npress Return\nframes 10\nseconds 2\nhold UpArrow\n");
+			p.Drive(40f, "P1");
+			string held = p.Send("race");
+			string used = p.Send("press Z\nframes 2\nrace");
+
+			Assert.Matches(@"P1 .* holds [^ ]*(ghost|shield)", held);
+			Assert.Matches(@"P1 .* (ghosted|shielded)", used);
+			Assert.DoesNotMatch(@"P1 .* holds [^ ]*(ghost|shield)", used);
+			Assert.DoesNotContain("Exception", p.Log.ToString());
+		}
+	}
+
 	// Two players (the keyboard and a pad) race in split screen; Escape pauses the race and resumes it.
 	[Fact]
 	public void TwoPlayersRaceInSplitScreenAndEscapePauses()
