@@ -6,6 +6,8 @@ using System.IO;
 /// state starts clean each time). A PlayerPrefs file kept between runs carries the saves over a restart.
 public static class HostRun
 {
+	public static Newtonsoft.Json.Linq.JObject Prefs(string file) => Newtonsoft.Json.Linq.JObject.Parse(File.ReadAllText(file));
+
 	public static string NewPrefsFile() => Path.Combine(Path.GetTempPath(), "prefs-" + Guid.NewGuid().ToString("N") + ".json");
 
 	public static string Run(string commands, string prefsFile = null, string scene = null)

@@ -23,9 +23,7 @@ public class MenuJobTests
 		return prefs;
 	}
 
-	static JObject Prefs(string file) => JObject.Parse(File.ReadAllText(file));
 
-	static MenuJobTests() => AppContext.SetSwitch("System.Runtime.Serialization.EnableUnsafeBinaryFormatterSerialization", true);
 
 	static string[] Screens(string output) => output.Split('\n').Where(l => l.StartsWith("screens:")).Select(l => l.Substring(8).Trim()).ToArray();
 
@@ -95,7 +93,7 @@ public class MenuJobTests
 		Assert.Contains("EngineName: Engine 3", screens[4]);
 		Assert.Contains("InfoText: Not unlocked yet", screens[4]);
 		Assert.Contains("InfoText: Profile saved", screens[5]);
-		JObject saved = (JObject)JObject.Parse((string)Prefs(prefs)["SaveSlot1"])["carUpgrades"][0];
+		JObject saved = (JObject)JObject.Parse((string)HostRun.Prefs(prefs)["SaveSlot1"])["carUpgrades"][0];
 		Assert.Equal(1, (int)saved["selectedEngine"]);
 		Assert.Equal(1, (int)saved["selectedColour"]);
 		Assert.DoesNotContain("Exception", output);
@@ -126,9 +124,9 @@ public class MenuJobTests
 		Assert.Contains("DoneButtonLabel: Next", screens[5]);
 		Assert.Contains("ItemName: Engine Mk2", screens[6]);
 		Assert.StartsWith("screens: EventsScreen", screens[7].Trim());
-		SaveManager.GameSave save = SaveManager.ByteArrayToSaveFile(Convert.FromBase64String((string)Prefs(prefs)["GameSave"]));
+		SaveManager.GameSave save = SaveManager.ByteArrayToSaveFile(Convert.FromBase64String((string)HostRun.Prefs(prefs)["GameSave"]));
 		Assert.Equal("MorrisEngine_1", save.cc50.GetCar(0).selectedEngine);
-		JObject second = JObject.Parse((string)Prefs(prefs)["MultiplayerSetup_1"]);
+		JObject second = JObject.Parse((string)HostRun.Prefs(prefs)["MultiplayerSetup_1"]);
 		Assert.Equal("Morris1", (string)second["selectedCar"]);
 		Assert.Equal("MorrisEngine_0", (string)second["selectedEngine"]);
 		Assert.DoesNotContain("Exception", output);

@@ -16,12 +16,10 @@ public class SettingsJobTests
 	const string ToARace = "press Return\nframes 3\npress Return\nframes 2\npress Return\nframes 3\npress Return\npress Space\npress Return\n"
 		+ "frames 20\npress Return\nframes 5\npress Return\nframes 10\n";
 
-	static SettingsJobTests() => AppContext.SetSwitch("System.Runtime.Serialization.EnableUnsafeBinaryFormatterSerialization", true);
 
-	static JObject Prefs(string file) => JObject.Parse(File.ReadAllText(file));
 
 	// The GameSave the game left in its PlayerPrefs file (Base64 of the BinaryFormatter bytes).
-	static SaveManager.GameSave SavedGame(string file) => SaveManager.ByteArrayToSaveFile(Convert.FromBase64String((string)Prefs(file)["GameSave"]));
+	static SaveManager.GameSave SavedGame(string file) => SaveManager.ByteArrayToSaveFile(Convert.FromBase64String((string)HostRun.Prefs(file)["GameSave"]));
 
 	static string[] Cars(SaveManager.CCSave cc) => Enumerable.Range(0, cc.NumCars).Select(i => cc.GetCar(i).id).ToArray();
 	static string[] Upgrades(SaveManager.CCSave cc) => Enumerable.Range(0, cc.NumUpgrades).Select(cc.GetUpgrade).ToArray();
@@ -74,7 +72,7 @@ public class SettingsJobTests
 		}
 		Assert.Equal(new[] { "Morris1" }, Cars(save.cc150));
 		Assert.Empty(Cups(save.cc150));
-		Assert.Null(Prefs(prefs)["SaveSlot1"]);
+		Assert.Null(HostRun.Prefs(prefs)["SaveSlot1"]);
 	}
 
 	// J13: the part picks of players 2-4 go to their own setup; each pick keeps the ones before it, and a
