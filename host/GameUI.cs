@@ -180,11 +180,11 @@ public static class GameUI
 		lm.EscPausedTitleText = B.Text("Title", p.transform);
 		lm.EscBackButtonText = Label(Btn("ResumeButton", p.transform, menu.ResumeRace));
 		Btn("OptionsButton", p.transform, () => menu.SetCurrentScreen("OptionsScreen"), "OPTIONS");
-		lm.EscQuitButtonText = Label(Btn("QuitButton", p.transform, menu.QuitRace));
+		lm.EscQuitButtonText = Label(Btn("QuitButton", p.transform, menu.GoToAttractOnResults));
 		// The "are you sure" box (no handler of the first commit opens it).
 		GameObject sure = B.Ui("AreYouSurePanel", p.transform, false);
 		lm.AreYouSureTitleText = B.Text("Title", sure.transform);
-		lm.YesButtonText = Label(Btn("YesButton", sure.transform, menu.QuitRace));
+		lm.YesButtonText = Label(Btn("YesButton", sure.transform, menu.GoToAttractOnResults));
 		lm.NoButtonText = Label(Btn("NoButton", sure.transform, () => sure.SetActive(false)));
 		return p;
 	}

@@ -87,7 +87,10 @@ public static class SaveManager
             {
                 string savedString = PlayerPrefs.GetString("MultiplayerSetup_" + playerID);
                 MultiplayerUpgradeSetup setup = JsonUtility.FromJson<MultiplayerUpgradeSetup>(savedString);
-                if (setup.selectedCar != carID) setup = new MultiplayerUpgradeSetup();
+                if (setup.selectedCar != carID)
+                {
+                    setup = new MultiplayerUpgradeSetup();
+                }
                 if (String.IsNullOrEmpty(setup.selectedChassis) == false)
                 {
                     upgrades[0] = setup.selectedChassis;
@@ -157,7 +160,10 @@ public static class SaveManager
         {
             //Set for local opponent
             MultiplayerUpgradeSetup setup = JsonUtility.FromJson<MultiplayerUpgradeSetup>(PlayerPrefs.GetString("MultiplayerSetup_" + currentPlayer, "{}"));
-            if (setup.selectedCar != carID) setup = new MultiplayerUpgradeSetup();
+            if (setup.selectedCar != carID)
+            {
+                setup = new MultiplayerUpgradeSetup();
+            }
             foreach (var car in unlockedCars)
             {
                 if (car.id == carID)
@@ -279,6 +285,7 @@ public static class SaveManager
                 }
             }
 
+            // This runs even if carID was not found, storing a setup that has only selectedCar.
             if (currentPlayer > 0)
             {
                 setup.selectedCar = carID;

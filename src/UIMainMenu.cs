@@ -303,11 +303,6 @@ public class UIMainMenu : MonoBehaviour
             GoBackAScreen();
     }
 
-    public void QuitRace()
-    {
-        GoToAttractOnResults();
-    }
-
     public void UseCloudSave()
     {
         saveChoicePanel.SetActive(false);
@@ -378,7 +373,8 @@ public class UIMainMenu : MonoBehaviour
         }
 
         RaceEvent.tEventState state = RaceEvent.gEventState[RaceEvent.gCurrentEvent];
-        recordText.text = "Record " + TimeString(state.recordTime) + "  Best " + TimeString(state.personalBestTime) + "  Plays " + state.numPlays;
+        recordText.text = Language.Get("RECORD") + " " + TimeString(state.recordTime) + "  " + Language.Get("BEST") + " " + TimeString(state.personalBestTime)
+            + "  " + Language.Get("PLAYS") + " " + state.numPlays;
     }
 
     static string TimeString(float seconds)

@@ -10,7 +10,7 @@ using Xunit;
 public class MenuJobTests
 {
 	// Attract -> main menu -> the career story -> car select.
-	const string ToCarSelect = "frames 135\npress Return\npress Return\nframes 3\npress Return\nframes 2\npress Return\nframes 3\n";
+	static readonly string ToCarSelect = HostRun.Menu("CarSelectScreen");
 
 	// A PlayerPrefs file holding an earlier profile (SaveSlot1): Morris and Jaguar unlocked, Morris's
 	// engine at the given tier.
@@ -28,16 +28,22 @@ public class MenuJobTests
 	static string[] Screens(string output) => output.Split('\n').Where(l => l.StartsWith("screens:")).Select(l => l.Substring(8).Trim()).ToArray();
 
 	// J3: Back (C, the pad's Action2) from the main menu, from car select with nobody joined (to the story,
-	// then the main menu), and from the pre-race garage (to car select, the players cleared).
+	// then the main menu), from the events (to the pre-race garage) and from the pre-race garage (to car select,
+	// the players cleared; the screens after car select left the history, so Back goes on to the story). J4: the
+	// keyboard player joins and must be ready before the garage.
 	[Fact]
 	public void BackReturnsAScreenFromEachStep()
 	{
-		string output = HostRun.Run("frames 135\npress Return\npress C\nscreen\n" + ToCarSelect.Substring("frames 135\n".Length)
-			+ "press C\nscreen\npress C\nscreen\npress Return\nframes 3\npress Return\nframes 2\npress Return\nframes 3\n"
-			+ "press Return\npress Space\npress Return\nframes 20\nscreen\npress C\nscreen\n");
+		string output = HostRun.Run(HostRun.Menu("MainMenuScreen") + "press C\nscreen\n" + HostRun.Menu("CarSelectScreen", "AttractScreen")
+			+ "press C\nscreen\npress C\nscreen\n" + HostRun.Menu("CarSelectScreen", "MainMenuScreen") + "press Return\npress Return\nscreen\n"
+			+ "press Space\npress Return\nframes 20\npress Return\nframes 5\npress C\nframes 20\nscreen\npress C\nscreen\npress C\nscreen\n");
 
-		Assert.Equal(new[] { "AttractScreen", "DialogueScreen", "MainMenuScreen", "GarageScreen", "CarSelectScreen" }, Screens(output));
-		Assert.Equal(4, output.Split("> screen").Last().Split("Press to join").Length - 1);
+		Assert.Equal(new[] { "AttractScreen", "DialogueScreen", "MainMenuScreen", "CarSelectScreen", "GarageScreen", "CarSelectScreen", "DialogueScreen" },
+			Screens(output));
+		string[] screens = output.Split("> screen");
+		Assert.Contains("P1Car: Morris", screens[4]);
+		Assert.Contains("WarningText:", screens[4]);
+		Assert.Equal(4, screens[6].Split("Press to join").Length - 1);
 		Assert.DoesNotContain("Exception", output);
 	}
 
@@ -76,7 +82,7 @@ public class MenuJobTests
 	public void GarageShowsOwnedAndLockedTiersAndApplySavesTheProfile()
 	{
 		string prefs = ProfileWithEngineTier(1);
-		string output = HostRun.Run("frames 135\npress Return\nclick GarageButton\nframes 2\npress RightArrow\nscreen\npress LeftArrow\nscreen\n"
+		string output = HostRun.Run(HostRun.Menu("MainMenuScreen") + "click GarageButton\nframes 2\npress RightArrow\nscreen\npress LeftArrow\nscreen\n"
 			+ "press DownArrow\npress RightArrow\npress DownArrow\npress RightArrow\nscreen\n"
 			+ "press RightArrow\npress DownArrow\npress DownArrow\npress DownArrow\npress Return\nscreen\n"
 			+ "press UpArrow\npress UpArrow\npress UpArrow\npress LeftArrow\npress DownArrow\npress DownArrow\npress DownArrow\npress Return\nscreen\n", prefs);
@@ -107,9 +113,9 @@ public class MenuJobTests
 	public void UpgradeGarageKeepsEachPlayersPicks()
 	{
 		string prefs = ProfileWithEngineTier(2);
-		string output = HostRun.Run("frames 135\npress Return\nclick UpgradesButton\nframes 3\nscreen\nclick Engines\nscreen\n"
+		string output = HostRun.Run(HostRun.Menu("MainMenuScreen") + "click UpgradesButton\nframes 3\nscreen\nclick Engines\nscreen\n"
 			+ "press RightArrow\npress RightArrow\npress DownArrow\nscreen\nclick UpgradeBackButton\nclick UpgradesButton\nframes 3\nclick Engines\nscreen\n"
-			+ "click UpgradeBackButton\n" + ToCarSelect.Substring("frames 135\npress Return\n".Length)
+			+ "click UpgradeBackButton\n" + HostRun.Menu("CarSelectScreen", "MainMenuScreen")
 			+ "press Return\npad 1 Action1\npad 1 Action4\npress Space\npress Return\nframes 5\nscreen\nclick DoneButton\nclick Engines\nscreen\n"
 			+ "press LeftArrow\nclick DoneButton\nframes 3\nscreen\n", prefs);
 
@@ -138,10 +144,10 @@ public class MenuJobTests
 	[Fact]
 	public void EventTicketsChooseTheRace()
 	{
-		const string ToEvents = "press Return\npress Space\npress Return\nframes 20\npress Return\nframes 30\n";
+		string ToEvents = HostRun.Menu("EventsScreen", "CarSelectScreen") + "frames 25\n";
 		string output = HostRun.Run(ToCarSelect + ToEvents + "screen\n" + string.Concat(Enumerable.Repeat("press RightArrow\n", 11)) + "frames 30\nscreen\n"
 			+ string.Concat(Enumerable.Repeat("press LeftArrow\n", 10)) + "screen\npress Return\nframes 2\nscreen\n"
-			+ "press Escape\nclick QuitButton\n" + ToCarSelect.Substring("frames 135\n".Length) + ToEvents + "screen\n");
+			+ "press Escape\nclick QuitButton\n" + HostRun.Menu("CarSelectScreen", "AttractScreen") + ToEvents + "screen\n");
 
 		string[] screens = output.Split("> screen");
 		Assert.Contains("Name: Banger Cup", screens[1]);

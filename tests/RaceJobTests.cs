@@ -13,8 +13,7 @@ using Xunit;
 public class RaceJobTests
 {
 	// Start, main menu, the career story, car select (the keyboard joins and is ready), the garage: events.
-	const string ToEvents = "frames 135\npress Return\npress Return\nframes 3\npress Return\nframes 2\npress Return\nframes 3\n"
-		+ "press Return\npress Return\npress Space\npress Return\nframes 20\npress Return\nframes 5\n";
+	static readonly string ToEvents = HostRun.Menu("EventsScreen");
 	// The seventh event on: the drag race (30 s, 4 racers).
 	static readonly string DragRace = string.Concat(Enumerable.Repeat("press RightArrow\n", 7)) + "frames 5\npress Return\nframes 10\n";
 
@@ -61,26 +60,9 @@ public class RaceJobTests
 		}
 	}
 
-	// J9: the weapons cup lays pickups of its own kinds only (Missile, Shield, Ghost, Bomb, Minigun) on the road.
-	[Fact]
-	public void TheWeaponsCupLaysItsOwnPickupsOnTheRoad()
-	{
-		using (Player p = new Player())
-		{
-			p.Send(ToEvents + "press RightArrow\npress RightArrow\nframes 5\npress Return\nframes 10\nseconds 2\nhold UpArrow\n");
-			p.Drive(15f, "P1");
-			string[] kinds = Regex.Matches(p.Log.ToString(), @"on the road: ([^;]*);").SelectMany(m => m.Groups[1].Value.Split(", ", StringSplitOptions.RemoveEmptyEntries))
-				.Select(k => k.Split(' ')[0]).Distinct().ToArray();
-
-			Assert.Contains("Race start: Weapons race 2, 8 racers, 1 humans", p.Log.ToString());
-			Assert.NotEmpty(kinds);
-			Assert.Empty(kinds.Except(new[] { "Missile", "Shield", "Ghost", "Bomb", "Minigun" }));
-			Assert.DoesNotContain("Exception", p.Log.ToString());
-		}
-	}
-
-	// J9: driven through the weapons cup the player's car picks a pickup up (its icon shows over the car), and
-	// the defence key (Z) sets it off: the car goes ghosted (or shielded).
+	// J9: the weapons cup lays pickups of its own kinds only (Missile, Shield, Ghost, Bomb, Minigun) on the road;
+	// driven through it the player's car picks a pickup up (its icon shows over the car), and the defence key (Z)
+	// sets it off: the car goes ghosted (or shielded).
 	[Fact]
 	public void APickupDrivenThroughIsHeldAndUsed()
 	{
@@ -90,7 +72,12 @@ public class RaceJobTests
 			p.Drive(40f, "P1");
 			string held = p.Send("race");
 			string used = p.Send("press Z\nframes 2\nrace");
+			string[] kinds = Regex.Matches(p.Log.ToString(), @"on the road: ([^;]*);").SelectMany(m => m.Groups[1].Value.Split(", ", StringSplitOptions.RemoveEmptyEntries))
+				.Select(k => k.Split(' ')[0]).Distinct().ToArray();
 
+			Assert.Contains("Race start: Weapons race 2, 8 racers, 1 humans", p.Log.ToString());
+			Assert.NotEmpty(kinds);
+			Assert.Empty(kinds.Except(new[] { "Missile", "Shield", "Ghost", "Bomb", "Minigun" }));
 			Assert.Matches(@"P1 .* holds [^ ]*(ghost|shield)", held);
 			Assert.Matches(@"P1 .* (ghosted|shielded)", used);
 			Assert.DoesNotMatch(@"P1 .* holds [^ ]*(ghost|shield)", used);
@@ -146,14 +133,7 @@ public class RaceJobTests
 		readonly Process host;
 		public readonly StringBuilder Log = new StringBuilder();
 
-		public Player()
-		{
-			ProcessStartInfo start = new ProcessStartInfo("dotnet") { RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false };
-			start.ArgumentList.Add(typeof(Program).Assembly.Location);
-			start.ArgumentList.Add("--prefs");
-			start.ArgumentList.Add(HostRun.NewPrefsFile());
-			host = Process.Start(start);
-		}
+		public Player() { host = HostRun.Start(); }
 
 		// Runs the commands, then reads what they printed (up to the answer to an unknown command).
 		public string Send(string commands)

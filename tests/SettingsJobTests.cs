@@ -11,10 +11,9 @@ using Xunit;
 public class SettingsJobTests
 {
 	// The dev panel (Back + left stick button: Tab held, S pressed) and its cheat menu.
-	const string CheatMenu = "hold Tab\npress S\nrelease Tab\nclick CheatMenuButton\n";
+	const string CheatMenu = HostRun.DevPanel + "click CheatMenuButton\n";
 	// From the main menu to a race: the story, one keyboard player joins and is ready, the garage, an event.
-	const string ToARace = "press Return\nframes 3\npress Return\nframes 2\npress Return\nframes 3\npress Return\npress Space\npress Return\n"
-		+ "frames 20\npress Return\nframes 5\npress Return\nframes 10\n";
+	static readonly string ToARace = HostRun.Menu("RaceScreen", "MainMenuScreen");
 
 
 
@@ -32,7 +31,7 @@ public class SettingsJobTests
 	{
 		string prefs = HostRun.NewPrefsFile();
 		string first = HostRun.Run("frames 125\n" + CheatMenu + "click UpgradesMenuButton\nclick CC50\nclick MorrisEngine_1\n"
-			+ "click CarsMenuButton\nclick Jaguar\nhold Tab\npress S\nrelease Tab\npress Return\nclick UpgradesButton\nclick Engines\nclick 1\n"
+			+ "click CarsMenuButton\nclick Jaguar\n" + HostRun.DevPanel + "press Return\nclick UpgradesButton\nclick Engines\nclick 1\n"
 			+ "screen\n", prefs);
 		Assert.Contains("ItemName: Engine Mk2", first);
 

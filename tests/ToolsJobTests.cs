@@ -21,7 +21,7 @@ public class ToolsJobTests
 	[Fact]
 	public void DevPanelOpensWithTheShortcutAndItsControlsWork()
 	{
-		string output = HostRun.Run(string.Join("\n", "frames 125", "screen", "hold Tab", "press S", "release Tab", "seconds 2",
+		string output = HostRun.Run("frames 125\nscreen\n" + HostRun.DevPanel + string.Join("\n", "seconds 2",
 			"click CheatMenuButton", "click CupsMenuButton", "screen", "click CupsMenuButton", "screen",
 			"click AchievementDropdown", "press DownArrow", "click AchievementDropdown", "click UnlockAchievementButton",
 			"click ParticleSlider", "press RightArrow", "press RightArrow", "press RightArrow", "click SunShaftsToggle", "click BloomToggle", "screen", "state", ""));
@@ -49,8 +49,8 @@ public class ToolsJobTests
 		string output = HostRun.Run(string.Join("\n", "frames 125", "click StartButton", "click OptionsButton",
 			"click QualityPrevButton", "click QualityPrevButton", "click QualityPrevButton", "click ApplyButton", "state",
 			"click QualityNextButton", "click QualityNextButton", "click QualityNextButton", "click QualityNextButton", "click QualityNextButton",
-			"click ApplyButton", "state", "click BackButton", "click GarageButton", "click ApplyButton", "state", "seconds 2.5", "state",
-			"hold Tab", "press S", "release Tab", "click GfxToggleButton", "screen", "state", ""));
+			"click ApplyButton", "state", "click BackButton", "click GarageButton", "click ApplyButton", "state", "seconds 2.5", "state", "")
+			+ HostRun.DevPanel + "click GfxToggleButton\nscreen\nstate\n");
 
 		string[] states = States(output);
 		Assert.Contains("quality 0: particles 50, start line 50, dirty reflections off (0 of 8 shown)", states[0]);
@@ -128,10 +128,8 @@ public class ToolsJobTests
 	[Fact]
 	public void ARaceSwapsTheLocationKicksTheFovAndShowsTheTelemetry()
 	{
-		string output = HostRun.Run(string.Join("\n", "frames 135", "press Return", "press Return", "frames 3", "press Return", "frames 2",
-			"press Return", "frames 3", "press Return", "press Return", "press Space", "press Return", "frames 20", "press Return", "frames 5",
-			"press RightArrow", "press RightArrow", "press RightArrow", "frames 10", "press Return", "frames 5", "state", "hold UpArrow", "seconds 3.4", "state", "seconds 1.2", "state",
-			"hold Tab", "press S", "release Tab", "screen", ""));
+		string output = HostRun.Run(HostRun.Menu("EventsScreen") + string.Join("\n", "press RightArrow", "press RightArrow", "press RightArrow", "frames 10",
+			"press Return", "frames 5", "state", "hold UpArrow", "seconds 3.4", "state", "seconds 1.2", "state", "") + HostRun.DevPanel + "screen\n");
 
 		string[] states = States(output);
 		Assert.Contains("[scene Locations/Night loaded", output);
@@ -147,7 +145,7 @@ public class ToolsJobTests
 	[Fact]
 	public void NumericFieldStepsAndClampsAndTheCarouselSnaps()
 	{
-		string output = HostRun.Run(string.Join("\n", "frames 125", "hold Tab", "press S", "release Tab", "screen",
+		string output = HostRun.Run("frames 125\n" + HostRun.DevPanel + string.Join("\n", "screen",
 			"click IncrementButton", "click IncrementButton", "click IncrementButton", "screen", "click DecrementButton", "screen",
 			"click CarouselItem2", "state", "seconds 1", "state", ""));
 
