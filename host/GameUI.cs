@@ -36,7 +36,7 @@ public static class GameUI
 			Screen(Main.eScreens.OptionsScreen, Options.Build(menu, lm, global), null),
 			Screen(Main.eScreens.RaceScreen, Hud.Build(menu, global), null),
 			Screen(Main.eScreens.EscapeScreen, Escape(menu, lm), "ResumeButton"),
-			Screen(Main.eScreens.ResultsScreen, Results(menu, lm), null),
+			Screen(Main.eScreens.ResultsScreen, Results(menu, lm), "CupStandingsButton"),
 		};
 		menu.screens[5] = Screen(Main.eScreens.RaceGarageScreen, menu.screens[4].panel, null);
 		Garages.UpgradeGarage(menu, lm);
@@ -117,7 +117,9 @@ public static class GameUI
 		B.Set(screen, "nameText", B.Text("SpeakerName", p.transform));
 		B.Set(screen, "textRef", B.Text("DialogueText", p.transform));
 		B.Set(screen, "buttonPrefab", Resources.Load<GameObject>("Prefabs/ChoiceButton").GetComponent<Button>());
-		B.Set(screen, "buttonParent", B.Ui("Choices", p.transform).GetComponent<RectTransform>());
+		GameObject choices = B.Ui("Choices", p.transform);
+		choices.AddComponent<VerticalLayoutGroup>();
+		B.Set(screen, "buttonParent", choices.GetComponent<RectTransform>());
 		B.Set(screen, "textDelay", 0.02f);
 		B.Set(manager, "dialogue", screen);
 		B.Set(manager, "stories", new[] { Resources.Load<TextAsset>("Dialogue/Career0") });
@@ -200,12 +202,16 @@ public static class GameUI
 		for (int i = 0; i < 10; i++) menu.standings[i] = B.Text("Standing" + i, r);
 		menu.recordText = B.Text("RecordText", r);
 		lm.ReplayInstructionsText = B.Text("ReplayInstructions", r);
-		lm.CupStatndingsButtonText = Label(Btn("CupStandingsButton", r, menu.ShowPostResults));
+		Button cup = Btn("CupStandingsButton", r, menu.ShowPostResults);
+		lm.CupStatndingsButtonText = Label(cup);
 		menu.postResultsPanel = B.Ui("PostResultsPanel", p.transform, false);
 		Transform post = menu.postResultsPanel.transform;
 		lm.CupStandingsTitleText = B.Text("CupStandingsTitle", post);
 		lm.ChampReplayInstructionsText = B.Text("ReplayInstructions", post);
-		lm.NextRaceButtonText = Label(Btn("NextRaceButton", post, menu.NextRace));
+		Button next = Btn("NextRaceButton", post, menu.NextRace);
+		lm.NextRaceButtonText = Label(next);
+		// The standings button's second binding: the cup standings open with Next race selected.
+		cup.onClick.AddListener(next.Select);
 		Btn("ResultsGarageButton", post, menu.OpenGarage, "GARAGE");
 		Btn("MenuButton", post, menu.GoToAttractOnResults, "MENU");
 		// The upgrade unlocked box (no handler of the first commit opens it).
@@ -252,6 +258,7 @@ public static class GameUI
 		GameObject b = B.Ui("TouchButtonControlB", touch.transform);
 		b.AddComponent<InControl.TouchButtonControl>();
 		hide.touchElements = new[] { cam, stick, a, b };
+		global.uiMainMenu.touchControls = hide;
 
 		GUIManager gui = B.Go("GUIManager", Canvas).AddComponent<GUIManager>();
 		gui.mobileControls = touch;

@@ -599,6 +599,7 @@ public static class Main
 			}
 			else if (!wasAttract)
 			{
+				music.CancelInvoke();
 				music.AttractMusic();
 			}
 		}

@@ -53,6 +53,7 @@ public class UIMainMenu : MonoBehaviour
     public GameObject gStartButton;
     public GameObject lockPrefab;
     public mbControlsReminderUI controlsReminder;
+    public HideTouchControls touchControls;
     public EventSystem events;
     public mbGarage mGarage;
     public Vector2 minimumResolution;
@@ -188,6 +189,18 @@ public class UIMainMenu : MonoBehaviour
             mUpgradeGarage.gameObject.SetActive(false);
         if (panel != null)
             panel.SetActive(true);
+
+        // The touch controls (if the scene has them): the start screen hides all but button A and the camera,
+        // a race shows them all, the other menus hide them all.
+        if (touchControls != null)
+        {
+            if (next == Main.eScreens.AttractScreen)
+                touchControls.HideInitControls();
+            else if (next == Main.eScreens.RaceScreen)
+                touchControls.ShowControls();
+            else
+                touchControls.HideControls();
+        }
 
         switch (next)
         {

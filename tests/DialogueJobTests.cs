@@ -8,12 +8,13 @@ public class DialogueJobTests
 	const string Welcome = "Welcome to the track, rookie. You can't race on foot, so first you need a car.";
 
 	// J17: Race on a new profile (careerProgress 0) opens the career story: the mechanic's line grows letter by
-	// letter, his name and portrait show with the story's two choices; a choice plays on to Done, which opens car select.
+	// letter, his name and portrait show with the story's two choices, one below the other: Down and Return take the
+	// second, whose answer's choice plays on to Done, which opens car select.
 	[Fact]
 	public void CareerStoryTypesItsLineShowsTheSpeakerAndChoicesAndDoneOpensCarSelect()
 	{
 		string output = HostRun.Run("frames 125\nclick StartButton\nclick RaceButton\nframes 3\nscreen\nframes 5\nscreen\nstate\nseconds 3\nscreen\n"
-			+ "click Show me the cars.\nseconds 3\nscreen\nclick Done\nframes 3\nscreen\n");
+			+ "press DownArrow\npress Return\nseconds 3\nscreen\nclick Show me the cars.\nseconds 3\nscreen\nclick Done\nframes 3\nscreen\n");
 
 		string[] screens = output.Split("> screen");
 		string first = Line(screens[1], "DialogueText: "), second = Line(screens[2], "DialogueText: ");
@@ -23,9 +24,10 @@ public class DialogueJobTests
 		Assert.Contains("Portrait: Mechanic on", screens[2].Substring(screens[2].IndexOf("> state")));
 		Assert.Contains("DialogueText: " + Welcome + "\n", screens[3]);
 		Assert.Contains("ChoiceLabel: Show me the cars.\n  ChoiceLabel: How do I win?\n", screens[3]);
-		Assert.Contains("DialogueText: Pick the one you like and I'll get it ready.\n  ChoiceLabel: Done\n", screens[4]);
-		Assert.DoesNotContain("How do I win?", screens[4]);
-		Assert.Contains("screens: CarSelectScreen", screens[5]);
+		Assert.Contains("DialogueText: Be first over the finish line. Winning races unlocks new cars and parts.\n  ChoiceLabel: Show me the cars.\n", screens[4]);
+		Assert.Contains("DialogueText: Pick the one you like and I'll get it ready.\n  ChoiceLabel: Done\n", screens[5]);
+		Assert.DoesNotContain("How do I win?", screens[5]);
+		Assert.Contains("screens: CarSelectScreen", screens[6]);
 		Assert.DoesNotContain("Exception", output);
 	}
 

@@ -32,7 +32,7 @@ public class RaceJobTests
 			string results = p.Send("screen\nrace");
 			string hidden = p.Send("press C\nscreen");
 			string shown = p.Send("press Escape\nscreen");
-			string back = p.Send("click CupStandingsButton\nclick NextRaceButton\nframes 3\nscreen");
+			string back = p.Send("press Return\nframes 2\npress Return\nframes 3\nscreen");
 			string log = p.Log.ToString();
 
 			Assert.Contains("Race start: DragRace race 7, 4 racers, 1 humans", log);
@@ -55,7 +55,8 @@ public class RaceJobTests
 			Assert.Contains("(director)", results);
 			Assert.DoesNotContain("Standing0", hidden);
 			Assert.Contains("Standing0", shown);
-			// J3: the drag race has one bout, so the next race is the attract race behind the attract screen.
+			// J3 by keys: Return on the standings, then on Next race; the drag race has one bout, so the next race is
+			// the attract race behind the attract screen.
 			Assert.Contains("screens: AttractScreen", back);
 			Assert.Contains("Race start: Banger race 0, 8 racers, 0 humans (attract)", back);
 		}

@@ -194,11 +194,13 @@ public class SettingsJobTests
 	}
 
 	// J18: the attract music plays behind the menus, with a select sound as an element is selected; a race
-	// start fades it out and the race music starts after its delay.
+	// start fades it out and the race music starts after its delay; a race quit before that delay goes back to the
+	// attract music, which its race music does not replace.
 	[Fact]
 	public void MusicFollowsTheMenusAndTheRace()
 	{
-		string output = HostRun.Run("frames 125\nsettings\npress Return\n" + ToARace + "settings\nseconds 3\nsettings\nseconds 3\nsettings\n");
+		string output = HostRun.Run("frames 125\nsettings\npress Return\n" + ToARace + "settings\nseconds 3\nsettings\nseconds 3\nsettings\n"
+			+ "press Escape\nclick Quit\npress Return\n" + ToARace + "seconds 1\npress Escape\nclick Quit\nseconds 6\nsettings\n");
 
 		string[] music = output.Split('\n').Where(l => l.StartsWith("music: ")).ToArray();
 		Assert.Equal("music: AttractMusic, playing, volume 1.00", music[0]);
@@ -206,6 +208,8 @@ public class SettingsJobTests
 		Assert.Matches("^music: AttractMusic, playing, volume 0\\.[1-9][0-9]$", music[1]);
 		Assert.Matches("^music: AttractMusic, playing, volume -?0\\.00$", music[2]);
 		Assert.Matches("^music: GameMusic[0-9], playing, volume 1\\.00$", music[3]);
+		Assert.Equal(3, output.Split("racers, 1 humans").Length);
+		Assert.Equal("music: AttractMusic, playing, volume 1.00", music[4]);
 		Assert.DoesNotContain("Exception", output);
 	}
 }

@@ -292,23 +292,16 @@ public class ToolsJobTests
 		Assert.Equal(1, UnityEngine.SceneManagement.SceneManager.sceneCount);
 	}
 
-	// The touch controls by name: the camera object goes on and off, the stick and the buttons are enabled and
-	// disabled; the initial hide keeps button A and the camera.
+	// J21: the touch controls (matched by name) stay hidden at the start and in the menus, show when a race starts,
+	// hide on the pause screen and show again on resuming.
 	[Fact]
 	public void TouchControlsShowAndHideByName()
 	{
-		HideTouchControls touch = new GameObject("Touch").AddComponent<HideTouchControls>();
-		GameObject cam = new GameObject("TouchCamera");
-		InControl.TouchStickControl stick = new GameObject("TouchStickControl").AddComponent<InControl.TouchStickControl>();
-		InControl.TouchButtonControl a = new GameObject("TouchButtonControlA").AddComponent<InControl.TouchButtonControl>();
-		InControl.TouchButtonControl b = new GameObject("TouchButtonControlB").AddComponent<InControl.TouchButtonControl>();
-		touch.touchElements = new[] { cam, stick.gameObject, a.gameObject, b.gameObject };
+		string output = HostRun.Run("frames 125\nstate\npress Return\npress Return\nframes 3\npress Return\nframes 2\npress Return\nframes 3\npress Return\n"
+			+ "press Space\npress Return\nframes 20\npress Return\nframes 5\npress Return\nframes 10\nstate\npress Escape\nstate\npress Escape\nstate\n");
 
-		touch.HideControls();
-		Assert.Equal((false, false, false, false), (cam.activeSelf, stick.enabled, a.enabled, b.enabled));
-		touch.ShowControls();
-		Assert.Equal((true, true, true, true), (cam.activeSelf, stick.enabled, a.enabled, b.enabled));
-		touch.HideInitControls();
-		Assert.Equal((true, false, true, false), (cam.activeSelf, stick.enabled, a.enabled, b.enabled));
+		string off = "TouchControls on: TouchCamera off, TouchStickControl off, TouchButtonControlA off, TouchButtonControlB off";
+		string on = off.Replace(" off", " on");
+		Assert.Equal(new[] { off, on, off, on }, output.Split('\n').Where(l => l.StartsWith("TouchControls ")));
 	}
 }

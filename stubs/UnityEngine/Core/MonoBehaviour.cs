@@ -17,5 +17,6 @@ namespace UnityEngine
         }
 
         public void Invoke(string methodName, float time) => Invokes.Add(this, methodName, time);
+        public void CancelInvoke() => Invokes.Cancel(this);
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the engine's UI graphics and layout (UnityEngine.UI): text, images and layout settings keep their state;
-// nothing is drawn or laid out.
+// nothing is drawn; a vertical layout group stacks its children.
 using System;
 
 namespace UnityEngine.UI
@@ -36,5 +36,21 @@ namespace UnityEngine.UI
     public class HorizontalLayoutGroup : MonoBehaviour
     {
         public bool childForceExpandHeight { get; set; } = true;
+    }
+
+    // Stacks its active children top down, each its height below the one before, once a frame (the engine's layout pass).
+    public class VerticalLayoutGroup : MonoBehaviour
+    {
+        void LateUpdate()
+        {
+            float y = 0f;
+            for (int i = 0; i < transform.childCount; i++)
+            {
+                Transform child = transform.GetChild(i);
+                if (!child.gameObject.activeSelf) continue;
+                child.localPosition = new Vector3(0f, y, 0f);
+                y -= child is RectTransform rect ? rect.sizeDelta.y : 0f;
+            }
+        }
     }
 }
