@@ -204,6 +204,8 @@ public static class GameUI
 		menu.postResultsPanel = B.Ui("PostResultsPanel", p.transform, false);
 		Transform post = menu.postResultsPanel.transform;
 		lm.CupStandingsTitleText = B.Text("CupStandingsTitle", post);
+		menu.cupStandings = new Text[10];
+		for (int i = 0; i < 10; i++) menu.cupStandings[i] = B.Text("CupStanding" + i, post);
 		lm.ChampReplayInstructionsText = B.Text("ReplayInstructions", post);
 		lm.NextRaceButtonText = Label(Btn("NextRaceButton", post, menu.NextRace));
 		Btn("ResultsGarageButton", post, menu.OpenGarage, "GARAGE");

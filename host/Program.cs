@@ -19,6 +19,8 @@ public static class Program
 			else if (args[i] == "--scene" && i + 1 < args.Length) scene = args[++i];
 			else script = args[i];
 		}
+		// The platform's remote storage (the cloud copy of the save, the workshop's files): a folder beside the prefs.
+		Steamworks.SteamRemoteStorage.folder = Path.ChangeExtension(EngineHost.PlayerPrefsFile, ".cloud");
 		for (int i = 0; i < layers.Length; i++) EngineHost.LayerNames[8 + i] = layers[i];
 		Scenes.Register();
 		Prefabs.Register();

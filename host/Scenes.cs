@@ -12,6 +12,13 @@ public static class Scenes
 		foreach (string name in Locations)
 			Scene("Locations/" + name, () => Location(name));
 		Scene("EyeballTalk", EyeballScene.Build);
+		// The workshop test's scene: WorkshopTest publishes the remote storage's message.dat at its start, and the
+		// platform's callbacks (SteamManager) bring the result back.
+		Scene("Workshop", () =>
+		{
+			B.Go("WorkshopTest").AddComponent<WorkshopTest>();
+			B.Go("SteamManager").AddComponent(typeof(Main).Assembly.GetType("SteamManager"));
+		});
 	}
 
 	// A scene's builder, which says in the log when the scene loads.

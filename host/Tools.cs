@@ -1,8 +1,9 @@
 // The host's part of jobs J19-J23 (graphics, dev panel, platform, eyeball talk, small tools).
 // Commands: "state" prints what these jobs change that the screen print does not show (quality, particle
-// caps and camera effects, the platform's achievements, the location lighting, and what moves, spins, fades
-// or crumbles in the world, the story's portrait); "mouse X Y" puts the pointer on a screen point; "mouseclick" presses the left
-// button for a frame. Place puts into GameScene the props no other builder places, as the editor would:
+// caps and camera effects, the platform's achievements and workshop items, the location lighting, and what
+// moves, spins, fades or crumbles in the world, the story's portrait); "mouse X Y" puts the pointer on a screen
+// point; "mouseclick" presses the left button for a frame; "type TEXT" types into the selected input field and
+// ends the edit. Place puts into GameScene the props no other builder places, as the editor would:
 // the spinning signs by the start line; DevTools the dev panel's numeric field and carousel.
 using System.Globalization;
 using System.IO;
@@ -23,6 +24,18 @@ public static class Tools
 			case "mouse":
 				float[] xy = arg.Split(' ').Select(s => float.Parse(s, CultureInfo.InvariantCulture)).ToArray();
 				EngineHost.SetMousePosition(new Vector3(xy[0], xy[1], 0f));
+				return true;
+			case "type":
+				// Typed into the selected field, as the keys would, then the edit ends (Return).
+				InputField field = UnityEngine.EventSystems.EventSystem.current?.currentSelectedGameObject?.GetComponent<InputField>();
+				if (field == null)
+				{
+					o.WriteLine("no input field selected");
+					return true;
+				}
+				field.text = arg;
+				field.onEndEdit.Invoke(field.text);
+				EngineHost.Frame();
 				return true;
 			case "mouseclick":
 				EngineHost.SetMouseButton(0, true);
@@ -63,8 +76,8 @@ public static class Tools
 		gui.keyboardButtons = new[] { B.Ui("KeyboardButton", hints) };
 	}
 
-	// In the dev panel: a numeric field (mbIntInputField, 1..5, with - and + buttons) and a carousel whose items
-	// snap the content to themselves when clicked (ContentSnapTo).
+	// In the dev panel: a numeric field (mbIntInputField, 1..5, with - and + buttons; a typed entry is taken when
+	// its edit ends) and a carousel whose items snap the content to themselves when clicked (ContentSnapTo).
 	public static void DevTools(Transform parent)
 	{
 		GameObject field = B.Ui("IntInputField", parent);
@@ -75,6 +88,7 @@ public static class Tools
 		spinner.min = 1f;
 		spinner.max = 5f;
 		spinner.result = 3f;
+		input.onEndEdit.AddListener(_ => spinner.UpdateValueChange());
 		GameUI.Btn("DecrementButton", parent, spinner.Decrement, "-");
 		GameUI.Btn("IncrementButton", parent, spinner.Increment, "+");
 
@@ -117,6 +131,7 @@ public static class Tools
 			string[] names = B.Get<Dropdown>(dev, "achievementDropdown").options.Select(d => d.text).ToArray();
 			o.WriteLine("achievements: " + string.Join(", ", names.Where(n => Steamworks.SteamUserStats.GetAchievement(n, out bool got) && got)));
 		}
+		o.WriteLine("workshop items: " + (Steamworks.SteamRemoteStorage.published.Count == 0 ? "none" : string.Join(", ", Steamworks.SteamRemoteStorage.published)));
 		if (Main.mGlobal != null)
 		{
 			Main.KeyInputs k = Main.mGlobal.variables.keyInputs;

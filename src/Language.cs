@@ -5,8 +5,9 @@ using UnityEngine;
 
 /// <summary>
 /// The game's texts by key. Each language has a table in Resources/Languages/CODE, one KEY=text
-/// per line. The language at start follows LocalizationSettings: the system language when it
-/// has a table and useSystemLanguagePerDefault is set, otherwise defaultLangCode.
+/// per line, with ' " &amp; &lt; &gt; written as XML entities (&amp;apos; ...). The language at
+/// start follows LocalizationSettings: the system language when it has a table and
+/// useSystemLanguagePerDefault is set, otherwise defaultLangCode.
 /// </summary>
 public static class Language
 {
@@ -44,7 +45,7 @@ public static class Language
 		{
 			int eq = line.IndexOf('=');
 			if (eq > 0)
-				table[line.Substring(0, eq).Trim()] = line.Substring(eq + 1).TrimEnd('\r');
+				table[line.Substring(0, eq).Trim()] = line.Substring(eq + 1).TrimEnd('\r').UnescapeXML();
 		}
 		return table;
 	}

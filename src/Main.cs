@@ -818,6 +818,15 @@ public static class Main
 		foreach (PlayerInfo info in running)
 			info.SetPlacing(++gNumFinished);
 
+		// The cup standings: each placed car scores one point per car it placed ahead of, plus one.
+		for (int i = 0; i < gNumPlayers; i++)
+		{
+			PlayerInfo info = gPlayerInfo[i];
+			info.prevScore = info.score;
+			if (info.Placing() > 0)
+				info.score += gNumPlayers + 1 - info.Placing();
+		}
+
 		mState = eGameState.Results;
 		raceResults = true;
 

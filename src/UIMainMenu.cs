@@ -73,6 +73,7 @@ public class UIMainMenu : MonoBehaviour
     [Header("Results")]
     public Text[] standings;
     public Text recordText;
+    public Text[] cupStandings;
 
     [Header("Race HUD")]
     public GameObject[] topBarPacers;
@@ -263,12 +264,18 @@ public class UIMainMenu : MonoBehaviour
     }
 
     /// <summary>
-    /// The event selector's submit: the chosen event starts from its first race.
+    /// The event selector's submit: the chosen event starts from its first race, with the cup
+    /// standings at nought.
     /// </summary>
     public void BeginRace()
     {
         RaceEvent.gUseAttractEvent = false;
         RaceEvent.GetCurrentEventDef().SetCurrentRaceID(0);
+        foreach (PlayerInfo info in Main.gPlayerInfo)
+        {
+            info.score = 0;
+            info.prevScore = 0;
+        }
         StartHumanRace();
     }
 
@@ -375,6 +382,14 @@ public class UIMainMenu : MonoBehaviour
             if (info.finishTime > 0f)
                 line += "  " + TimeString(info.finishTime);
             standings[i].text = line;
+        }
+
+        // The cup standings: the points of the event's races so far, and this race's share.
+        order.Sort((a, b) => b.score.CompareTo(a.score));
+        for (int i = 0; i < cupStandings.Length; i++)
+        {
+            PlayerInfo info = i < order.Count ? order[i] : null;
+            cupStandings[i].text = info == null ? string.Empty : (i + 1) + "  " + info.name + "  " + info.score + "  (+" + (info.score - info.prevScore) + ")";
         }
 
         RaceEvent.tEventState state = RaceEvent.gEventState[RaceEvent.gCurrentEvent];

@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using InControl;
 using Ink.Runtime;
 using Steamworks;
@@ -9,7 +8,7 @@ using UnityEngine.UI;
 using Xunit;
 
 // The keyboard as a pad (InControl replacement + the project's keyboard profile), the dialogue story, and the
-// platform calls (workshop publish, cloud copy, achievements, the demo check).
+// platform calls (achievements, the demo check).
 [Collection("Engine")]
 public class LibsTests
 {
@@ -125,37 +124,6 @@ public class LibsTests
 		story.Continue();
 		Assert.False(story.canContinue);
 		Assert.Empty(story.currentChoices);   // the end: DialogueScreen offers Done
-	}
-
-	static ulong PublishedId(WorkshopTest workshop) => ((PublishedFileId_t)typeof(WorkshopTest)
-		.GetField("m_PublishedFileId", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(workshop)).m_PublishedFileId;
-
-	[Fact]
-	public void WorkshopPublishFailsForAFileTheCloudLacksAndSucceedsForAHeldOne()
-	{
-		SteamCloudManager.Delete("message.dat");
-		var missing = new GameObject("Workshop").AddComponent<WorkshopTest>();
-		EngineHost.Frame();   // Start publishes
-		SteamAPI.RunCallbacks();
-		Assert.Equal(0UL, PublishedId(missing));
-
-		SteamCloudManager.Save("message.dat", "hello");
-		var held = new GameObject("Workshop").AddComponent<WorkshopTest>();
-		EngineHost.Frame();
-		Assert.Equal(0UL, PublishedId(held));   // not before the callbacks run
-		SteamAPI.RunCallbacks();
-		Assert.NotEqual(0UL, PublishedId(held));
-		SteamCloudManager.Delete("message.dat");
-	}
-
-	[Fact]
-	public void CloudCopyIsWrittenReadBackAndDeleted()
-	{
-		Assert.Null(SteamCloudManager.Load("LibsProfile"));
-		SteamCloudManager.Save("LibsProfile", "{\"cars\":[\"é\"]}");
-		Assert.Equal("{\"cars\":[\"é\"]}", SteamCloudManager.Load("LibsProfile"));
-		SteamCloudManager.Delete("LibsProfile");
-		Assert.Null(SteamCloudManager.Load("LibsProfile"));
 	}
 
 	[Fact]

@@ -61,6 +61,31 @@ public class RaceJobTests
 		}
 	}
 
+	// J3, J11: a cup runs its races in turn. The cosmic cup's first race ends as the player flies off its road
+	// (no barriers); Next race starts its second, whose cup standings add to the first's; then Next race leads
+	// back to attract.
+	[Fact]
+	public void ACupRunsItsRacesInTurnAndItsStandingsAddUp()
+	{
+		const string Race = "seconds 2\nhold UpArrow\nhold LeftArrow\nseconds 13\nrelease UpArrow\nrelease LeftArrow\nclick CupStandingsButton\nscreen\n"
+			+ "click NextRaceButton\nframes 3\n";
+		string output = HostRun.Run(ToEvents + string.Concat(Enumerable.Repeat("press RightArrow\n", 6)) + "frames 5\npress Return\nframes 10\n" + Race + Race + "screen\n");
+		string[] screens = output.Split("> screen");
+		(int score, int gained)[] first = Cup(screens[1]), second = Cup(screens[2]);
+
+		Assert.Contains("Race start: Cosmic race 6, 8 racers, 1 humans", output);
+		Assert.Contains("Race start: Cosmic race 8, 8 racers, 1 humans", output);
+		Assert.Equal(8, first.Length);
+		Assert.All(first, c => Assert.Equal(c.score, c.gained));
+		Assert.Equal(first.Sum(c => c.score) + second.Sum(c => c.gained), second.Sum(c => c.score));
+		Assert.Contains(second, c => c.score > c.gained);
+		Assert.Contains("screens: AttractScreen", screens[3]);
+		Assert.DoesNotContain("Exception", output);
+	}
+
+	static (int, int)[] Cup(string screen) => Regex.Matches(screen, @"CupStanding\d: \d+  .*  (\d+)  \(\+(\d+)\)")
+		.Select(m => (int.Parse(m.Groups[1].Value), int.Parse(m.Groups[2].Value))).ToArray();
+
 	// J9: the weapons cup lays pickups of its own kinds only (Missile, Shield, Ghost, Bomb, Minigun) on the road.
 	[Fact]
 	public void TheWeaponsCupLaysItsOwnPickupsOnTheRoad()

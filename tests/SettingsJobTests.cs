@@ -25,8 +25,8 @@ public class SettingsJobTests
 	static string[] Upgrades(SaveManager.CCSave cc) => Enumerable.Range(0, cc.NumUpgrades).Select(cc.GetUpgrade).ToArray();
 	static string[] Cups(SaveManager.CCSave cc) => Enumerable.Range(0, cc.NumCups).Select(cc.GetCup).ToArray();
 
-	// J13: a car unlocked and a part picked in one run are in the save the next start loads; the save's
-	// local and cloud choice buttons load their copy.
+	// J13: a car unlocked and a part picked in one run are in the save the next start loads, and in its cloud
+	// copy; the save's local and cloud choice buttons load their copy.
 	[Fact]
 	public void ProgressOfOneRunIsThereAfterARestart()
 	{
@@ -35,6 +35,8 @@ public class SettingsJobTests
 			+ "click CarsMenuButton\nclick Jaguar\nhold Tab\npress S\nrelease Tab\npress Return\nclick UpgradesButton\nclick Engines\nclick 1\n"
 			+ "screen\n", prefs);
 		Assert.Contains("ItemName: Engine Mk2", first);
+		// The cloud copy is kept with the platform's storage (beside the prefs), for the next start.
+		Assert.Equal((string)HostRun.Prefs(prefs)["GameSave"], File.ReadAllText(Path.Combine(Path.ChangeExtension(prefs, ".cloud"), "GameSave")));
 
 		string second = HostRun.Run("frames 125\n" + CheatMenu + "click GoWithCloudSaveButton\nclick GoWithLocalSaveButton\n"
 			+ "click CarsMenuButton\nclick CC50\nscreen\n", prefs);
@@ -173,23 +175,24 @@ public class SettingsJobTests
 		Assert.DoesNotContain("Exception", first + second);
 	}
 
-	// J16: the labels come from the language tables; the language list scrolls to the item selected;
+	// J16: the labels come from the language tables (unescaped); the language list scrolls to the item selected;
 	// choosing the other language changes the labels at once, on the open screen and the others.
 	[Fact]
 	public void ChoosingTheOtherLanguageChangesTheLabelsAtOnce()
 	{
-		string output = HostRun.Run("frames 125\npress Return\nscreen\nclick OptionsButton\nclick LanguageButton\nframes 60\nsettings\n"
+		string output = HostRun.Run("frames 125\npress Return\nscreen\nclick OptionsButton\nscreen\nclick LanguageButton\nframes 60\nsettings\n"
 			+ "press DownArrow\nsettings\nclick Language_DE\nscreen\npress C\nscreen\n");
 
 		string[] screens = output.Split("> screen");
 		Assert.Contains("RaceButtonLabel: Race", screens[1]);
+		Assert.Contains("Title: Show racers' names", screens[2]);   // stored as &apos; in the table
 		string[] scrolled = output.Split('\n').Where(l => l.StartsWith("language list: y ")).ToArray();
 		Assert.Equal(2, scrolled.Length);
 		Assert.True(float.Parse(scrolled[1].Substring(17), System.Globalization.CultureInfo.InvariantCulture)
 			> float.Parse(scrolled[0].Substring(17), System.Globalization.CultureInfo.InvariantCulture));
-		Assert.Contains("Title: Sprache", screens[2]);
-		Assert.Contains("LanguageBackButtonLabel: Zurück", screens[2]);
-		Assert.Contains("RaceButtonLabel: Rennen", screens[3]);
+		Assert.Contains("Title: Sprache", screens[3]);
+		Assert.Contains("LanguageBackButtonLabel: Zurück", screens[3]);
+		Assert.Contains("RaceButtonLabel: Rennen", screens[4]);
 		Assert.DoesNotContain("Exception", output);
 	}
 

@@ -120,6 +120,23 @@ public class ToolsJobTests
 		Assert.NotEqual(Line(states[0], "Swirler0"), Line(states[1], "Swirler0"));
 	}
 
+	// J24: the workshop scene publishes the remote storage's message.dat at its start: not while the storage (the
+	// folder beside the prefs) lacks it, and once a user puts it there, at the next start.
+	[Fact]
+	public void TheWorkshopSceneStartsByPublishingTheMessageFile()
+	{
+		string prefs = HostRun.NewPrefsFile();
+		string missing = HostRun.Run("frames 2\nstate\n", prefs, "Workshop");
+		Directory.CreateDirectory(Path.ChangeExtension(prefs, ".cloud"));
+		File.WriteAllText(Path.Combine(Path.ChangeExtension(prefs, ".cloud"), "message.dat"), "hello");
+		string held = HostRun.Run("frames 2\nstate\n", prefs, "Workshop");
+
+		Assert.Contains("eResult: k_EResultFileNotFound", missing);
+		Assert.Contains("workshop items: none", missing);
+		Assert.Contains("workshop items: 1 message.dat \"Title!\"", held);
+		Assert.DoesNotContain("eResult", held);
+	}
+
 	static string[] Pandas(string state) => state.Split('\n').Where(l => l.StartsWith("Panda") && l.Contains(": at")).ToArray();
 
 	// In a race: J23's location scenes (the Weapons War event, the fourth ticket, runs at Night, so its location
@@ -143,17 +160,19 @@ public class ToolsJobTests
 		Assert.Matches(@"CarTelemetry: Speed [1-9][0-9.]* \| Track 0\.[0-9]+", Between(output, 1));
 	}
 
-	// J23 in the dev panel: the numeric field steps and stops at its maximum; a carousel item eases the content to it.
+	// J23 in the dev panel: the numeric field steps and stops at its maximum, and a value typed past it is taken
+	// as the maximum; a carousel item eases the content to it.
 	[Fact]
 	public void NumericFieldStepsAndClampsAndTheCarouselSnaps()
 	{
 		string output = HostRun.Run(string.Join("\n", "frames 125", "hold Tab", "press S", "release Tab", "screen",
 			"click IncrementButton", "click IncrementButton", "click IncrementButton", "screen", "click DecrementButton", "screen",
-			"click CarouselItem2", "state", "seconds 1", "state", ""));
+			"click IntInputField", "type 9", "screen", "click CarouselItem2", "state", "seconds 1", "state", ""));
 
 		Assert.Contains("  Text: 3\n", Between(output, 1));
 		Assert.Contains("  Text: 5\n", Between(output, 2));
 		Assert.Contains("  Text: 4\n", Between(output, 3));
+		Assert.Contains("  Text: 5\n", Between(output, 4));
 		Assert.Contains("CarouselContent: x 422, target -128", States(output)[0]);
 		Assert.Matches("CarouselContent: x -11[89][.0-9]*, target -128", States(output)[1]);
 	}

@@ -1,10 +1,12 @@
-// Stand-in for the Steamworks platform service. No platform client runs here: the service is kept in memory.
+// Stand-in for the Steamworks platform service. No platform client runs here: the service is kept in memory (its remote
+// storage in a folder, see SteamRemoteStorage).
 // Asynchronous calls complete at once and their results wait for SteamAPI.RunCallbacks to hand them to the
 // CallResult bound to their handle. The game is not bought unless a test says so (see SteamApps).
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 
 [assembly: InternalsVisibleTo("Tests")]
+[assembly: InternalsVisibleTo("host")]
 
 namespace Steamworks
 {

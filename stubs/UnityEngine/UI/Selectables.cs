@@ -191,6 +191,8 @@ namespace UnityEngine.UI
         string txt = "";
         public ContentType contentType { get; set; }
         public Text textComponent { get; set; }
+        // Called with the text when an edit ends (the typed entry is done).
+        public UnityEvent<string> onEndEdit { get; set; } = new UnityEvent<string>();
 
         // The shown text follows.
         public string text
