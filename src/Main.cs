@@ -819,18 +819,33 @@ public static class Main
 		foreach (PlayerInfo info in running)
 			info.SetPlacing(++gNumFinished);
 
+		// The cup standings: each placed car scores one point per car it placed ahead of, plus one.
+		for (int i = 0; i < gNumPlayers; i++)
+		{
+			PlayerInfo info = gPlayerInfo[i];
+			info.prevScore = info.score;
+			if (info.Placing() > 0)
+				info.score += gNumPlayers + 1 - info.Placing();
+		}
+
 		mState = eGameState.Results;
 		raceResults = true;
 
 		PlayerInfo lead = gPlayerInfo[0];
 		RaceEvent.CurrentEventCompleted(lead.Placing(), lead.finishTime);
 
+		// The event is won at its last race by a human at the top of its standings.
+		RaceEvent.tEventDef def = RaceEvent.GetCurrentEventDef();
+		bool lastRace = Array.IndexOf(def.raceIDs, def.GetCurrentRaceID()) + 1 >= def.numBouts;
+		int top = 0;
+		for (int i = 0; i < gNumPlayers; i++)
+			top = Math.Max(top, gPlayerInfo[i].score);
 		bool finished = false;
 		bool won = false;
 		for (int i = 0; i < gNumHumans; i++)
 		{
 			finished |= gPlayerInfo[i].finishTime > 0.0f;
-			won |= gPlayerInfo[i].Placing() == 1;
+			won |= lastRace && top > 0 && gPlayerInfo[i].score == top;
 		}
 		if (finished)
 		{
@@ -849,7 +864,7 @@ public static class Main
 			}
 		}
 		if (won)
-			SaveManager.gameSave.AddCup(ccLevel, RaceEvent.GetCurrentEventDef().id);
+			SaveManager.gameSave.AddCup(ccLevel, def.id);
 		cPlayerProfile.SaveProfile();
 
 		for (int i = 0; i < gNumPlayers; i++)
