@@ -36,7 +36,7 @@ public static class GameUI
 			Screen(Main.eScreens.OptionsScreen, Options.Build(menu, lm, global), null),
 			Screen(Main.eScreens.RaceScreen, Hud.Build(menu, global), null),
 			Screen(Main.eScreens.EscapeScreen, Escape(menu, lm), "ResumeButton"),
-			Screen(Main.eScreens.ResultsScreen, Results(menu, lm), "CupStandingsButton"),
+			Screen(Main.eScreens.ResultsScreen, Results(menu, lm), null),
 		};
 		menu.screens[5] = Screen(Main.eScreens.RaceGarageScreen, menu.screens[4].panel, null);
 		Garages.UpgradeGarage(menu, lm);
@@ -202,18 +202,14 @@ public static class GameUI
 		for (int i = 0; i < 10; i++) menu.standings[i] = B.Text("Standing" + i, r);
 		menu.recordText = B.Text("RecordText", r);
 		lm.ReplayInstructionsText = B.Text("ReplayInstructions", r);
-		Button cup = Btn("CupStandingsButton", r, menu.ShowPostResults);
-		lm.CupStatndingsButtonText = Label(cup);
+		lm.CupStatndingsButtonText = Label(Btn("CupStandingsButton", r, menu.ShowPostResults));
 		menu.postResultsPanel = B.Ui("PostResultsPanel", p.transform, false);
 		Transform post = menu.postResultsPanel.transform;
 		lm.CupStandingsTitleText = B.Text("CupStandingsTitle", post);
 		menu.cupStandings = new Text[10];
 		for (int i = 0; i < 10; i++) menu.cupStandings[i] = B.Text("CupStanding" + i, post);
 		lm.ChampReplayInstructionsText = B.Text("ReplayInstructions", post);
-		Button next = Btn("NextRaceButton", post, menu.NextRace);
-		lm.NextRaceButtonText = Label(next);
-		// The standings button's second binding: the cup standings open with Next race selected.
-		cup.onClick.AddListener(next.Select);
+		lm.NextRaceButtonText = Label(Btn("NextRaceButton", post, menu.NextRace));
 		Btn("ResultsGarageButton", post, menu.OpenGarage, "GARAGE");
 		Btn("MenuButton", post, menu.GoToAttractOnResults, "MENU");
 		// The upgrade unlocked box (no handler of the first commit opens it).

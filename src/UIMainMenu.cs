@@ -224,6 +224,8 @@ public class UIMainMenu : MonoBehaviour
                 resultsPanel.SetActive(Main.raceResults);
                 postResultsPanel.SetActive(!Main.raceResults);
                 FillStandings();
+                // The shown panel's first button takes the selection (the standings come back after the garage).
+                StartCoroutine(SelectNextFrame(next, (Main.raceResults ? resultsPanel : postResultsPanel).GetComponentInChildren<Selectable>().gameObject));
                 break;
         }
 
@@ -315,6 +317,7 @@ public class UIMainMenu : MonoBehaviour
         Main.raceResults = false;
         resultsPanel.SetActive(false);
         postResultsPanel.SetActive(true);
+        events.SetSelectedGameObject(postResultsPanel.GetComponentInChildren<Selectable>().gameObject);
     }
 
     public void ResumeRace()

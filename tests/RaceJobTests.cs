@@ -62,13 +62,13 @@ public class RaceJobTests
 	}
 
 	// J3, J11: a cup runs its races in turn. The cosmic cup's first race ends as the player flies off its road
-	// (no barriers); Next race starts its second, whose cup standings add to the first's; then Next race leads
-	// back to attract.
+	// (no barriers); Next race (by keys, after a visit to the garage) starts its second, whose cup standings add
+	// to the first's; then Next race leads back to attract.
 	[Fact]
 	public void ACupRunsItsRacesInTurnAndItsStandingsAddUp()
 	{
-		const string Race = "seconds 2\nhold UpArrow\nhold LeftArrow\nseconds 13\nrelease UpArrow\nrelease LeftArrow\nclick CupStandingsButton\nscreen\n"
-			+ "click NextRaceButton\nframes 3\n";
+		const string Race = "seconds 2\nhold UpArrow\nhold LeftArrow\nseconds 13\nrelease UpArrow\nrelease LeftArrow\npress Return\nframes 2\nscreen\n"
+			+ "click ResultsGarageButton\nclick BackButton\nframes 2\npress Return\nframes 3\n";
 		string output = HostRun.Run(ToEvents + string.Concat(Enumerable.Repeat("press RightArrow\n", 6)) + "frames 5\npress Return\nframes 10\n" + Race + Race + "screen\n");
 		string[] screens = output.Split("> screen");
 		(int score, int gained)[] first = Cup(screens[1]), second = Cup(screens[2]);
