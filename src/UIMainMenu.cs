@@ -191,17 +191,14 @@ public class UIMainMenu : MonoBehaviour
         if (panel != null)
             panel.SetActive(true);
 
-        // The touch controls (if the scene has them): the start screen hides all but button A and the camera,
-        // a race shows them all, the other menus hide them all.
-        if (touchControls != null)
-        {
-            if (next == Main.eScreens.AttractScreen)
-                touchControls.HideInitControls();
-            else if (next == Main.eScreens.RaceScreen)
-                touchControls.ShowControls();
-            else
-                touchControls.HideControls();
-        }
+        // The touch controls: the start screen hides all but button A and the camera, a race shows them all,
+        // the other menus hide them all.
+        if (next == Main.eScreens.AttractScreen)
+            touchControls.HideInitControls();
+        else if (next == Main.eScreens.RaceScreen)
+            touchControls.ShowControls();
+        else
+            touchControls.HideControls();
 
         switch (next)
         {
