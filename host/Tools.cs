@@ -9,6 +9,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using UnityStandardAssets.ImageEffects;
 
@@ -26,15 +27,16 @@ public static class Tools
 				EngineHost.SetMousePosition(new Vector3(xy[0], xy[1], 0f));
 				return true;
 			case "type":
-				// Typed into the selected field, as the keys would, then the edit ends (Return).
-				InputField field = UnityEngine.EventSystems.EventSystem.current?.currentSelectedGameObject?.GetComponent<InputField>();
+				// Typed into the selected field, as the keys would, then the edit ends (Return, through the event system).
+				EventSystem events = EventSystem.current;
+				InputField field = events?.currentSelectedGameObject?.GetComponent<InputField>();
 				if (field == null)
 				{
 					o.WriteLine("no input field selected");
 					return true;
 				}
 				field.text = arg;
-				field.onEndEdit.Invoke(field.text);
+				ExecuteEvents.Execute(field.gameObject, new BaseEventData(events), ExecuteEvents.submitHandler);
 				EngineHost.Frame();
 				return true;
 			case "mouseclick":

@@ -158,18 +158,19 @@ public class ToolsJobTests
 		Assert.Matches(@"CarTelemetry: Speed [1-9][0-9.]* \| Track 0\.[0-9]+", Between(output, 1));
 	}
 
-	// J23 in the dev panel: the numeric field steps and stops at its maximum, and a value typed past it is taken
-	// as the maximum; a carousel item eases the content to it.
+	// J23 in the dev panel: the numeric field steps and stops at its maximum; an empty entry's exception is logged
+	// and the program goes on, and a value typed past the maximum is taken as it; a carousel item eases the content to it.
 	[Fact]
 	public void NumericFieldStepsAndClampsAndTheCarouselSnaps()
 	{
 		string output = HostRun.Run("frames 125\n" + HostRun.DevPanel + string.Join("\n", "screen",
 			"click IncrementButton", "click IncrementButton", "click IncrementButton", "screen", "click DecrementButton", "screen",
-			"click IntInputField", "type 9", "screen", "click CarouselItem2", "state", "seconds 1", "state", ""));
+			"click IntInputField", "type ", "type 9", "screen", "click CarouselItem2", "state", "seconds 1", "state", ""));
 
 		Assert.Contains("  Text: 3\n", Between(output, 1));
 		Assert.Contains("  Text: 5\n", Between(output, 2));
 		Assert.Contains("  Text: 4\n", Between(output, 3));
+		Assert.Single(Regex.Matches(output, "Exception: System.FormatException"));
 		Assert.Contains("  Text: 5\n", Between(output, 4));
 		Assert.Contains("CarouselContent: x 422, target -128", States(output)[0]);
 		Assert.Matches("CarouselContent: x -11[89][.0-9]*, target -128", States(output)[1]);

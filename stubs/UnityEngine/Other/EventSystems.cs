@@ -52,12 +52,17 @@ namespace UnityEngine.EventSystems
         public static EventFunction<IDeselectHandler> deselectHandler => (h, d) => h.OnDeselect(d);
         public static EventFunction<IPointerClickHandler> pointerClickHandler => (h, d) => h.OnPointerClick((PointerEventData)d);
 
-        // Calls the handler on every enabled component of the target that implements T; true if any did.
+        // Calls the handler on every enabled component of the target that implements T; true if any did. A
+        // handler's exception is logged and the others still run.
         public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
         {
             if (target == null || !target.activeInHierarchy) return false;
             var handlers = target.GetComponents<Component>().Where(c => c is T && (!(c is Behaviour b) || b.isActiveAndEnabled)).ToList();
-            foreach (var h in handlers) functor((T)(object)h, eventData);
+            foreach (var h in handlers)
+            {
+                try { functor((T)(object)h, eventData); }
+                catch (Exception e) { Debug.LogException(e); }
+            }
             return handlers.Count > 0;
         }
     }

@@ -184,7 +184,7 @@ namespace UnityEngine.UI
         }
     }
 
-    public class InputField : Selectable
+    public class InputField : Selectable, ISubmitHandler
     {
         public enum ContentType { Standard = 0, DecimalNumber = 3 }
 
@@ -200,6 +200,9 @@ namespace UnityEngine.UI
             get => txt;
             set { txt = value ?? ""; if (textComponent != null) textComponent.text = txt; }
         }
+
+        // Submit (Return) on the selected field ends its edit.
+        public void OnSubmit(BaseEventData eventData) => onEndEdit.Invoke(text);
     }
 
     public class ScrollRect : MonoBehaviour { }
