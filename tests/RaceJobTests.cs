@@ -51,7 +51,7 @@ public class RaceJobTests
 			if (Regex.IsMatch(p1, @"\d:\d\d\.\d\d"))
 				Assert.Contains("Record " + Regex.Match(p1, @"\d:\d\d\.\d\d").Value, results);
 
-			Assert.Contains("(director)", results);
+			Assert.Contains("(director: films ", results);
 			Assert.DoesNotContain("Standing0", hidden);
 			Assert.Contains("Standing0", shown);
 			// J3 by keys: Return on the standings, then on Next race; the drag race has one bout, so the next race is
@@ -87,16 +87,15 @@ public class RaceJobTests
 		.Select(m => (int.Parse(m.Groups[1].Value), int.Parse(m.Groups[2].Value))).ToArray();
 
 	// J9: the weapons cup lays pickups of its own kinds only (Missile, Shield, Ghost, Bomb, Minigun) on the road;
-	// driven through it the player's car picks a pickup up (its icon shows over the car), and the defence key (Z)
-	// sets it off: the car goes ghosted (or shielded).
+	// steered by the print to the lane of the nearest ghost or shield ahead, the player's car drives through it and
+	// picks it up (its icon shows over the car), and the defence key (Z) sets it off: the car goes ghosted (or shielded).
 	[Fact]
 	public void APickupDrivenThroughIsHeldAndUsed()
 	{
 		using (Player p = new Player())
 		{
 			p.Send(ToEvents + "press RightArrow\npress RightArrow\nframes 5\npress Return\nframes 10\nseconds 2\nhold UpArrow\n");
-			p.Drive(40f, "P1");
-			string held = p.Send("race");
+			string held = p.Drive(40f, "P1", Player.AimAt("Ghost|Shield"), view => Regex.IsMatch(view, @"P1 .* holds [^ ]*(ghost|shield)"));
 			string used = p.Send("press Z\nframes 2\nrace");
 			string[] kinds = Regex.Matches(p.Log.ToString(), @"on the road: ([^;]*);").SelectMany(m => m.Groups[1].Value.Split(", ", StringSplitOptions.RemoveEmptyEntries))
 				.Select(k => k.Split(' ')[0]).Distinct().ToArray();
@@ -174,29 +173,39 @@ public class RaceJobTests
 			return output.ToString();
 		}
 
-		// Steers the player's car until the race is over (or the time is up).
-		public void Drive(float seconds, string player)
+		// The lane of the nearest pickup of those kinds (a regex) ahead of player 1 in the race print; else the middle.
+		public static Func<string, float> AimAt(string kinds) => view => Regex.Matches(view, "(" + kinds + @") ahead (\d+\.\d) lane (-?\d+\.\d)")
+			.Select(m => (ahead: F(m.Groups[2].Value), lane: F(m.Groups[3].Value))).Where(p => p.ahead > 3f).OrderBy(p => p.ahead).Select(p => p.lane).FirstOrDefault();
+
+		static float F(string s) => float.Parse(s, CultureInfo.InvariantCulture);
+
+		// Steers the player's car towards the lane that aim reads from the race print (the middle of the road
+		// without one) until the race is over, or until done holds for the print, or the time is up; returns the
+		// last print.
+		public string Drive(float seconds, string player, Func<string, float> aim = null, Func<string, bool> done = null)
 		{
 			float last = float.NaN;
+			string view = "";
 			for (int step = 0; step < seconds * 10; step++)
 			{
-				string view = Send("race");
-				if (view.Contains(", Results,"))
-					return;
+				view = Send("race");
+				if (view.Contains(", Results,") || (done != null && done(view)))
+					return view;
 				Match m = Regex.Match(view, "  " + player + @" .* lane (-?\d+\.\d)");
 				if (!m.Success)
 				{
 					Send("frames 6");
 					continue;
 				}
-				float lane = float.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture);
+				float lane = F(m.Groups[1].Value);
 				float drift = float.IsNaN(last) ? 0f : (lane - last) / 0.1f;
 				last = lane;
-				float off = lane + 0.5f * drift;
+				float off = lane - (aim != null ? aim(view) : 0f) + 0.5f * drift;
 				int tap = Math.Min(6, (int)(Math.Abs(off) * 0.4f));
 				string key = off > 0 ? "RightArrow" : "LeftArrow";
 				Send(tap > 0 ? "hold " + key + "\nframes " + tap + "\nrelease " + key + "\nframes " + (6 - tap) : "frames 6");
 			}
+			return view;
 		}
 
 		public void Dispose()
