@@ -17,8 +17,9 @@ public static class Car
 		rb.angularDrag = 1f;
 		rb.useGravity = false; // mbRacer pulls the car towards the road itself
 		BoxCollider box = root.AddComponent<BoxCollider>();
-		box.size = new Vector3(2.2f, 1.2f, 4.2f);
-		box.center = new Vector3(0f, 0.9f, 0f);
+		// From the root, where the car's minigun bullets start, to the top of the body.
+		box.size = new Vector3(2.2f, 1.5f, 4.2f);
+		box.center = new Vector3(0f, 0.75f, 0f);
 		mbObservable obs = root.AddComponent<mbObservable>();
 		obs.mHasFirstPerson = true;
 		obs.mFirstPersonLocalPos = new Vector3(0f, 1.4f, 0.2f);

@@ -93,8 +93,10 @@ public static class Pickups
 		Rigidbody rb = root.AddComponent<Rigidbody>();
 		rb.isKinematic = true;
 		mbProjectile p = root.AddComponent<mbProjectile>();
+		// It turns at up to 10 radians a second: a circle of 30 units at its speed, inside the 50 units within which
+		// mbProjectile aims at the next road segment, so it can follow the road's segments.
 		p.moveSpeed = 300f;
-		p.rotationSpeed = 3f;
+		p.rotationSpeed = 10f;
 		p.maxLifeTime = 10f;
 		B.Add<ParticleSystem>("Trail", root.transform);
 	}

@@ -6,6 +6,7 @@
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 
 public static class Race
@@ -66,17 +67,19 @@ public static class Race
 		return names.Length > 0 ? ": films " + string.Join(" and ", names) : "";
 	}
 
-	// What the player sees of a car: its lane (left of the road's centre is positive), race place, start
-	// boost flames, the pickup icons over it and the roulette's icon while it turns, its shield bubble and ghost
-	// look, a knock from a missile, a skid or spin-out, and whether it is in the air.
+	// What the player sees of a car: its lane (left of the road's centre is positive; where it is now, as a
+	// pickup's, not the car's smoothed mLanePosition, which lags it by about half a second), race place, start
+	// boost flames, the pickup icons over it and the random pickup's roulette icon (while it turns and until the
+	// pickup it stopped on is granted), its shield bubble and ghost look, a knock from a missile, a skid or
+	// spin-out, and whether it is in the air.
 	static string Seen(mbRacer car)
 	{
 		string held = string.Join("+", new[] { "shield", "ghost", "missile", "minigun", "bomb" }.Where(n => B.Get<GameObject>(car, "references.iconRefs.frontIcons." + n + "Icon").activeSelf));
 		Transform shield = B.Get<Transform>(car, "shield");
-		mbRandomPickup roulette = Main.mGlobal.sceneReferences.randomPickupHandler;
-		bool[] turning = B.Get<bool[]>(roulette, "go");
-		Sprite shown = turning != null && car.playerIdx < turning.Length && turning[car.playerIdx] ? B.Get<Sprite[]>(roulette, "thisSprite")[car.playerIdx] : null;
-		return " lane " + F(car.mLanePosition) + " place " + car.racePos + (B.Get<GameObject>(car, "particles.startBoostParticles").activeSelf ? " boost" : "")
+		UnityEngine.UI.Image roulette = (UnityEngine.UI.Image)typeof(mbRandomPickup).GetMethod("ImageForPlayer", BindingFlags.NonPublic | BindingFlags.Instance)
+			.Invoke(Main.mGlobal.sceneReferences.randomPickupHandler, new object[] { car.playerIdx });
+		Sprite shown = roulette != null && roulette.gameObject.activeSelf ? roulette.sprite : null;
+		return " lane " + F(OnRoad(car.transform.position, B.Get<mbRoadSeg>(car, "mCurrentSeg")).lane) + " place " + car.racePos + (B.Get<GameObject>(car, "particles.startBoostParticles").activeSelf ? " boost" : "")
 			+ (held != "" ? " holds " + held : "") + (shown != null ? " roulette " + shown.name.Split('/').Last() : "")
 			+ (shield != null && shield.localScale.z > 0 ? " shielded" : "") + (car.gameObject.layer == Main.gGhostLayer ? " ghosted" : "")
 			+ (car.CheckHit() ? " hit" : "") + (B.Get<float>(car, "mSkidAmount") > 0 ? " skidding" : "") + (car.GetSkidState() ? " spun out" : "")

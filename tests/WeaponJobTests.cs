@@ -1,0 +1,197 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Text.RegularExpressions;
+using Xunit;
+
+/// J9, each weapon whose effect takes its own path in the game's code, through the host from the start. Player 1
+/// steers by the race print alone: to the lane of a pickup of the kind it wants, then to the lane of the car it
+/// aims at, and uses the weapon when that car is where the weapon reaches it.
+public class WeaponJobTests
+{
+	static readonly string ToEvents = HostRun.Menu("EventsScreen");
+	// The event so many places right on the events screen, started, the throttle held from the lights.
+	static string Race(int rights) => ToEvents + string.Concat(Enumerable.Repeat("press RightArrow\n", rights)) + "frames 5\npress Return\nframes 10\nseconds 2\nhold UpArrow\n";
+	const int WeaponsCup = 2, WeaponsDemo = 10;
+	// Track positions are parts of the road laid: 700 segments of 3.5.
+	const float Road = 2450f;
+	static readonly string[] offence = { "missile", "minigun", "bomb" }, defence = { "shield", "ghost" };
+
+	static Player.Racer Me(string view) => Player.Racers(view)[0];
+	static bool Holds(string view, string kind) => Regex.IsMatch(Me(view).Flags, @"holds \S*" + kind);
+	static int Count(string view, string what) => int.Parse(Regex.Match(view, what + @" (\d+)").Groups[1].Value);
+
+	// Drives through pickups of that kind until player 1 holds one (the roulette turns, for Random): it steers to the
+	// lane of the nearest ahead and lets the throttle go while that one is near and the car, still fast, not yet in
+	// its lane.
+	// A weapon held that would keep the kind out is used up first.
+	static string Take(Player p, string kind)
+	{
+		string want = kind.ToLowerInvariant();
+		string[] side = offence.Contains(want) ? offence : defence;
+		Func<string, float> aim = Player.AimAt(kind);
+		bool gas = true;
+		return p.Drive(60f, "P1", aim, v => Holds(v, want) || (want == "random" && Me(v).Flags.Contains(" roulette ")), v =>
+		{
+			if (want != "random" && side.Any(k => k != want && Holds(v, k)))
+				return side == offence ? "hold Space\nframes 6\nrelease Space" : "press Z\nframes 4";
+			bool near = Regex.Matches(v, kind + @" ahead (\d+\.\d)").Any(m => float.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture) is > 3f and < 80f);
+			if (gas == (near && Math.Abs(Me(v).Lane - aim(v)) > 1.5f && Me(v).Speed > 30f))
+			{
+				gas = !gas;
+				return (gas ? "hold" : "release") + " UpArrow\nframes 6";
+			}
+			return null;
+		});
+	}
+
+	// The nearest live racer ahead of player 1 (behind, with -1) and how far along the road.
+	static (Player.Racer car, float gap) Nearest(string view, int side = 1)
+	{
+		Player.Racer me = Me(view);
+		Player.Racer car = Player.Racers(view).Skip(1).Where(r => !r.Dead && side * (r.Track - me.Track) > 0)
+			.OrderBy(r => side * (r.Track - me.Track)).FirstOrDefault();
+		return (car, car == null ? float.MaxValue : side * (car.Track - me.Track) * Road);
+	}
+
+	// Player 1 keeps to the lane of the nearest car ahead (behind, with side -1) and lets the throttle go while a car
+	// comes to be that one (one passes from behind while none is near ahead; the one behind comes within range); it
+	// runs use with the car and whether it is within range (not nearer than a quarter of it: a missile starts 10
+	// ahead) and in line: player 1's lane, and the lane it heads for there (its drift over the time it takes to get
+	// there), within tolerance of the car's.
+	static string Hunt(Player p, int side, float range, float tolerance, Func<Player.Racer, bool, string> use, Func<string, bool> done)
+	{
+		bool gas = true;
+		float last = float.NaN;
+		return p.Drive(45f, "P1", v => (Nearest(v, side).gap < 3f * range ? Nearest(v, side).car : Nearest(v, -side).car ?? Nearest(v, side).car)?.Lane ?? 0f, done, v =>
+		{
+			Player.Racer me = Me(v);
+			var (car, gap) = Nearest(v, side);
+			float drift = float.IsNaN(last) ? 0f : (me.Lane - last) / 0.1f;
+			last = me.Lane;
+			bool wait = side > 0 ? gap > 3f * range && Nearest(v, -1).gap < 200f : gap > range && gap < 300f;
+			if (gas == wait)
+			{
+				gas = !gas;
+				return (gas ? "hold" : "release") + " UpArrow\nframes 6";
+			}
+			return use(car, gap > range / 4f && gap < range && Math.Abs(me.Lane + side * drift * gap / Math.Max(me.Speed, 1f) - car.Lane) < tolerance);
+		});
+	}
+
+	// A missile fired from behind a car follows the road to it and knocks it up (BlowUp): the car shows hit as the
+	// missile is gone.
+	[Fact]
+	public void AMissileFiredFromBehindKnocksTheCarAheadUp()
+	{
+		using (Player p = new Player())
+		{
+			p.Send(Race(WeaponsDemo));
+			Take(p, "Missile");
+			int flying = 0;
+			string view = Hunt(p, 1, 60f, 2f, (car, ready) => ready ? "press Space\nframes 4" : null, v =>
+			{
+				int now = Count(v, "missiles");
+				bool hit = now < flying && Player.Racers(v).Skip(1).Any(r => r.Flags.Contains(" hit"));
+				flying = now;
+				return hit;
+			});
+
+			Assert.Contains(Player.Racers(view).Skip(1), r => r.Flags.Contains(" hit"));
+			Assert.DoesNotContain("Exception", p.Log.ToString());
+		}
+	}
+
+	// Minigun bullets fired at a car close ahead slow it down: within the bullets' first second and a half (before
+	// the first would go back to the pool) fewer fly than a tenth of a second before, some taken out by the car,
+	// as the car loses speed (a hit takes a twentieth of it).
+	[Fact]
+	public void MinigunBulletsSlowTheCarAhead()
+	{
+		using (Player p = new Player())
+		{
+			p.Send(Race(WeaponsCup));
+			Take(p, "Minigun");
+			Player.Racer shot = null;
+			int tenths = 0, flying = 0;
+			bool slowed = false;
+			Hunt(p, 1, 20f, 2f, (car, ready) =>
+			{
+				if (shot != null || !ready) return null;
+				shot = car;
+				return "hold Space\nframes 1";
+			}, v =>
+			{
+				if (shot == null) return false;
+				Player.Racer car = Player.Racers(v)[shot.Index];
+				int now = Count(v, "bullets");
+				slowed = tenths > 0 && now < flying + 3 && car.Speed < 0.97f * shot.Speed;
+				flying = now;
+				shot = car;
+				return slowed || ++tenths > 14;
+			});
+
+			Assert.True(slowed);
+			Assert.DoesNotContain("Exception", p.Log.ToString());
+		}
+	}
+
+	// Player 1's shield knocks up a car it touches (BlowUp on the collision).
+	[Fact]
+	public void TheShieldKnocksUpACarItTouches()
+	{
+		using (Player p = new Player())
+		{
+			p.Send(Race(WeaponsDemo));
+			Take(p, "Shield");
+			Player.Racer close = null;
+			string view = p.Drive(30f, "P1", v => Closest(v).Lane, v =>
+			{
+				bool hit = Me(v).Flags.Contains(" shielded") && close != null && Player.Racers(v)[close.Index].Flags.Contains(" hit");
+				close = Math.Abs(Closest(v).Track - Me(v).Track) * Road < 6f ? Closest(v) : null;
+				return hit;
+			}, v => Holds(v, "shield") && Math.Abs(Closest(v).Track - Me(v).Track) * Road < 20f ? "press Z\nframes 4" : null);
+
+			Assert.Contains(" shielded", Me(view).Flags);
+			Assert.Contains(Player.Racers(view).Skip(1), r => r.Flags.Contains(" hit"));
+			Assert.DoesNotContain("Exception", p.Log.ToString());
+		}
+	}
+
+	static Player.Racer Closest(string view) => Player.Racers(view).Skip(1).Where(r => !r.Dead).OrderBy(r => Math.Abs(r.Track - Me(view).Track)).First();
+
+	// A random pickup turns its roulette over the pickup icons and grants the one it stops on, which works
+	// as that weapon does: a missile or bullets fly, the bombs are dropped, the shield or the ghost comes on.
+	[Fact]
+	public void ARandomPickupTurnsAndGrantsAWeaponThatWorks()
+	{
+		using (Player p = new Player())
+		{
+			p.Send(Race(WeaponsDemo));
+			string turning = Take(p, "Random");
+			string shown = null;
+			// Meanwhile it keeps to a lane with no random pickup in the next 150 units (another would turn it again).
+			string granted = p.Drive(10f, "P1", v => new[] { 0f, 6.4f, -6.4f }.FirstOrDefault(lane => !Regex.Matches(v, @"Random ahead (\d+\.\d) lane (-?\d+\.\d)")
+				.Any(m => float.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture) < 150f && Math.Abs(float.Parse(m.Groups[2].Value, CultureInfo.InvariantCulture) - lane) < 3f)), v =>
+			{
+				Match icon = Regex.Match(Me(v).Flags, @" roulette (\w+)");
+				shown = icon.Success ? icon.Groups[1].Value : shown;
+				return !icon.Success;
+			});
+			var (keys, works) = new System.Collections.Generic.Dictionary<string, (string, Func<string, bool>)>
+			{
+				["missile"] = ("press Space\nframes 10", v => Count(v, "missiles") > 0),
+				["minigun"] = ("hold Space\nframes 10\nrelease Space", v => Count(v, "bullets") > 0),
+				["bomb"] = ("press Space\nframes 2\npress Space\nframes 2\npress Space\nframes 4", v => !Holds(v, "bomb")),
+				["shield"] = ("press Z\nframes 10", v => Me(v).Flags.Contains(" shielded")),
+				["ghost"] = ("press Z\nframes 10", v => Me(v).Flags.Contains(" ghosted")),
+			}[shown];
+			string used = p.Send(keys + "\nrace");
+
+			Assert.Contains(" roulette ", Me(turning).Flags);
+			Assert.True(Holds(granted, shown), granted);
+			Assert.True(works(used), used);
+			Assert.DoesNotContain("Exception", p.Log.ToString());
+		}
+	}
+}
