@@ -111,32 +111,44 @@ public sealed class Player : IDisposable
 	// Steers the player's car towards the lane that aim reads from the race print (the middle of the road
 	// without one) until the race is over, or until done holds for the print, or the time is up; returns the
 	// last print. Where act gives commands for a print (a weapon fired, the throttle let go), they run instead
-	// of that tenth of a second's steering.
-	public string Drive(float seconds, string player, Func<string, float> aim = null, Func<string, bool> done = null, Func<string, string> act = null)
+	// of that tenth of a second's steering. With aim2, player 2 (pad 1, on the D-pad) is steered too.
+	public string Drive(float seconds, string player, Func<string, float> aim = null, Func<string, bool> done = null, Func<string, string> act = null,
+		Func<string, float> aim2 = null)
 	{
-		float last = float.NaN;
+		var steered = new[] { (player, aim ?? (v => 0f), ""), ("P2", aim2, "pad 1 ") }.Where(s => s.Item2 != null).ToArray();
+		float[] last = { float.NaN, float.NaN };
 		string view = "";
 		for (int step = 0; step < seconds * 10; step++)
 		{
 			view = Send("race");
 			if (view.Contains(", Results,") || (done != null && done(view)))
 				return view;
-			Match m = Regex.Match(view, "  " + player + @" .* lane (-?\d+\.\d)");
-			if (!m.Success)
+			// Each steered car taps its key for longer the further it is from its lane and the faster it drifts.
+			StringBuilder keys = new StringBuilder();
+			var taps = new (string key, int frames)[steered.Length];
+			for (int i = 0; i < steered.Length; i++)
 			{
-				Send("frames 6");
-				continue;
+				Match m = Regex.Match(view, "  " + steered[i].Item1 + @" .* lane (-?\d+\.\d)");
+				if (!m.Success) continue;
+				float lane = F(m.Groups[1].Value);
+				float drift = float.IsNaN(last[i]) ? 0f : (lane - last[i]) / 0.1f;
+				last[i] = lane;
+				float off = lane - steered[i].Item2(view) + 0.2f * drift;
+				taps[i] = (steered[i].Item3 + (off > 0 ? (i == 0 ? "RightArrow" : "DPadRight") : (i == 0 ? "LeftArrow" : "DPadLeft")), Math.Min(6, (int)Math.Round(Math.Abs(off))));
+				if (taps[i].frames > 0) keys.Append(Hold(taps[i].key, "hold"));
 			}
-			float lane = F(m.Groups[1].Value);
-			float drift = float.IsNaN(last) ? 0f : (lane - last) / 0.1f;
-			last = lane;
-			float off = lane - (aim != null ? aim(view) : 0f) + 0.2f * drift;
-			int tap = Math.Min(6, (int)Math.Round(Math.Abs(off)));
-			string key = off > 0 ? "RightArrow" : "LeftArrow";
-			Send(act?.Invoke(view) ?? (tap > 0 ? "hold " + key + "\nframes " + tap + "\nrelease " + key + "\nframes " + (6 - tap) : "frames 6"));
+			for (int frame = 1; frame <= 6; frame++)
+			{
+				keys.Append("frames 1\n");
+				foreach (var tap in taps.Where(t => t.frames == frame)) keys.Append(Hold(tap.key, "release"));
+			}
+			Send(act?.Invoke(view) ?? keys.ToString());
 		}
 		return view;
 	}
+
+	// "hold KEY" for a key, "pad 1 hold CONTROL" for a pad's control.
+	static string Hold(string key, string how) => key.StartsWith("pad ") ? key.Insert(6, how + " ") + "\n" : how + " " + key + "\n";
 
 	public void Dispose()
 	{

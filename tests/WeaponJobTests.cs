@@ -11,7 +11,7 @@ public class WeaponJobTests
 {
 	static readonly string ToEvents = HostRun.Menu("EventsScreen");
 	// The event so many places right on the events screen, started, the throttle held from the lights.
-	static string Race(int rights) => ToEvents + string.Concat(Enumerable.Repeat("press RightArrow\n", rights)) + "frames 5\npress Return\nframes 10\nseconds 2\nhold UpArrow\n";
+	static string Race(int rights, string toEvents = null) => (toEvents ?? ToEvents) + string.Concat(Enumerable.Repeat("press RightArrow\n", rights)) + "frames 5\npress Return\nframes 10\nseconds 2\nhold UpArrow\n";
 	const int WeaponsCup = 2, WeaponsDemo = 10;
 	// Track positions are parts of the road laid: 700 segments of 3.5.
 	const float Road = 2450f;
@@ -21,28 +21,35 @@ public class WeaponJobTests
 	static bool Holds(string view, string kind) => Regex.IsMatch(Me(view).Flags, @"holds \S*" + kind);
 	static int Count(string view, string what) => int.Parse(Regex.Match(view, what + @" (\d+)").Groups[1].Value);
 
-	// Drives through pickups of that kind until player 1 holds one (the roulette turns, for Random): it steers to the
-	// lane of the nearest ahead and lets the throttle go while that one is near and the car, still fast, not yet in
-	// its lane.
-	// A weapon held that would keep the kind out is used up first.
-	static string Take(Player p, string kind)
+	// Drives through pickups of that kind (or of the kinds through names, a regex) until player 1 holds one (the
+	// roulette turns, for Random): it steers to the lane of the nearest ahead and lets the throttle go while that one
+	// is near and the car, still fast, not yet in its lane. A weapon held that would keep the kind out is used up
+	// first. With aim2, player 2 is steered too.
+	static string Take(Player p, string kind, string through = null, Func<string, float> aim2 = null)
 	{
 		string want = kind.ToLowerInvariant();
+		through ??= kind;
 		string[] side = offence.Contains(want) ? offence : defence;
-		Func<string, float> aim = Player.AimAt(kind);
-		bool gas = true;
+		Func<string, float> aim = Player.AimAt(through);
+		bool gas = true, firing = false;
 		return p.Drive(60f, "P1", aim, v => Holds(v, want) || (want == "random" && Me(v).Flags.Contains(" roulette ")), v =>
 		{
-			if (want != "random" && side.Any(k => k != want && Holds(v, k)))
-				return side == offence ? "hold Space\nframes 6\nrelease Space" : "press Z\nframes 4";
-			bool near = Regex.Matches(v, kind + @" ahead (\d+\.\d)").Any(m => float.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture) is > 3f and < 80f);
+			// The minigun fires while the key is held (and the car steers on); a missile or bomb at each press.
+			if (firing != (side == offence && want != "minigun" && Holds(v, "minigun")))
+			{
+				firing = !firing;
+				return (firing ? "hold" : "release") + " Space\nframes 1";
+			}
+			if (want != "random" && side.Any(k => k != want && k != "minigun" && Holds(v, k)))
+				return side == offence ? "press Space\nframes 4" : "press Z\nframes 4";
+			bool near = Regex.Matches(v, through + @" ahead (\d+\.\d)").Any(m => float.Parse(m.Groups[1].Value, CultureInfo.InvariantCulture) is > 3f and < 80f);
 			if (gas == (near && Math.Abs(Me(v).Lane - aim(v)) > 1.5f && Me(v).Speed > 30f))
 			{
 				gas = !gas;
 				return (gas ? "hold" : "release") + " UpArrow\nframes 6";
 			}
 			return null;
-		});
+		}, aim2);
 	}
 
 	// The nearest live racer ahead of player 1 (behind, with -1) and how far along the road.
@@ -132,6 +139,37 @@ public class WeaponJobTests
 			});
 
 			Assert.True(slowed);
+			Assert.DoesNotContain("Exception", p.Log.ToString());
+		}
+	}
+
+	// A bomb dropped in front of a following car spins it out. Player 1 drives through random pickups until one
+	// grants bombs (the AI cars that would follow it are mostly gone by then); the follower is player 2 (a pad), kept
+	// in player 1's lane and from 10 to 40 behind it.
+	[Fact]
+	public void ABombDroppedSpinsOutAFollowingCar()
+	{
+		using (Player p = new Player())
+		{
+			p.Send(Race(WeaponsDemo, ToEvents.Replace("press Space\npress Return\n", "press Space\npad 1 Action1\npad 1 Action4\npress Return\n") + "press Return\nframes 5\n")
+				+ "pad 1 hold RightTrigger\n");
+			Func<string, float> follow = v => Me(v).Lane;
+			Take(p, "Bomb", "Random", follow);
+			bool gas = true;
+			string view = p.Drive(30f, "P1", null, v => Player.Racers(v)[1].Flags.Contains(" spun out"), v =>
+			{
+				Player.Racer me = Me(v), follower = Player.Racers(v)[1];
+				float gap = (me.Track - follower.Track) * Road;
+				if (gas != gap > 10f)
+				{
+					gas = !gas;
+					return "pad 1 " + (gas ? "hold" : "release") + " RightTrigger\nframes 6";
+				}
+				return Holds(v, "bomb") && gap < 40f && Math.Abs(follower.Lane - me.Lane) < 1.5f ? "press Space\nframes 4" : null;
+			}, follow);
+
+			Assert.Contains(" spun out", Player.Racers(view)[1].Flags);
+			Assert.DoesNotContain(" spun out", Me(view).Flags);
 			Assert.DoesNotContain("Exception", p.Log.ToString());
 		}
 	}
