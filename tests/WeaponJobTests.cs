@@ -70,7 +70,11 @@ public class WeaponJobTests
 	{
 		bool gas = true;
 		float last = float.NaN;
-		return p.Drive(45f, "P1", v => (Nearest(v, side).gap < 3f * range ? Nearest(v, side).car : Nearest(v, -side).car ?? Nearest(v, side).car)?.Lane ?? 0f, done, v =>
+		return p.Drive(45f, "P1", v =>
+		{
+			var (car, gap) = Nearest(v, side);
+			return ((gap < 3f * range ? car : Nearest(v, -side).car ?? car)?.Lane) ?? 0f;
+		}, done, v =>
 		{
 			Player.Racer me = Me(v);
 			var (car, gap) = Nearest(v, side);
@@ -110,8 +114,8 @@ public class WeaponJobTests
 	}
 
 	// Minigun bullets fired at a car close ahead slow it down: within the bullets' first second and a half (before
-	// the first would go back to the pool) fewer fly than a tenth of a second before, some taken out by the car,
-	// as the car loses speed (a hit takes a twentieth of it).
+	// the first would go back to the pool) fewer come into flight in a tenth of a second than the three fired in
+	// it, some taken out by the car, as the car loses speed (a hit takes a twentieth of it).
 	[Fact]
 	public void MinigunBulletsSlowTheCarAhead()
 	{
