@@ -142,6 +142,10 @@ public class mbChaseCam : MonoBehaviour {
 			mFarDist = nuObs.mFarLookDist;
 			mTargetObs = nuObs;
 		}
+		else
+		{
+			mTargetObs = null;
+		}
 
 		// Spectators get a random orbit angle and a random zoom for each new subject so
 		// consecutive shots differ.
@@ -441,7 +445,7 @@ public class mbChaseCam : MonoBehaviour {
 			{
 				// Velocity is only recorded on continuous frames so a cut does not produce a huge
 				// coasting speed.
-				mVelocity = camPos - posPrev;
+				mVelocity = raiseHead + camPos - posPrev;
 				mVelocity /= Time.deltaTime;
 			}
 		}
@@ -480,9 +484,8 @@ public class mbChaseCam : MonoBehaviour {
 		Vector3 worldUp = new Vector3();
 		Vector3 worldPos = new Vector3();
 
-		// Dereferences mTargetRacer before the null checks below, so first-person in VR needs a
-		// racer target.
-		if (Main.isVR && mTargetRacer.IsPlayerControlled () ) {
+		// Only a player's racer scales the camera for first person in VR.
+		if (Main.isVR && mTargetRacer != null && mTargetRacer.IsPlayerControlled () ) {
 			transform.localScale =  Vector3.one * FirstPeronVRScale;
 		}
 
@@ -525,9 +528,8 @@ public class mbChaseCam : MonoBehaviour {
 				{err = 0.5f;}
 			err *= kShakeFade;
 			worldPos += diff.normalized * err;
-			// Reads mTargetRacer.cam even though the branch above allows a null racer; non-racer
-			// targets fail here.
-			transform.position = worldPos + (transform.up * mTargetRacer.cam.FP_CameraHeight + transform.forward * mTargetRacer.cam.FP_CameraForward);
+			// Only a racer adds its own first-person camera height and forward offsets.
+			transform.position = worldPos + (mTargetRacer != null ? transform.up * mTargetRacer.cam.FP_CameraHeight + transform.forward * mTargetRacer.cam.FP_CameraForward : Vector3.zero);
 			
 			Quaternion orient = transform.rotation;
 			transform.LookAt(lookAtPosition, worldUp);

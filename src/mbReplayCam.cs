@@ -48,7 +48,7 @@ public class mbReplayCam : MonoBehaviour {
 	}
 	
 	//==========================================================
-	public void Start()
+	public void Awake()
 	{	
 		mMaxOrientChange = 1000f;
 		mCameraInertiaStrength = 2.2f;
@@ -94,8 +94,8 @@ public class mbReplayCam : MonoBehaviour {
 			NewShot(false);
 		}
 		// NewShot defers itself while game time is not yet positive, so a pending setup is retried
-		// every frame until it completes.
-		if( mDeferredShotSetup ) NewShot(mKeepSameSubject);
+		// every frame until it completes; until then the camera is left untouched.
+		if( mDeferredShotSetup ) { NewShot(mKeepSameSubject); if( mDeferredShotSetup ) return; }
 		
 		float deltaTime = Time.deltaTime;
 		// During replay at any speed other than 1, shot time stops advancing and the offset stops

@@ -151,4 +151,75 @@ public class RaceJobTests
 			Assert.DoesNotContain("Exception", p.Log.ToString());
 		}
 	}
+
+	// The cameras' rules that a run through the host does not reach: a racer here is a car prefab's (its scripts
+	// don't run, so it stands still).
+	static mbRacer StandingCar()
+	{
+		UnityEngine.EngineHost.Reset();
+		Prefabs.Register();
+		return UnityEngine.Resources.Load<UnityEngine.GameObject>("NewCars/Morris1").GetComponent<mbRacer>();
+	}
+
+	// J8: the chase camera seen in first person on a target that is no racer (an observable alone) follows it, also
+	// in VR; in VR a dying racer's frozen camera coasts on the racer's motion (here none), not down by its raised head.
+	[Fact]
+	public void TheChaseCameraFollowsATargetInFirstPersonAndCoastsOnItsMotion()
+	{
+		mbRacer car = StandingCar();
+		UnityEngine.GameObject go = new UnityEngine.GameObject("Cam");
+		go.AddComponent<UnityEngine.Camera>();
+		mbChaseCam chase = go.AddComponent<mbChaseCam>();
+		chase.mStarfield = new UnityEngine.GameObject("Starfield").transform;
+		chase.ExtraHeightOutView = 4f;
+		UnityEngine.GameObject target = new UnityEngine.GameObject("Target");
+		target.AddComponent<mbObservable>().mIsFirstPerson = true;
+		Main.mState = Main.eGameState.Play;
+		chase.SetTarget(target);
+		foreach (bool vr in new[] { false, true })
+		{
+			Main.isVR = vr;
+			Frames(5);
+			target.transform.position += new UnityEngine.Vector3(0f, 0f, 10f);
+			Frames(30);
+			Assert.True(UnityEngine.Vector3.Distance(target.transform.position, go.transform.position) < 1f, go.transform.position.ToString());
+		}
+
+		chase.SetTarget(car.gameObject);
+		chase.SpectatorMode();
+		Frames(30);
+		float y = go.transform.position.y;
+		B.Set(car, "mIsDead", true);
+		Frames(30);
+		B.Set(car, "mIsDead", false);
+		Main.isVR = false;
+		Main.mState = Main.eGameState.MENU;
+		Assert.InRange(go.transform.position.y, y - 1f, y + 1f);
+	}
+
+	// J2, J12: the director camera first switched on while a race runs cuts to a shot at once (its field of view),
+	// and gives the camera back its own field of view when switched off.
+	[Fact]
+	public void TheDirectorFirstSwitchedOnInARaceCutsToAShot()
+	{
+		Main.gPlayerInfo = new[] { new PlayerInfo { raceCar = StandingCar() } };
+		Main.gNumPlayers = 1;
+		Main.gGameTime = 1f;
+		UnityEngine.GameObject go = new UnityEngine.GameObject("Cam");
+		UnityEngine.Camera cam = go.AddComponent<UnityEngine.Camera>();
+		cam.fieldOfView = 60f;
+		mbReplayCam director = go.AddComponent<mbReplayCam>();
+		float shot = cam.fieldOfView;
+		director.enabled = false;
+		Main.gNumPlayers = 0;
+		Main.gGameTime = 0f;
+
+		Assert.Equal(70f, shot);
+		Assert.Equal(60f, cam.fieldOfView);
+	}
+
+	static void Frames(int n)
+	{
+		for (int i = 0; i < n; i++) UnityEngine.EngineHost.Frame();
+	}
 }
