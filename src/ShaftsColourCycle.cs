@@ -20,12 +20,13 @@ public class ShaftsColourCycle : MonoBehaviour {
 		if (colors == null || colors.Length < 2)
 		{
 			Debug.Log("Need to setup colors array in inspector");
+			return;
 		}
-		// Throws if colors is null or empty, even after the warning above is logged.
 		nextIndex = (currentIndex + 1) % colors.Length;
 	}
 
 	void Update () {
+		if (colors == null || colors.Length == 0) return;
 		timer += Time.deltaTime;
 		if (timer > changeColourTime) {
 			currentIndex = (currentIndex + 1) % colors.Length;

@@ -135,7 +135,7 @@ public class mbEyeManager : MonoBehaviour
                 lTarg.SetLookRotation(lDir, Vector3.up);
                 // Offset from the orbital is turned at most kEyeSpeed degrees per second, then
                 // clamped to mMaxEyeAngle.
-                Quaternion lOff = lEye.localRotation * mInvBaseOrient;
+                Quaternion lOff = mInvBaseOrient * lEye.localRotation;
                 lOff = Quaternion.RotateTowards(lOff, lTarg, kEyeSpeed * Time.deltaTime);
                 // Clamp delta between Eye and Orbital
                 float lDiffAngle;

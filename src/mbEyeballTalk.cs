@@ -143,14 +143,14 @@ public class mbEyeballTalk : MonoBehaviour {
 		mbEyeManager.AddPoi_All(pandaObj.transform);
 
 
-		// Tentacles are found by name, and their current x scale is stored as the full size.
+		// Tentacles are found by name in the new panda, and their current x scale is stored as the full size.
 		if(prefab == mPandaFreak.gameObject) {
 			mEyeStalk.Clear();
 			mEyeStalkScale.Clear();
 
-			mEyeStalk.Add(GameObject.Find("TentacleA").transform);
-			mEyeStalk.Add(GameObject.Find("TentacleB").transform);
-			mEyeStalk.Add(GameObject.Find("TentacleC").transform);
+			mEyeStalk.Add(System.Array.Find(pandaObj.GetComponentsInChildren<Transform>(), x => x.name == "TentacleA"));
+			mEyeStalk.Add(System.Array.Find(pandaObj.GetComponentsInChildren<Transform>(), x => x.name == "TentacleB"));
+			mEyeStalk.Add(System.Array.Find(pandaObj.GetComponentsInChildren<Transform>(), x => x.name == "TentacleC"));
 			foreach(var stalk in mEyeStalk) {
 				mEyeStalkScale.Add(stalk.localScale.x);
 			}

@@ -6,7 +6,7 @@ using UnityEngine.UI;
 using Xunit;
 
 // J19-J23 through the host (the "state" command prints what the screen print does not show), and the rules
-// of PerformanceSetup, GUIManager and mbIntInputField that a single run does not reach.
+// of PerformanceSetup, GUIManager, mbIntInputField and RealtimeReflection that a single run does not reach.
 [Collection("Engine")]
 public class ToolsJobTests
 {
@@ -92,13 +92,15 @@ public class ToolsJobTests
 
 	// J22 in its own scene: slides wrap both ways; three pandas drop (the first the freak) and rest on the floor;
 	// space adds one, T grows the tentacles, down takes the floor away and they fall; the eyes turn to a point of
-	// interest; the cursor and the click marker follow the mouse; the floor's reflection probe mirrors the camera;
-	// the swirlers drift (J20).
+	// interest (resting on it when it is within their reach); the cursor and the click marker follow the mouse; the
+	// floor's reflection probe mirrors the camera; the swirlers drift (J20). A freak dropped again (space after down)
+	// while the first one falls with its tentacles drawn in has its own tentacles drawn in and grown by T.
 	[Fact]
 	public void EyeballTalkSlidesPandasTentaclesFloorAndEyes()
 	{
 		string output = HostRun.Run(string.Join("\n", "frames 5", "screen", "press LeftArrow", "screen", "press RightArrow", "press RightArrow", "screen",
-			"seconds 1", "state", "press Space", "press T", "press DownArrow", "mouse 960 540", "mouseclick", "seconds 1", "state", ""), scene: "EyeballTalk");
+			"seconds 1", "state", "press Space", "press T", "press DownArrow", "mouse 960 540", "mouseclick", "seconds 1", "state",
+			"press T", "frames 20", "press Space", "state", "press T", "seconds 1", "state", ""), scene: "EyeballTalk");
 
 		Assert.Contains("Text: Eyeballs", Between(output, 1));
 		Assert.Contains("Text: Tentacles", Between(output, 2));
@@ -116,8 +118,27 @@ public class ToolsJobTests
 		Assert.Contains("Cursor: at (0, 150, -500)", states[1]);
 		Assert.Contains("ClickMarker: at (0, 150, 0)", states[1]);
 		Assert.Contains("FloorReflection: at (0, -149.9, -600)", states[1]);
-		Assert.Matches("eyes: on [^,]+, EyeL [0-9.]+ degrees off it", states[1]);
+		Assert.Matches(@"eyes: on [^,]+, EyeL 0(\.0\d)? degrees off it, EyeR 0(\.0\d)? degrees off it", states[1]);
 		Assert.NotEqual(Line(states[0], "Swirler0"), Line(states[1], "Swirler0"));
+		Assert.Equal(2, states[2].Split('\n').Count(l => l.StartsWith("TentacleA") && l.EndsWith("scale (0.03, 0.3, 0.03)")));
+		Assert.Contains("scale (3, 3, 3)", Line(states[3], "TentacleA"));
+	}
+
+	// J22 with the floor raised: the reflection probe is mirrored about the floor's height (plus its offset).
+	[Fact]
+	public void TheFloorReflectionMirrorsTheCameraAboutARaisedFloor()
+	{
+		GameObject cam = new GameObject("Cam") { tag = "MainCamera" };
+		cam.AddComponent<Camera>();
+		cam.transform.position = new Vector3(0f, 150f, -600f);
+		GameObject floor = new GameObject("Floor");
+		floor.transform.position = new Vector3(0f, 10f, 0f);
+		GameObject probe = new GameObject("FloorReflection");
+		probe.AddComponent<ReflectionProbe>();
+		probe.AddComponent<RealtimeReflection>().target = floor.transform;
+		EngineHost.Frame();
+
+		Assert.Equal(-129.9f, probe.transform.position.y, 3);
 	}
 
 	// J24: the workshop scene publishes the remote storage's message.dat at its start: not while the storage (the
