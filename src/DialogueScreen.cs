@@ -89,7 +89,7 @@ public class DialogueScreen : MonoBehaviour
             // speaker line replaces textToWrite, which drops any text gathered earlier in this
             // pass.
             string[] result = text.Split('%');
-            if (result.Length > 1)
+            if (result.Length > 2)
             {
                 // Display the text on screen!
                 characterName = result[1].ToString();

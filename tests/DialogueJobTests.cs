@@ -1,5 +1,10 @@
-// J17 and J24's demo state through the host. (J24's achievement unlock is in ToolsJobTests' dev panel test;
-// the workshop publish and the cloud copy are in LibsTests.)
+// J17 and J24's demo state through the host, and the story line rule that the shipped story does not reach.
+// (J24's achievement unlock is in ToolsJobTests' dev panel test; the workshop publish and the cloud copy are in LibsTests.)
+using System;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 
 [Collection("Engine")]
@@ -29,6 +34,37 @@ public class DialogueJobTests
 		Assert.DoesNotContain("How do I win?", screens[5]);
 		Assert.Contains("screens: CarSelectScreen", screens[6]);
 		Assert.DoesNotContain("Exception", output);
+	}
+
+	// J17: a story line with one percent sign (a figure in plain text) is written as it is; only "%Speaker%Text"
+	// names a speaker.
+	[Fact]
+	public void ALineWithAPercentSignIsPlainText()
+	{
+		EngineHost.Reset();
+		GameObject menu = new GameObject("Global");
+		menu.SetActive(false);
+		Main.mGlobal = menu.AddComponent<mbGlobal>();
+		Main.mGlobal.uiMainMenu = menu.AddComponent<UIMainMenu>();
+		Main.mGlobal.uiMainMenu.events = new GameObject("EventSystem").AddComponent<EventSystem>();
+		DialogueScreen screen = new GameObject("Dialogue").AddComponent<DialogueScreen>();
+		Text text = new GameObject("DialogueText").AddComponent<Text>();
+		B.Set(screen, "textRef", text);
+		B.Set(screen, "characterImage", new GameObject("Portrait").AddComponent<Image>());
+		B.Set(screen, "nameText", new GameObject("SpeakerName").AddComponent<Text>());
+		Button choice = new GameObject("ChoiceButton").AddComponent<Button>();
+		choice.gameObject.AddComponent<HorizontalLayoutGroup>();
+		new GameObject("ChoiceLabel").AddComponent<Text>().transform.SetParent(choice.transform);
+		B.Set(screen, "buttonPrefab", choice);
+		B.Set(screen, "buttonParent", new GameObject("Choices", typeof(RectTransform)).GetComponent<RectTransform>());
+		TextAsset story = (TextAsset)Activator.CreateInstance(typeof(TextAsset), BindingFlags.NonPublic | BindingFlags.Instance, null,
+			new object[] { "{\"inkVersion\":21,\"root\":[[\"^You keep 50% of the prize.\",\"\\n\",\"done\",null],\"done\",null],\"listDefs\":{}}" }, null);
+
+		screen.StartStory(story);
+		for (int i = 0; i < 60; i++)
+			EngineHost.Frame();
+
+		Assert.Equal("You keep 50% of the prize.\n", text.text);
 	}
 
 	// J24: the platform answers "not bought": the attract screen shows the demo label, the main menu the demo
