@@ -592,16 +592,18 @@ public static class RaceEvent
     }
 
     /// <summary>
-    /// Lists every event as unlocked, whatever its unlocked flag says.
+    /// Lists the events whose unlocked flag is set.
     /// </summary>
     private static void StatProfileData()
     {
         gNumUnlocked = 0;
         for (int evt = 0; evt < gEventState.Length; ++evt)
         {
-            gUnlockedEventIdx[gNumUnlocked] = evt;
-            ++gNumUnlocked;
-            
+            if (gEventState[evt].unlocked)
+            {
+                gUnlockedEventIdx[gNumUnlocked] = evt;
+                ++gNumUnlocked;
+            }
         }
         
     }

@@ -123,7 +123,7 @@ public class mbRaceEventSelector : MonoBehaviour,
         mSelectedIdx = 0;
 
         Debug.Log("Build Events, look for " + lastEvent);
-        for (int j = 0; j < RaceEvent.NumEvents(); j++) {
+        for (int j = 0; j < RaceEvent.NumUnlockedEvents(); j++) {
             string fileName = RaceEvent.UnlockedEventName(j);
 
             Object obj = Resources.Load("Tickets/Ticket", typeof(GameObject));

@@ -138,28 +138,32 @@ public class MenuJobTests
 		Assert.DoesNotContain("Exception", output);
 	}
 
-	// J7: a ticket per event with its name, the lock on the two locked events, the info text following
-	// left and right; submit on the second ticket starts the Sports race, and the events screen opens on it
-	// next time.
+	// J7, after a start that went as far as the events (the pre-race garage saved the profile, with no event
+	// chosen yet): a ticket per event with its name, a locked ticket for each of the two locked events, which the
+	// selection does not reach; the info text following left and right; submit on the second ticket starts the
+	// Sports race, and the events screen opens on it next time, with no tickets left over from the first time.
 	[Fact]
 	public void EventTicketsChooseTheRace()
 	{
-		string ToEvents = HostRun.Menu("EventsScreen", "CarSelectScreen") + "frames 25\n";
+		string ToEvents = HostRun.Menu("EventsScreen", "CarSelectScreen") + "frames 25\n", prefs = HostRun.NewPrefsFile();
+		HostRun.Run(ToCarSelect + ToEvents, prefs);
 		string output = HostRun.Run(ToCarSelect + ToEvents + "screen\n" + string.Concat(Enumerable.Repeat("press RightArrow\n", 11)) + "frames 30\nscreen\n"
-			+ string.Concat(Enumerable.Repeat("press LeftArrow\n", 10)) + "screen\npress Return\nframes 2\nscreen\n"
-			+ "press Escape\nclick QuitButton\n" + HostRun.Menu("CarSelectScreen", "AttractScreen") + ToEvents + "screen\n");
+			+ string.Concat(Enumerable.Repeat("press LeftArrow\n", 9)) + "screen\npress Return\nframes 2\nscreen\n"
+			+ "press Escape\nclick QuitButton\n" + HostRun.Menu("CarSelectScreen", "AttractScreen") + ToEvents + "screen\n", prefs);
 
 		string[] screens = output.Split("> screen");
 		Assert.Contains("Name: Banger Cup", screens[1]);
 		Assert.Contains("Name: Sports Cup", screens[1]);
 		Assert.DoesNotContain("LOCKED", screens[1]);
-		Assert.Contains("EventInfo: Random pacer", screens[2]);
-		Assert.Contains("Name: Crazy Stock", screens[2]);
-		Assert.Equal(2, screens[2].Split("LockText: LOCKED").Length - 1);
+		Assert.Contains("EventInfo: A taste of the weapons", screens[2]);
+		Assert.Contains("Name: Weapons Demo", screens[2]);
+		Assert.DoesNotContain("Crazy Stock", screens[2]);
+		Assert.Equal(2, screens[2].Split("Text: LOCKED").Length - 1);
 		Assert.Contains("EventInfo: A faster tiger", screens[3]);
 		Assert.StartsWith("screens: RaceScreen", screens[4].Trim());
 		Assert.Contains("Build Events, look for Sports", output);
 		Assert.Contains("EventInfo: A faster tiger", screens[5]);
+		Assert.DoesNotContain("LOCKED", screens[5]);
 		Assert.DoesNotContain("Exception", output);
 	}
 }
