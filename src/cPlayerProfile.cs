@@ -58,7 +58,8 @@ public class cPlayerProfile
 		prof.mLifetimeEarnings = 0;
 		prof.mMoney = 0;
 
-		prof.mEventStates = RaceEvent.GetProfileData();
+		// Empty states: SetCurrent then starts the events from their defaults.
+		prof.mEventStates = new RaceEvent.statesContainer { c = new RaceEvent.tEventState[0] };
 		prof.mPlayerName = new string[4];
 		prof.mPlayerName [0] = "P1";
 		prof.mPlayerName [1] = "P2";
@@ -137,9 +138,7 @@ public class cPlayerProfile
 	{
 		DeleteLocalSave ("SaveSlot1");
 		SteamCloudManager.Delete ("PlayerProfile");
-		// The new profile is not passed through SetCurrent, so RaceEvent keeps the event states of
-		// the deleted profile.
-		gCurrent = NewProfile ();
+		SetCurrent (NewProfile ());
 		Debug.Log (gCurrent);
 	}
 

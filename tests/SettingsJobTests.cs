@@ -111,6 +111,39 @@ public class SettingsJobTests
 		}
 	}
 
+	// J13: a deleted profile takes its event progress with it: the new profile starts the events afresh, and
+	// so does its save.
+	[Fact]
+	public void DeletingTheProfileStartsTheEventsAfresh()
+	{
+		string old = EngineHost.PlayerPrefsFile;
+		EngineHost.PlayerPrefsFile = HostRun.NewPrefsFile();
+		EngineHost.Reset();
+		try
+		{
+			GameObject global = new GameObject("Global");
+			global.SetActive(false);
+			Main.mGlobal = global.AddComponent<mbGlobal>();
+			Main.mGlobal.uiMainMenu = global.AddComponent<UIMainMenu>();
+			Main.mGlobal.uiMainMenu.mGarage = global.AddComponent<mbGarage>();
+			Main.mGlobal.uiMainMenu.mGarage.availableColours = new[] { Color.red, Color.blue };
+			RaceEvent.LoadProfileData(new RaceEvent.statesContainer { c = new RaceEvent.tEventState[0] });
+			RaceEvent.gEventState[1].numPlays = 2;
+
+			cPlayerProfile.DeleteProfile();
+			cPlayerProfile.SaveProfile();
+
+			Assert.All(RaceEvent.gEventState, e => Assert.Equal(0, e.numPlays));
+			Assert.DoesNotContain("\"numPlays\":2", PlayerPrefs.GetString("SaveSlot1"));
+		}
+		finally
+		{
+			File.Delete(EngineHost.PlayerPrefsFile);
+			EngineHost.PlayerPrefsFile = old;
+			EngineHost.Reset();
+		}
+	}
+
 	// J14: the cc buttons set the level and the toggles show that level's part of the save; a toggle adds
 	// to it or removes from it.
 	[Fact]
