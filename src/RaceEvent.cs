@@ -569,12 +569,15 @@ public static class RaceEvent
                  gEventDef[evtIdx].numBouts = rs.Length;
             }
             gEventDef[evtIdx].SetRace(rs);
-            // Copies event fields onto the race with the same index, which assumes at least as
-            // many races as events.
-            gRaces[evtIdx].alwaysUnlocked = defs.c[evtIdx].alwaysUnlocked;
-            gRaces[evtIdx].unlockedCar = defs.c[evtIdx].unlockedCar;
-            gRaces[evtIdx].unlockedUpgrades = defs.c[evtIdx].unlockedUpgrades;
-            gRaces[evtIdx].demo = defs.c[evtIdx].demo;
+            // Copies event fields onto the event's own races (the first i slots of rs are filled);
+            // a race in several events keeps the last event's fields.
+            for (int r = 0; r < i; ++r)
+            {
+                rs[r].alwaysUnlocked = defs.c[evtIdx].alwaysUnlocked;
+                rs[r].unlockedCar = defs.c[evtIdx].unlockedCar;
+                rs[r].unlockedUpgrades = defs.c[evtIdx].unlockedUpgrades;
+                rs[r].demo = defs.c[evtIdx].demo;
+            }
             // If several rules share an id, the last match is kept.
             foreach (tRaceRules raceRule in gRaceRules)
             {

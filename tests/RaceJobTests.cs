@@ -9,7 +9,8 @@ using Xunit;
 
 /// J8-J12 through the host, from the start, on typed input. The keyboard player drives as one watching the
 /// road would: every tenth of a second it reads its car's lane from the race print and steers back towards
-/// the middle of the road (longer key taps the further out and the faster it drifts).
+/// the middle of the road (longer key taps the further out and the faster it drifts). And the rule of the race
+/// tables' loading that the shipped tables don't show.
 public class RaceJobTests
 {
 	// Start, main menu, the career story, car select (the keyboard joins and is ready), the garage: events.
@@ -149,6 +150,36 @@ public class RaceJobTests
 			Assert.NotEqual("0", hud[0].Groups[2].Value);
 			Assert.NotEqual(hud[0].Groups[3].Value, hud[1].Groups[3].Value);
 			Assert.DoesNotContain("Exception", p.Log.ToString());
+		}
+	}
+
+	// J11: an event's unlocks go onto its own races, found by their ids, so the race it runs gives them.
+	[Fact]
+	public void AnEventsUnlocksGoOntoTheRacesItLists()
+	{
+		string dir = Path.Combine(Path.GetTempPath(), "races-" + Guid.NewGuid().ToString("N")), old = UnityEngine.EngineHost.ResourcesDir;
+		Directory.CreateDirectory(dir);
+		File.WriteAllText(Path.Combine(dir, "RaceRules.json"), "{\"c\":[{\"id\":0}]}");
+		File.WriteAllText(Path.Combine(dir, "PacerTypes.json"), "{\"c\":[{\"id\":0,\"pacerType\":0}]}");
+		File.WriteAllText(Path.Combine(dir, "Races.json"), "{\"c\":[{\"id\":5},{\"id\":7}]}");
+		File.WriteAllText(Path.Combine(dir, "RaceEvents.json"),
+			"{\"c\":[{\"id\":\"A\",\"raceIDs\":[7],\"unlockedCar\":\"Jaguar\"},{\"id\":\"B\",\"raceIDs\":[5],\"unlockedCar\":\"Triumph\"}]}");
+		var initialised = typeof(RaceEvent).GetField("gModuleInitialised", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+		UnityEngine.EngineHost.ResourcesDir = dir;
+		UnityEngine.EngineHost.Reset();
+		initialised.SetValue(null, false);
+		try
+		{
+			RaceEvent.InitialiseModule();
+			Assert.Equal("Jaguar", RaceEvent.GetDefById(0).GetCurrentRace().unlockedCar);
+			Assert.Equal("Triumph", RaceEvent.GetDefById(1).GetCurrentRace().unlockedCar);
+		}
+		finally
+		{
+			UnityEngine.EngineHost.ResourcesDir = old;
+			UnityEngine.EngineHost.Reset();
+			initialised.SetValue(null, false);
+			Directory.Delete(dir, true);
 		}
 	}
 }
