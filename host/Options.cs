@@ -91,7 +91,8 @@ public static class Options
 		lm.padChangeViewText = new[] { B.Text("PadChangeView", c) };
 		o.controls.backBtn = GameUI.Btn("ControlsBackButton", c, o.BackButton);
 
-		// Language: the list of the languages that have texts (a click switches) and the dropdown.
+		// Language: the list of the languages that have texts (a click switches) and the dropdown (LanguageManager
+		// gives it its options).
 		o.langPanel = Screen("LanguagePanel", t);
 		Transform l = o.langPanel.transform;
 		lm.LanguageDropTitleText = new[] { B.Text("Title", l) };
@@ -111,8 +112,6 @@ public static class Options
 		}
 		Dropdown drop = B.Ui("LanguageDropdown", l).AddComponent<Dropdown>();
 		drop.captionText = B.Text("LanguageDropdownLabel", drop.transform);
-		drop.AddOptions(new System.Collections.Generic.List<string>(langs));
-		drop.value = System.Array.IndexOf(langs, Language.CurrentLanguage().ToString());
 		drop.onValueChanged.AddListener(lm.ChangeLanguage);
 		lm.languageDrop = drop;
 		o.lang.backBtn = GameUI.Btn("LanguageBackButton", l, () => o.SetSelectedScreen(o.graphicsPanel));

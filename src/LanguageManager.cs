@@ -420,6 +420,8 @@ public class LanguageManager : MonoBehaviour {
                 }
             }
         }
+        languageDrop.AddOptions(langList);
+        languageDrop.value = languageIndex;
         // This runs after the current language is known, so the first fill of labels uses that
         // language.
         Setup();

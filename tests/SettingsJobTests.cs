@@ -207,24 +207,26 @@ public class SettingsJobTests
 		Assert.DoesNotContain("Exception", first + second);
 	}
 
-	// J16: the labels come from the language tables (unescaped); the language list scrolls to the item selected;
-	// choosing the other language changes the labels at once, on the open screen and the others.
+	// J16: the labels come from the language tables (unescaped); the dropdown lists the languages by name, on the
+	// current one; the language list scrolls to the item selected; choosing the other language changes the labels
+	// at once, on the open screen and the others.
 	[Fact]
 	public void ChoosingTheOtherLanguageChangesTheLabelsAtOnce()
 	{
-		string output = HostRun.Run("frames 125\npress Return\nscreen\nclick OptionsButton\nscreen\nclick LanguageButton\nframes 60\nsettings\n"
+		string output = HostRun.Run("frames 125\npress Return\nscreen\nclick OptionsButton\nscreen\nclick LanguageButton\nframes 60\nscreen\nsettings\n"
 			+ "press DownArrow\nsettings\nclick Language_DE\nscreen\npress C\nscreen\n");
 
 		string[] screens = output.Split("> screen");
 		Assert.Contains("RaceButtonLabel: Race", screens[1]);
 		Assert.Contains("Title: Show racers' names", screens[2]);   // stored as &apos; in the table
+		Assert.Contains("LanguageDropdownLabel: English\n", screens[3]);
 		string[] scrolled = output.Split('\n').Where(l => l.StartsWith("language list: y ")).ToArray();
 		Assert.Equal(2, scrolled.Length);
 		Assert.True(float.Parse(scrolled[1].Substring(17), System.Globalization.CultureInfo.InvariantCulture)
 			> float.Parse(scrolled[0].Substring(17), System.Globalization.CultureInfo.InvariantCulture));
-		Assert.Contains("Title: Sprache", screens[3]);
-		Assert.Contains("LanguageBackButtonLabel: Zurück", screens[3]);
-		Assert.Contains("RaceButtonLabel: Rennen", screens[4]);
+		Assert.Contains("Title: Sprache", screens[4]);
+		Assert.Contains("LanguageBackButtonLabel: Zurück", screens[4]);
+		Assert.Contains("RaceButtonLabel: Rennen", screens[5]);
 		Assert.DoesNotContain("Exception", output);
 	}
 
