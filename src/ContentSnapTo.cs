@@ -15,7 +15,7 @@ public class ContentSnapTo : MonoBehaviour, IBeginDragHandler, IPointerClickHand
 	}
 	
 	public void ForceSnap () {
-		snapToPos = false;
+		snapToPos = true;
     }
 
     void Start () {

@@ -22,7 +22,7 @@ public class PlayerInfo
     /// Encoding: -1 means no result yet, values of 5 and above store placing + 5, and values below
     /// 5 are treated as having no placing.
     /// </summary>
-    private int result;
+    private int result = -1;
     public float finishTime;
 
     public float pacerSequenceVal;

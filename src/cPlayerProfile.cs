@@ -72,9 +72,9 @@ public class cPlayerProfile
 		foreach (Main.tCarPrefab item in Main.gCarList) 
 		{
 			prof.carUpgrades.Add(new cPlayerProfile.Upgrades());
-			// Random.Range with int bounds excludes the upper bound, so with the extra -1 the last
-			// available colour is never picked for a new profile.
-			prof.carUpgrades[prof.carUpgrades.Count - 1].selectedColour = Random.Range (0, Main.mGlobal.uiMainMenu.mGarage.availableColours.Length - 1);
+			// Random.Range with int bounds excludes the upper bound, so any available colour can be
+			// picked for a new profile.
+			prof.carUpgrades[prof.carUpgrades.Count - 1].selectedColour = Random.Range (0, Main.mGlobal.uiMainMenu.mGarage.availableColours.Length);
 		}
 
 		return prof;

@@ -223,7 +223,7 @@ public class mbGarageNew : MonoBehaviour {
         break;
 
         case UpgradeScreen.OffensiveWeapons:
-          tabName = Language.Get("CHASSIS");
+          tabName = Language.Get("OFFENSIVE");
           newList.AddRange(offensiveUpgrades);
         break;
         case UpgradeScreen.DefensiveWeapons:
