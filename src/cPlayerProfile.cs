@@ -58,7 +58,8 @@ public class cPlayerProfile
 		prof.mLifetimeEarnings = 0;
 		prof.mMoney = 0;
 
-		prof.mEventStates = RaceEvent.GetProfileData();
+		// Empty states: SetCurrent then starts the events from their defaults.
+		prof.mEventStates = new RaceEvent.statesContainer { c = new RaceEvent.tEventState[0] };
 		prof.mPlayerName = new string[4];
 		prof.mPlayerName [0] = "P1";
 		prof.mPlayerName [1] = "P2";
@@ -71,9 +72,9 @@ public class cPlayerProfile
 		foreach (Main.tCarPrefab item in Main.gCarList) 
 		{
 			prof.carUpgrades.Add(new cPlayerProfile.Upgrades());
-			// Random.Range with int bounds excludes the upper bound, so with the extra -1 the last
-			// available colour is never picked for a new profile.
-			prof.carUpgrades[prof.carUpgrades.Count - 1].selectedColour = Random.Range (0, Main.mGlobal.uiMainMenu.mGarage.availableColours.Length - 1);
+			// Random.Range with int bounds excludes the upper bound, so any available colour can be
+			// picked for a new profile.
+			prof.carUpgrades[prof.carUpgrades.Count - 1].selectedColour = Random.Range (0, Main.mGlobal.uiMainMenu.mGarage.availableColours.Length);
 		}
 
 		return prof;
@@ -137,9 +138,7 @@ public class cPlayerProfile
 	{
 		DeleteLocalSave ("SaveSlot1");
 		SteamCloudManager.Delete ("PlayerProfile");
-		// The new profile is not passed through SetCurrent, so RaceEvent keeps the event states of
-		// the deleted profile.
-		gCurrent = NewProfile ();
+		SetCurrent (NewProfile ());
 		Debug.Log (gCurrent);
 	}
 

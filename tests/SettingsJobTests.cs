@@ -111,6 +111,39 @@ public class SettingsJobTests
 		}
 	}
 
+	// J13: a deleted profile takes its event progress with it: the new profile starts the events afresh, and
+	// so does its save.
+	[Fact]
+	public void DeletingTheProfileStartsTheEventsAfresh()
+	{
+		string old = EngineHost.PlayerPrefsFile;
+		EngineHost.PlayerPrefsFile = HostRun.NewPrefsFile();
+		EngineHost.Reset();
+		try
+		{
+			GameObject global = new GameObject("Global");
+			global.SetActive(false);
+			Main.mGlobal = global.AddComponent<mbGlobal>();
+			Main.mGlobal.uiMainMenu = global.AddComponent<UIMainMenu>();
+			Main.mGlobal.uiMainMenu.mGarage = global.AddComponent<mbGarage>();
+			Main.mGlobal.uiMainMenu.mGarage.availableColours = new[] { Color.red, Color.blue };
+			RaceEvent.LoadProfileData(new RaceEvent.statesContainer { c = new RaceEvent.tEventState[0] });
+			RaceEvent.gEventState[1].numPlays = 2;
+
+			cPlayerProfile.DeleteProfile();
+			cPlayerProfile.SaveProfile();
+
+			Assert.All(RaceEvent.gEventState, e => Assert.Equal(0, e.numPlays));
+			Assert.DoesNotContain("\"numPlays\":2", PlayerPrefs.GetString("SaveSlot1"));
+		}
+		finally
+		{
+			File.Delete(EngineHost.PlayerPrefsFile);
+			EngineHost.PlayerPrefsFile = old;
+			EngineHost.Reset();
+		}
+	}
+
 	// J14: the cc buttons set the level and the toggles show that level's part of the save; a toggle adds
 	// to it or removes from it.
 	[Fact]
@@ -174,24 +207,26 @@ public class SettingsJobTests
 		Assert.DoesNotContain("Exception", first + second);
 	}
 
-	// J16: the labels come from the language tables (unescaped); the language list scrolls to the item selected;
-	// choosing the other language changes the labels at once, on the open screen and the others.
+	// J16: the labels come from the language tables (unescaped); the dropdown lists the languages by name, on the
+	// current one; the language list scrolls to the item selected; choosing the other language changes the labels
+	// at once, on the open screen and the others.
 	[Fact]
 	public void ChoosingTheOtherLanguageChangesTheLabelsAtOnce()
 	{
-		string output = HostRun.Run("frames 125\npress Return\nscreen\nclick OptionsButton\nscreen\nclick LanguageButton\nframes 60\nsettings\n"
+		string output = HostRun.Run("frames 125\npress Return\nscreen\nclick OptionsButton\nscreen\nclick LanguageButton\nframes 60\nscreen\nsettings\n"
 			+ "press DownArrow\nsettings\nclick Language_DE\nscreen\npress C\nscreen\n");
 
 		string[] screens = output.Split("> screen");
 		Assert.Contains("RaceButtonLabel: Race", screens[1]);
 		Assert.Contains("Title: Show racers' names", screens[2]);   // stored as &apos; in the table
+		Assert.Contains("LanguageDropdownLabel: English\n", screens[3]);
 		string[] scrolled = output.Split('\n').Where(l => l.StartsWith("language list: y ")).ToArray();
 		Assert.Equal(2, scrolled.Length);
 		Assert.True(float.Parse(scrolled[1].Substring(17), System.Globalization.CultureInfo.InvariantCulture)
 			> float.Parse(scrolled[0].Substring(17), System.Globalization.CultureInfo.InvariantCulture));
-		Assert.Contains("Title: Sprache", screens[3]);
-		Assert.Contains("LanguageBackButtonLabel: Zurück", screens[3]);
-		Assert.Contains("RaceButtonLabel: Rennen", screens[4]);
+		Assert.Contains("Title: Sprache", screens[4]);
+		Assert.Contains("LanguageBackButtonLabel: Zurück", screens[4]);
+		Assert.Contains("RaceButtonLabel: Rennen", screens[5]);
 		Assert.DoesNotContain("Exception", output);
 	}
 
