@@ -20,6 +20,6 @@ public class Looper : iRibbonProvider
 			// Turning around the object's vertical axis creates the natural looping back
 		Quaternion rotQ = Quaternion.AngleAxis( angularDelta, inOrient * Vector3.up );
 		// Turning about the local up axis keeps the path on a circle of radius mRadius.
-		outOrient = inOrient * rotQ;
+		outOrient = rotQ * inOrient;
 	}
 }

@@ -102,10 +102,10 @@ public class cSimpleTransmission
 
 		// Calculate how much torque the engine is generating.
 		float torque = mEngine.GetOutput() * GetClutch()/mGearRatio;
-		// Boosts torque that opposes the gear direction, scaled by gear: in first gear (0) it is
-		// 0.75 times, in gear 3 it is 9.75 times.
+		// Boosts torque that opposes the gear direction, scaled by gear: in first gear (0) and in
+		// reverse it is 0.75 times, in gear 3 it is 9.75 times.
 		if(Mathf.Sign(torque) != Mathf.Sign(mGearRatio))
-			torque *= 3.0f*(mGear + 0.25f);
+			torque *= 3.0f*(Mathf.Max(mGear, 0) + 0.25f);
 
 		// Apply the torque to each of the drive wheels. (The input torque is proportional to the
 		// number of wheels).

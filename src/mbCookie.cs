@@ -75,8 +75,8 @@ public class mbCookie : MonoBehaviour
 
         newPos *= kOffset;
         newPos = trackOrient * newPos;
-        // The centre is scaled by 0.9 after orientation, so the offset itself is not scaled.
-        newPos += trackCenter * 0.9f;
+        // The offset is added to the track centre at 0.9 along the road.
+        newPos += trackCenter;
 
         transform.position = newPos;
         gameObject.SetActive(true);

@@ -801,7 +801,7 @@ public class mbRoadGen : MonoBehaviour
 			return;
 		}
 		// Recording stops silently at kMaxFrames except for a log line.
-		if( gNumFrames >= kMaxFrames ) {
+		if( nuFrame.mSegIdx >= kMaxFrames ) {
 			Debug.Log( "kMaxFrames limit hit in mbRoadGen replay recording" );
 			return;
 		}

@@ -3,8 +3,10 @@ using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using System.Text.RegularExpressions;
+using UnityEngine;
 using Xunit;
 
 /// J8-J12 through the host, from the start, on typed input. The keyboard player drives as one watching the
@@ -150,5 +152,83 @@ public class RaceJobTests
 			Assert.NotEqual(hud[0].Groups[3].Value, hud[1].Groups[3].Value);
 			Assert.DoesNotContain("Exception", p.Log.ToString());
 		}
+	}
+
+	// J8, J12: the road, the pacer's ribbon and cookies, and the gearbox, called directly where no race reaches them.
+
+	// A looping ribbon turns about its own up, whatever its pitch or roll, so its up stays where it was.
+	[Fact]
+	public void TheLooperTurnsAboutItsOwnUp()
+	{
+		Quaternion tilted = Quaternion.Euler(30f, 0f, 20f);
+		new Looper().IncrementPos(10f, Vector3.zero, tilted, out Vector3 pos, out Quaternion turned);
+		Assert.True((turned * Vector3.up - tilted * Vector3.up).magnitude < 0.001f);
+	}
+
+	// A cookie respawns 300 from the road's centre at 0.9 along it, far from the world's origin too.
+	[Fact]
+	public void ACookieRespawnsBesideTheRoad()
+	{
+		EngineHost.Reset();
+		mbRoadGen road = B.Go("Road", null, false).AddComponent<mbRoadGen>();
+		mbRoadSeg[] segs = new mbRoadSeg[700];
+		segs[0] = B.Add<mbRoadSeg>("Seg");
+		segs[0].mPos = new Vector3(1000f, 0f, 5000f);
+		segs[0].mOrient = Quaternion.identity;
+		B.Set(road, "mSegs", segs);
+		Main.mRoad = road;
+		mbCookie cookie = B.Add<mbCookie>("Cookie");
+		cookie.Respawn();
+		Main.mRoad = null;
+
+		Assert.Equal(300f, Vector3.Distance(cookie.transform.position, segs[0].mPos), 2);
+	}
+
+	// Reversing, the throttle drives the car back and engine braking (revs above the throttle's) holds it, as in a
+	// forward gear.
+	[Fact]
+	public void EngineBrakingInReverseHoldsTheCarBack()
+	{
+		cSimpleEngine engine = new cSimpleEngine();
+		engine.Init(1f, 1f);
+		engine.SetBoostLevel(1f);
+		cSimpleWheel wheel = new cSimpleWheel();
+		B.Set(wheel, "mAxleRotSpd", -100f);
+		cSimpleTransmission gearbox = new cSimpleTransmission();
+		gearbox.Init(engine, 7);
+		gearbox.AddDriveWheel(wheel);
+		gearbox.SetClutch(1f);
+		gearbox.SetReverse(true);
+		float[] torque = new[] { 1f, 0f }.Select(throttle =>
+		{
+			engine.FixedUpdate(throttle);
+			gearbox.FixedUpdate();
+			return wheel.GetTorque();
+		}).ToArray();
+
+		Assert.True(torque[0] < 0f && torque[1] > 0f, string.Join(", ", torque));
+	}
+
+	// The road's replay record takes each frame at its segment index: one past its size is dropped (with a log
+	// line), and a restart (index 0) rewinds it.
+	[Fact]
+	public void TheRoadRecordDropsAFramePastItsSizeAndRestarts()
+	{
+		EngineHost.Reset();
+		mbReplayable.InitModule(1, 1f);
+		mbReplayable.GatherReplayables();
+		B.Add<mbReplayable>("Car").Register();
+		mbReplayable.BeginRecording();
+		mbRoadGen road = B.Go("Road", null, false).AddComponent<mbRoadGen>();
+		MethodInfo add = typeof(mbRoadGen).GetMethod("ReplayAddFrame", BindingFlags.NonPublic | BindingFlags.Instance);
+		object frame = Activator.CreateInstance(add.GetParameters()[0].ParameterType);
+		foreach (int index in new[] { 9000, 0 })
+		{
+			frame.GetType().GetField("mSegIdx").SetValue(frame, index);
+			add.Invoke(road, new[] { frame });
+		}
+		mbReplayable.EndRecording();
+
+		Assert.Equal(1, B.Get<int>(road, "gNumFrames"));
 	}
 }
