@@ -613,7 +613,7 @@ public class mbRacer : MonoBehaviour
 		UpdateAfterburners();
 		UpdatePickups();
 
-		if (IsPlayerControlled() && ammo > 0) {
+		if (IsPlayerControlled()) {
 			UpdateMinigun();
 		}
 	}

@@ -119,12 +119,14 @@ public class mbRandomPickup : MonoBehaviour {
     /// <summary>
     /// Waits two seconds after the spin stops, then grants the item whose ID was last shown, so the
     /// reward always matches the icon the player saw. The icon is hidden only once the item has
-    /// been granted.
+    /// been granted, and not while a new spin shows it.
     /// </summary>
     System.Collections.IEnumerator GiveReward(int player) {
+        int shownID = pickupID[player];
         yield return new WaitForSeconds(2);
-        Main.gPlayerInfo[player].raceCar.FindPickup(NameFromID(pickupID[player]), true);
-        ImageForPlayer(player).gameObject.SetActive(false);
+        Main.gPlayerInfo[player].raceCar.FindPickup(NameFromID(shownID), true);
+        if (!go[player])
+            ImageForPlayer(player).gameObject.SetActive(false);
     }
 
     public void Trigger (int player) {

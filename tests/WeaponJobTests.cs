@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
+using UnityEngine;
 using Xunit;
 
 /// J9, each weapon whose effect takes its own path in the game's code, through the host from the start. Player 1
@@ -141,8 +142,11 @@ public class WeaponJobTests
 				shot = car;
 				return slowed || ++tenths > 14;
 			});
+			// The key still held, the last rounds go: their bullets fly on and go back to the pool.
+			string spent = p.Drive(5f, "P1", done: v => !Holds(v, "minigun") && Count(v, "bullets") == 0);
 
 			Assert.True(slowed);
+			Assert.Equal(0, Count(spent, "bullets"));
 			Assert.DoesNotContain("Exception", p.Log.ToString());
 		}
 	}
@@ -235,5 +239,43 @@ public class WeaponJobTests
 			Assert.True(works(used), used);
 			Assert.DoesNotContain("Exception", p.Log.ToString());
 		}
+	}
+
+	// The random pickup rolled again within the two seconds between a spin's end and its grant: the pickup granted is
+	// the one that spin stopped on, and the new spin's icon stays up.
+	[Fact]
+	public void ARollWhileAGrantIsDueGrantsTheIconShownAndKeepsTheNewSpin()
+	{
+		EngineHost.Reset();
+		string[] kinds = { "missile", "minigun", "shield", "ghost", "bomb" };
+		Main.mGlobal = B.Go("Global", null, false).AddComponent<mbGlobal>();
+		mbRacer car = B.Go("Car", null, false).AddComponent<mbRacer>();
+		foreach (string kind in kinds)
+			foreach (string side in new[] { "front", "back" })
+				B.Set(car, "references.iconRefs." + side + "Icons." + kind + "Icon", B.Go(kind, null, false));
+		Main.gPlayerInfo = new[] { new PlayerInfo { raceCar = car } };
+		Main.gNumHumans = 1;
+		mbRandomPickup roulette = B.Add<mbRandomPickup>("Roulette");
+		foreach (string kind in kinds)
+			B.Set(roulette, "images." + kind + "Image", new Sprite { name = kind });
+		UnityEngine.UI.Image icon = B.Image("Icon", roulette.transform, false);
+		B.Set(roulette, "iconRefs.p1Single", icon);
+		EngineHost.Frame();
+
+		roulette.Trigger(0);
+		while (B.Get<bool[]>(roulette, "go")[0])
+			EngineHost.Frame();
+		string shown = icon.sprite.name;
+		for (int frame = 0; frame < 150; frame++)
+		{
+			if (frame == 30)
+				roulette.Trigger(0);
+			EngineHost.Frame();
+		}
+		Main.gPlayerInfo = null;
+		Main.gNumHumans = 0;
+
+		Assert.True(B.Get<GameObject>(car, "references.iconRefs.frontIcons." + shown + "Icon").activeSelf, shown);
+		Assert.True(icon.gameObject.activeSelf);
 	}
 }
