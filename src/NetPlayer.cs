@@ -19,6 +19,10 @@ public class NetPlayer : MonoBehaviour
 	
 	void Update () 
 	{
+		// Only the local player runs the game, once a frame.
+		if (Main.mLocalPlayer != this)
+			return;
+
         // Update input for each player.
 		Main.UpdateInput();
 
