@@ -122,7 +122,7 @@ public class MiniMap : MonoBehaviour
 					{
 						newPos[i] = points[i];
 					}
-					newPos[segAmount-1] = newPos[segAmount-2];
+					newPos[segAmount-1] = pos;
 					trackLine.SetVertexCount(segAmount);
 				}
 				else

@@ -45,9 +45,8 @@ public class cTiger : iPacerStyle
         mYaw = -targettingStrength * relTarget.x;
         mYaw = Mathf.Clamp(mYaw, -2f, 2f);
 
-        // The noise input is the frame time, not the game time, so this stays near one value while
-        // the frame rate is steady.
-        mVSlide = 1f * Ont.Perlin(Time.deltaTime * 0.5f, 283f, 243f);
+        // The noise input is the game time, so the slide varies over time.
+        mVSlide = 1f * Ont.Perlin(Main.gGameTime * 0.5f, 283f, 243f);
         mVSlide = Mathf.Clamp(mVSlide, -2f, 2f);
     }
 

@@ -1850,8 +1850,8 @@ public class mbRacer : MonoBehaviour
 		else {
 			//turn off ghost collisions - changing the layer makes the visual transition slow, but collisions updated instantly
 			foreach (MeshRenderer rend in objectsToGhost) {
-				rend.gameObject.layer = Main.gCarsGroundedLayer;
 				if (rend != null) {
+					rend.gameObject.layer = Main.gCarsGroundedLayer;
 					Material[] mats = rend.materials;
 					foreach (Material mat in mats) {
 						Color matCol = mat.color;
@@ -2405,8 +2405,8 @@ public class mbRacer : MonoBehaviour
 		else {
 			if (shield.transform.localScale.z > 0) {
 				shieldScale.z -= Time.deltaTime * shieldSpeed;
-				shieldScale.x = shieldScale.z * 0.375f;
-				shieldScale.y = shieldScale.z * 0.833f;
+				shieldScale.x = shieldScale.z * 0.73f;
+				shieldScale.y = shieldScale.z * 0.55f;
 				shield.localScale = shieldScale;
 			}
 			else {
@@ -3000,7 +3000,7 @@ public class mbRacer : MonoBehaviour
 			Ont.Vec3AddNoise(sv, out sv, 20.0f, Ont.Rnd());
 			sv += mGravDir * -13f;
 
-			if (Main.mGlobal != null && Main.MaxParticles < 0) {
+			if (Main.mGlobal != null && Main.MaxParticles > 0) {
 				Main.mGlobal.sceneReferences.mSparks.Emit(point, sv, 0.6f, 0.4f, Color.white);
 			}
 		}
@@ -3116,7 +3116,7 @@ public class mbRacer : MonoBehaviour
 
 		_emitParams.rotation3D = Quaternion.LookRotation(other.transform.right, junk).eulerAngles;
 
-		if (Main.MaxParticles < 0) {
+		if (Main.MaxParticles > 0) {
 			Main.mGlobal.sceneReferences.mForcefield.Emit(_emitParams, 2);
 		}
 

@@ -220,9 +220,10 @@ public class mbReplayable : MonoBehaviour
         gCurrentPlaybackTimeStamp = Time.time;
 
         // wrap the thing 	
+        // (a recording no longer than kReplayBeginTime loops from its first frame)
         if (gCurrentTime >= gEndTime)
         {
-            gCurrentTime = kReplayBeginTime;
+            gCurrentTime = gEndTime > kReplayBeginTime ? kReplayBeginTime : gRecFrameLen;
         }
         else if (gCurrentTime < 0.0f)
         {
