@@ -76,15 +76,30 @@ public class SettingsJobTests
 		Assert.Null(HostRun.Prefs(prefs)["SaveSlot1"]);
 	}
 
-	// J13: the part picks of players 2-4 go to their own setup; each pick keeps the ones before it, and a
-	// setup made for one car is not laid over another car.
-	[Fact]
-	public void LocalPlayersKeepTheirOwnPartsForTheirCar()
+	// Runs a test of the engine in this process on a PlayerPrefs file of its own, removed after it.
+	static void InOwnPrefs(Action test)
 	{
 		string old = EngineHost.PlayerPrefsFile;
 		EngineHost.PlayerPrefsFile = HostRun.NewPrefsFile();
 		EngineHost.Reset();
 		try
+		{
+			test();
+		}
+		finally
+		{
+			File.Delete(EngineHost.PlayerPrefsFile);
+			EngineHost.PlayerPrefsFile = old;
+			EngineHost.Reset();
+		}
+	}
+
+	// J13: the part picks of players 2-4 go to their own setup; each pick keeps the ones before it, and a
+	// setup made for one car is not laid over another car.
+	[Fact]
+	public void LocalPlayersKeepTheirOwnPartsForTheirCar()
+	{
+		InOwnPrefs(() =>
 		{
 			SaveManager.CCSave save = new SaveManager.CCSave();
 			foreach (string id in new[] { "MorrisEngine_0", "MorrisEngine_1", "MorrisWheels_0", "MorrisWheels_1", "JaguarEngine_0" })
@@ -102,13 +117,7 @@ public class SettingsJobTests
 			string[] player1 = save.GetSelectedUpgrades(0, "Morris1");
 			Assert.Equal(new[] { "MorrisEngine_0", "MorrisWheels_0" }, new[] { player1[1], player1[2] });
 			Assert.Equal("JaguarEngine_0", save.GetSelectedUpgrades(1, "Jaguar")[1]);
-		}
-		finally
-		{
-			File.Delete(EngineHost.PlayerPrefsFile);
-			EngineHost.PlayerPrefsFile = old;
-			EngineHost.Reset();
-		}
+		});
 	}
 
 	// J13: a deleted profile takes its event progress with it: the new profile starts the events afresh, and
@@ -116,10 +125,7 @@ public class SettingsJobTests
 	[Fact]
 	public void DeletingTheProfileStartsTheEventsAfresh()
 	{
-		string old = EngineHost.PlayerPrefsFile;
-		EngineHost.PlayerPrefsFile = HostRun.NewPrefsFile();
-		EngineHost.Reset();
-		try
+		InOwnPrefs(() =>
 		{
 			GameObject global = new GameObject("Global");
 			global.SetActive(false);
@@ -135,13 +141,7 @@ public class SettingsJobTests
 
 			Assert.All(RaceEvent.gEventState, e => Assert.Equal(0, e.numPlays));
 			Assert.DoesNotContain("\"numPlays\":2", PlayerPrefs.GetString("SaveSlot1"));
-		}
-		finally
-		{
-			File.Delete(EngineHost.PlayerPrefsFile);
-			EngineHost.PlayerPrefsFile = old;
-			EngineHost.Reset();
-		}
+		});
 	}
 
 	// J14: the cc buttons set the level and the toggles show that level's part of the save; a toggle adds
