@@ -148,9 +148,10 @@ public class mbEyeballTalk : MonoBehaviour {
 			mEyeStalk.Clear();
 			mEyeStalkScale.Clear();
 
-			mEyeStalk.Add(System.Array.Find(pandaObj.GetComponentsInChildren<Transform>(), x => x.name == "TentacleA"));
-			mEyeStalk.Add(System.Array.Find(pandaObj.GetComponentsInChildren<Transform>(), x => x.name == "TentacleB"));
-			mEyeStalk.Add(System.Array.Find(pandaObj.GetComponentsInChildren<Transform>(), x => x.name == "TentacleC"));
+			Transform[] parts = pandaObj.GetComponentsInChildren<Transform>();
+			mEyeStalk.Add(System.Array.Find(parts, x => x.name == "TentacleA"));
+			mEyeStalk.Add(System.Array.Find(parts, x => x.name == "TentacleB"));
+			mEyeStalk.Add(System.Array.Find(parts, x => x.name == "TentacleC"));
 			foreach(var stalk in mEyeStalk) {
 				mEyeStalkScale.Add(stalk.localScale.x);
 			}
