@@ -159,9 +159,9 @@ public class RaceJobTests
 	// don't run, so it stands still).
 	static mbRacer StandingCar()
 	{
-		UnityEngine.EngineHost.Reset();
+		EngineHost.Reset();
 		Prefabs.Register();
-		return UnityEngine.Resources.Load<UnityEngine.GameObject>("NewCars/Morris1").GetComponent<mbRacer>();
+		return Resources.Load<GameObject>("NewCars/Morris1").GetComponent<mbRacer>();
 	}
 
 	// J8: the chase camera seen in first person on a target that is no racer (an observable alone) follows it, also
@@ -170,12 +170,12 @@ public class RaceJobTests
 	public void TheChaseCameraFollowsATargetInFirstPersonAndCoastsOnItsMotion()
 	{
 		mbRacer car = StandingCar();
-		UnityEngine.GameObject go = new UnityEngine.GameObject("Cam");
-		go.AddComponent<UnityEngine.Camera>();
+		GameObject go = new GameObject("Cam");
+		go.AddComponent<Camera>();
 		mbChaseCam chase = go.AddComponent<mbChaseCam>();
-		chase.mStarfield = new UnityEngine.GameObject("Starfield").transform;
+		chase.mStarfield = new GameObject("Starfield").transform;
 		chase.ExtraHeightOutView = 4f;
-		UnityEngine.GameObject target = new UnityEngine.GameObject("Target");
+		GameObject target = new GameObject("Target");
 		target.AddComponent<mbObservable>().mIsFirstPerson = true;
 		Main.mState = Main.eGameState.Play;
 		chase.SetTarget(target);
@@ -183,9 +183,9 @@ public class RaceJobTests
 		{
 			Main.isVR = vr;
 			Frames(5);
-			target.transform.position += new UnityEngine.Vector3(0f, 0f, 10f);
+			target.transform.position += new Vector3(0f, 0f, 10f);
 			Frames(30);
-			Assert.True(UnityEngine.Vector3.Distance(target.transform.position, go.transform.position) < 1f, go.transform.position.ToString());
+			Assert.True(Vector3.Distance(target.transform.position, go.transform.position) < 1f, go.transform.position.ToString());
 		}
 
 		chase.SetTarget(car.gameObject);
@@ -208,8 +208,8 @@ public class RaceJobTests
 		Main.gPlayerInfo = new[] { new PlayerInfo { raceCar = StandingCar() } };
 		Main.gNumPlayers = 1;
 		Main.gGameTime = 1f;
-		UnityEngine.GameObject go = new UnityEngine.GameObject("Cam");
-		UnityEngine.Camera cam = go.AddComponent<UnityEngine.Camera>();
+		GameObject go = new GameObject("Cam");
+		Camera cam = go.AddComponent<Camera>();
 		cam.fieldOfView = 60f;
 		mbReplayCam director = go.AddComponent<mbReplayCam>();
 		float shot = cam.fieldOfView;
@@ -223,23 +223,23 @@ public class RaceJobTests
 
 	static void Frames(int n)
 	{
-		for (int i = 0; i < n; i++) UnityEngine.EngineHost.Frame();
+		for (int i = 0; i < n; i++) EngineHost.Frame();
 	}
 
 	// J11: an event's unlocks go onto its own races, found by their ids, so the race it runs gives them.
 	[Fact]
 	public void AnEventsUnlocksGoOntoTheRacesItLists()
 	{
-		string dir = Path.Combine(Path.GetTempPath(), "races-" + Guid.NewGuid().ToString("N")), old = UnityEngine.EngineHost.ResourcesDir;
+		string dir = Path.Combine(Path.GetTempPath(), "races-" + Guid.NewGuid().ToString("N")), old = EngineHost.ResourcesDir;
 		Directory.CreateDirectory(dir);
 		File.WriteAllText(Path.Combine(dir, "RaceRules.json"), "{\"c\":[{\"id\":0}]}");
 		File.WriteAllText(Path.Combine(dir, "PacerTypes.json"), "{\"c\":[{\"id\":0,\"pacerType\":0}]}");
 		File.WriteAllText(Path.Combine(dir, "Races.json"), "{\"c\":[{\"id\":5},{\"id\":7}]}");
 		File.WriteAllText(Path.Combine(dir, "RaceEvents.json"),
 			"{\"c\":[{\"id\":\"A\",\"raceIDs\":[7],\"unlockedCar\":\"Jaguar\"},{\"id\":\"B\",\"raceIDs\":[5],\"unlockedCar\":\"Triumph\"}]}");
-		var initialised = typeof(RaceEvent).GetField("gModuleInitialised", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
-		UnityEngine.EngineHost.ResourcesDir = dir;
-		UnityEngine.EngineHost.Reset();
+		var initialised = typeof(RaceEvent).GetField("gModuleInitialised", BindingFlags.NonPublic | BindingFlags.Static);
+		EngineHost.ResourcesDir = dir;
+		EngineHost.Reset();
 		initialised.SetValue(null, false);
 		try
 		{
@@ -249,8 +249,8 @@ public class RaceJobTests
 		}
 		finally
 		{
-			UnityEngine.EngineHost.ResourcesDir = old;
-			UnityEngine.EngineHost.Reset();
+			EngineHost.ResourcesDir = old;
+			EngineHost.Reset();
 			initialised.SetValue(null, false);
 			Directory.Delete(dir, true);
 		}
