@@ -645,32 +645,32 @@ public class mbGarage : MonoBehaviour
 
 	string ThisClass()
 	{
-		var x = carRenders[selectedCarID].selectedEngine;
+		var engine = carRenders[selectedCarID].selectedEngine;
 		// Jetcars have no wheel choice, so the class is computed with wheel tier 3.
-		var x1 = 3; // Default for jetcar
+		var wheels = 3; // Default for jetcar
 		if (Main.gCarList[selectedCarID].mCategory != "jetcar")
 		{
-			x1 = carRenders[selectedCarID].selectedWheels;
+			wheels = carRenders[selectedCarID].selectedWheels;
 		}
-		var x2 = carRenders[selectedCarID].selectedChassis;
+		var chassis = carRenders[selectedCarID].selectedChassis;
 
-		return Main.GetCarClass(x, x1, x2);
+		return Main.GetCarClass(engine, wheels, chassis);
 	}
 
 	void UpdateClass()
 	{
-		var thc = ThisClass();
+		var carClass = ThisClass();
 
 		// Any class other than A, B or C is shown in red.
 		var col = Color.red;
-		if (thc == "A")
+		if (carClass == "A")
 		{ col = Color.green; }
-		else if (thc == "B")
+		else if (carClass == "B")
 		{ col = Color.cyan; }
-		else if (thc == "C")
+		else if (carClass == "C")
 		{ col = Color.blue; }
 
-		classText.text = "Class: " + thc;
+		classText.text = "Class: " + carClass;
 		classText.color = col;
 	}
 
