@@ -712,14 +712,14 @@ public class mbGarage : MonoBehaviour
 	{
 		// A flag is true when the chosen index exceeds the profile tier. Any true flag (wheels
 		// ignored on jetcars) shows a message and stops before anything is stored.
-		var ti = carRenders[selectedCarID].selectedEngine > cPlayerProfile.gCurrent.carUpgrades[selectedCarID].engine;
-		var ti1 = carRenders[selectedCarID].selectedWheels > cPlayerProfile.gCurrent.carUpgrades[selectedCarID].wheels;
-		var ti2 = carRenders[selectedCarID].selectedChassis > cPlayerProfile.gCurrent.carUpgrades[selectedCarID].chassis;
-		if (ti)
+		var engineLocked = carRenders[selectedCarID].selectedEngine > cPlayerProfile.gCurrent.carUpgrades[selectedCarID].engine;
+		var wheelsLocked = carRenders[selectedCarID].selectedWheels > cPlayerProfile.gCurrent.carUpgrades[selectedCarID].wheels;
+		var chassisLocked = carRenders[selectedCarID].selectedChassis > cPlayerProfile.gCurrent.carUpgrades[selectedCarID].chassis;
+		if (engineLocked)
 		{
-			if (ti1 && Main.gCarList[selectedCarID].mCategory != "jetcar")
+			if (wheelsLocked && Main.gCarList[selectedCarID].mCategory != "jetcar")
 			{
-				if (ti2)
+				if (chassisLocked)
 				{
 					SaveFeedback("Engine, Slipstream and Wheels not unlocked!\nPlay more Races!", false);
 				}
@@ -731,7 +731,7 @@ public class mbGarage : MonoBehaviour
 			}
 			else
 			{
-				if (ti2)
+				if (chassisLocked)
 				{
 					SaveFeedback("Engine and Slipstream not unlocked!\nPlay more Races!", false);
 				}
@@ -742,9 +742,9 @@ public class mbGarage : MonoBehaviour
 				return;
 			}
 		}
-		else if (ti1 && Main.gCarList[selectedCarID].mCategory != "jetcar")
+		else if (wheelsLocked && Main.gCarList[selectedCarID].mCategory != "jetcar")
 		{
-			if (ti2)
+			if (chassisLocked)
 			{
 				SaveFeedback("Slipstream and Wheels not unlocked!\nPlay more Races!", false);
 			}
@@ -756,7 +756,7 @@ public class mbGarage : MonoBehaviour
 		}
 		else
 		{
-			if (ti2)
+			if (chassisLocked)
 			{
 				SaveFeedback("Slipstream not unlocked!\nPlay more Races!", false);
 				return;
@@ -826,14 +826,14 @@ public class mbGarage : MonoBehaviour
 	{
 		// Any upgrade above its profile tier blocks the save. Every blocked combination shows the
 		// same localized message.
-		var ti = carRenders[selectedCarID].selectedEngine > cPlayerProfile.gCurrent.carUpgrades[selectedCarID].engine;
-		var ti1 = carRenders[selectedCarID].selectedWheels > cPlayerProfile.gCurrent.carUpgrades[selectedCarID].wheels;
-		var ti2 = carRenders[selectedCarID].selectedChassis > cPlayerProfile.gCurrent.carUpgrades[selectedCarID].chassis;
-		if (ti)
+		var engineLocked = carRenders[selectedCarID].selectedEngine > cPlayerProfile.gCurrent.carUpgrades[selectedCarID].engine;
+		var wheelsLocked = carRenders[selectedCarID].selectedWheels > cPlayerProfile.gCurrent.carUpgrades[selectedCarID].wheels;
+		var chassisLocked = carRenders[selectedCarID].selectedChassis > cPlayerProfile.gCurrent.carUpgrades[selectedCarID].chassis;
+		if (engineLocked)
 		{
-			if (ti1 && Main.gCarList[selectedCarID].mCategory != "jetcar")
+			if (wheelsLocked && Main.gCarList[selectedCarID].mCategory != "jetcar")
 			{
-				if (ti2)
+				if (chassisLocked)
 				{
 					SaveFeedback(Language.Get("NOT_UNLOCKED") +"\n"+ Language.Get("PLAY_MORE"), false);
 				}
@@ -845,7 +845,7 @@ public class mbGarage : MonoBehaviour
 			}
 			else
 			{
-				if (ti2)
+				if (chassisLocked)
 				{
 					SaveFeedback(Language.Get("NOT_UNLOCKED") +"\n"+ Language.Get("PLAY_MORE"), false);
 				}
@@ -856,9 +856,9 @@ public class mbGarage : MonoBehaviour
 				return;
 			}
 		}
-		else if (ti1)
+		else if (wheelsLocked)
 		{
-			if (ti2)
+			if (chassisLocked)
 			{
 				SaveFeedback(Language.Get("NOT_UNLOCKED") +"\n"+ Language.Get("PLAY_MORE"), false);
 			}
@@ -870,7 +870,7 @@ public class mbGarage : MonoBehaviour
 		}
 		else
 		{
-			if (ti2)
+			if (chassisLocked)
 			{
 				SaveFeedback(Language.Get("NOT_UNLOCKED") +"\n"+ Language.Get("PLAY_MORE"), false);
 				return;
