@@ -145,18 +145,18 @@ public class mbGarage : MonoBehaviour
 			{
 				// Every wheel mesh under the chosen tier is outlined, since a tier holds several
 				// wheel children.
-				var wp = carRenders[selectedCarID].wheelsParent.GetChild(carRenders[selectedCarID].selectedWheels);
-				for (int j = 0; j < wp.childCount; j++)
+				var wheelTier = carRenders[selectedCarID].wheelsParent.GetChild(carRenders[selectedCarID].selectedWheels);
+				for (int j = 0; j < wheelTier.childCount; j++)
 				{
-					Ont.SetLayer(wp.GetChild(j), LayerMask.NameToLayer("GarageEdgeLayer"));
+					Ont.SetLayer(wheelTier.GetChild(j), LayerMask.NameToLayer("GarageEdgeLayer"));
 				}
 			}
 			else
 			{
-				var wp = carRenders[selectedCarID].wheelsParent.GetChild(carRenders[selectedCarID].selectedWheels);
-				for (int j = 0; j < wp.childCount; j++)
+				var wheelTier = carRenders[selectedCarID].wheelsParent.GetChild(carRenders[selectedCarID].selectedWheels);
+				for (int j = 0; j < wheelTier.childCount; j++)
 				{
-					Ont.SetLayer(wp.GetChild(j), LayerMask.NameToLayer("CarPreview"));
+					Ont.SetLayer(wheelTier.GetChild(j), LayerMask.NameToLayer("CarPreview"));
 				}
 			}
 
@@ -1094,10 +1094,10 @@ public class mbGarage : MonoBehaviour
 		newWheelUpgradeIcon.SetActive(false);
 
 		// Setting Wheels Layer (CarPreview)
-		var wcps = carRenders[selectedCarID].wheelsParent.GetChild(carRenders[selectedCarID].selectedWheels);
-		for (int j = 0; j < wcps.childCount; j++)
+		var oldWheelTier = carRenders[selectedCarID].wheelsParent.GetChild(carRenders[selectedCarID].selectedWheels);
+		for (int j = 0; j < oldWheelTier.childCount; j++)
 		{
-			Ont.SetLayer(wcps.GetChild(j), LayerMask.NameToLayer("CarPreview"));
+			Ont.SetLayer(oldWheelTier.GetChild(j), LayerMask.NameToLayer("CarPreview"));
 		}
 
 		if (carRenders[selectedCarID].selectedWheels < carRenders[selectedCarID].wheelsParent.childCount - 1)
@@ -1110,10 +1110,10 @@ public class mbGarage : MonoBehaviour
 			else { wheelSelector.GetComponent<Image>().color = unavailableUpgradeColour; }
 		}
 
-		var wcp = carRenders[selectedCarID].wheelsParent.GetChild(carRenders[selectedCarID].selectedWheels);
-		for (int j = 0; j < wcp.childCount; j++)
+		var newWheelTier = carRenders[selectedCarID].wheelsParent.GetChild(carRenders[selectedCarID].selectedWheels);
+		for (int j = 0; j < newWheelTier.childCount; j++)
 		{
-			Ont.SetLayer(wcp.GetChild(j), LayerMask.NameToLayer("GarageEdgeLayer"));
+			Ont.SetLayer(newWheelTier.GetChild(j), LayerMask.NameToLayer("GarageEdgeLayer"));
 		}
 
 		// If execution gets this far, we've found a new editable item, update the value
@@ -1142,10 +1142,10 @@ public class mbGarage : MonoBehaviour
 		newWheelUpgradeIcon.SetActive(false);
 
 		// Setting Wheels Layer (CarPreview)
-		var wcps = carRenders[selectedCarID].wheelsParent.GetChild(carRenders[selectedCarID].selectedWheels);
-		for (int j = 0; j < wcps.childCount; j++)
+		var oldWheelTier = carRenders[selectedCarID].wheelsParent.GetChild(carRenders[selectedCarID].selectedWheels);
+		for (int j = 0; j < oldWheelTier.childCount; j++)
 		{
-			Ont.SetLayer(wcps.GetChild(j), LayerMask.NameToLayer("CarPreview"));
+			Ont.SetLayer(oldWheelTier.GetChild(j), LayerMask.NameToLayer("CarPreview"));
 		}
 
 		if (carRenders[selectedCarID].selectedWheels > 0) { carRenders[selectedCarID].selectedWheels--; }
@@ -1154,10 +1154,10 @@ public class mbGarage : MonoBehaviour
 		{ wheelSelector.GetComponent<Image>().color = Color.white; }
 		else { wheelSelector.GetComponent<Image>().color = unavailableUpgradeColour; }
 
-		var wcp = carRenders[selectedCarID].wheelsParent.GetChild(carRenders[selectedCarID].selectedWheels);
-		for (int j = 0; j < wcp.childCount; j++)
+		var newWheelTier = carRenders[selectedCarID].wheelsParent.GetChild(carRenders[selectedCarID].selectedWheels);
+		for (int j = 0; j < newWheelTier.childCount; j++)
 		{
-			Ont.SetLayer(wcp.GetChild(j), LayerMask.NameToLayer("GarageEdgeLayer"));
+			Ont.SetLayer(newWheelTier.GetChild(j), LayerMask.NameToLayer("GarageEdgeLayer"));
 		}
 
 		// If execution gets this far, we've found a new editable item, update the value
