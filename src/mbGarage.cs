@@ -786,11 +786,11 @@ public class mbGarage : MonoBehaviour
 			int colour = carRenders[selectedCarID].selectedColour;
 
 			// Going against protocol and just modifying the variables directly for each car
-			MultiplayerSettings mc = new MultiplayerSettings();
-			mc.selectedEngine = selectedEngine;
-			mc.selectedWheels = selectedWheels;
-			mc.selectedColour = colour;
-			var json = JsonUtility.ToJson(mc);
+			MultiplayerSettings settings = new MultiplayerSettings();
+			settings.selectedEngine = selectedEngine;
+			settings.selectedWheels = selectedWheels;
+			settings.selectedColour = colour;
+			var json = JsonUtility.ToJson(settings);
 			// Stored as JSON under "P<index>_CarSettings". For example, the second player (index
 			// 1) writes "P1_CarSettings".
 			PlayerPrefs.SetString("P" + (player) + "_CarSettings", json);
