@@ -78,25 +78,25 @@ public class mbCarUpgrade : MonoBehaviour {
 		default:
 			break;
 		}
-		int nrPlayerIdx = this.GetComponent<mbRacer>().playerIdx;
+		int playerIdx = this.GetComponent<mbRacer>().playerIdx;
 		// Human players replace all defaults with their saved selection, including any empty
 		// slots, which then spawn nothing.
-		if(Main.IsHumanPlayer(nrPlayerIdx, false))
+		if(Main.IsHumanPlayer(playerIdx, false))
 		{
 			// Index order is fixed: chassis, engine, wheels, gearbox, offensive, defensive, decal,
 			// antenna, hat, colour, slipstream; the array must hold at least 11 entries.
-			string[] fSaveState = SaveManager.gameSave.GetSelectedUpgrade(Main.ccLevel, carID, nrPlayerIdx);
-			chassisID = fSaveState[0];
-			engineID = fSaveState[1];
-			wheelID = fSaveState[2];
-			gearboxID = fSaveState[3];
-			offensiveID = fSaveState[4];
-			defensiveID = fSaveState[5];
-			decalID = fSaveState[6];
-			antennaID = fSaveState[7];
-			hatID = fSaveState[8];
-			colourID = fSaveState[9];
-			slipstreamID = fSaveState[10];
+			string[] savedUpgrades = SaveManager.gameSave.GetSelectedUpgrade(Main.ccLevel, carID, playerIdx);
+			chassisID = savedUpgrades[0];
+			engineID = savedUpgrades[1];
+			wheelID = savedUpgrades[2];
+			gearboxID = savedUpgrades[3];
+			offensiveID = savedUpgrades[4];
+			defensiveID = savedUpgrades[5];
+			decalID = savedUpgrades[6];
+			antennaID = savedUpgrades[7];
+			hatID = savedUpgrades[8];
+			colourID = savedUpgrades[9];
+			slipstreamID = savedUpgrades[10];
 		}
 		SetUpgrades(chassisID, engineID, wheelID, gearboxID,offensiveID,defensiveID,decalID, antennaID, hatID, colourID, slipstreamID);
 	}	
@@ -119,10 +119,10 @@ public class mbCarUpgrade : MonoBehaviour {
 		}
 		else
 		{
-			MeshRenderer[] sortedRenderers = chassisGo.GetComponentsInChildren<MeshRenderer>();
-			for(int i = 0; i < sortedRenderers.Length; i++)
+			MeshRenderer[] renderers = chassisGo.GetComponentsInChildren<MeshRenderer>();
+			for(int i = 0; i < renderers.Length; i++)
 			{	
-				sortedRenderers[i].material.color = colour;
+				renderers[i].material.color = colour;
 			}
 		}
 		MeshRenderer engineRenderer = engineGo.GetComponent<MeshRenderer>();
@@ -132,10 +132,10 @@ public class mbCarUpgrade : MonoBehaviour {
 		}
 		else
 		{
-			MeshRenderer[] sortedRenderers = engineGo.GetComponentsInChildren<MeshRenderer>();
-			for(int i = 0; i < sortedRenderers.Length; i++)
+			MeshRenderer[] renderers = engineGo.GetComponentsInChildren<MeshRenderer>();
+			for(int i = 0; i < renderers.Length; i++)
 			{	
-				sortedRenderers[i].material.color = colour;
+				renderers[i].material.color = colour;
 			}
 		}
 
@@ -147,18 +147,18 @@ public class mbCarUpgrade : MonoBehaviour {
 	/// </summary>
 	public void SetUpgrades(string chassisID, string engineID, string wheelID, string gearboxID, string offensiveID, string defensiveID, string decalID, string antennaID, string hatID, string colourID, string slipstreamID)
 	{
-		Main.tCarPrefab tCarPrefab = null;
+		Main.tCarPrefab carPrefab = null;
 		// If the car ID is not registered, no part is spawned at all, not even the fallback
 		// wheels.
-		if (Main.gCarPrefabs.TryGetValue(carID, out tCarPrefab))
+		if (Main.gCarPrefabs.TryGetValue(carID, out carPrefab))
 		{
-		string chassisPath = "Upgrades/" + tCarPrefab.mCarID + "/Chassis/" + chassisID;
-		string enginePath = "Upgrades/" + tCarPrefab.mCarID + "/Engines/" + engineID;
-		string wheelPath = "Upgrades/" + tCarPrefab.mCarID + "/Wheels/" + wheelID;
-		string gearboxPath = "Upgrades/" + tCarPrefab.mCarID + "/Gearbox/" + gearboxID;
-		string antennaPath = "Upgrades/" + tCarPrefab.mCarID + "/Antenna/" + antennaID;
-		string heatPath = "Upgrades/" + tCarPrefab.mCarID + "/Hats/" + hatID;
-		string slipsteamPath = "Upgrades/" + tCarPrefab.mCarID + "/Slipstream/" + slipstreamID;
+		string chassisPath = "Upgrades/" + carPrefab.mCarID + "/Chassis/" + chassisID;
+		string enginePath = "Upgrades/" + carPrefab.mCarID + "/Engines/" + engineID;
+		string wheelPath = "Upgrades/" + carPrefab.mCarID + "/Wheels/" + wheelID;
+		string gearboxPath = "Upgrades/" + carPrefab.mCarID + "/Gearbox/" + gearboxID;
+		string antennaPath = "Upgrades/" + carPrefab.mCarID + "/Antenna/" + antennaID;
+		string hatPath = "Upgrades/" + carPrefab.mCarID + "/Hats/" + hatID;
+		string slipstreamPath = "Upgrades/" + carPrefab.mCarID + "/Slipstream/" + slipstreamID;
 			if(!string.IsNullOrEmpty(chassisID))
 			{SetChassis(chassisPath);}
 			if(!string.IsNullOrEmpty(engineID))
@@ -174,9 +174,9 @@ public class mbCarUpgrade : MonoBehaviour {
 			if(!string.IsNullOrEmpty(antennaID))
 			{SetAntenna(antennaPath);}
 			if(!string.IsNullOrEmpty(hatID))
-			{SetHat(heatPath);}
+			{SetHat(hatPath);}
 			if(!string.IsNullOrEmpty(slipstreamID))
-			{SetSlipstream(slipsteamPath);}
+			{SetSlipstream(slipstreamPath);}
 		}
 
 	}
@@ -218,10 +218,10 @@ public class mbCarUpgrade : MonoBehaviour {
 		if(wheelGo)
 		{ Destroy(wheelGo); }
 		wheelGo = Instantiate(Resources.Load<GameObject>(upgradePath),wheelPosition.position,wheelPosition.rotation,wheelPosition) as GameObject;
-		mbRacer racr = GetComponent<mbRacer>();
+		mbRacer racer = GetComponent<mbRacer>();
 		// The racer rebuilds its wheel geometry from the new wheel transform; this must follow the
 		// instantiate.
-		racr.SetupWheelGeom(wheelGo.transform);
+		racer.SetupWheelGeom(wheelGo.transform);
 
 		foreach(MeshRenderer mr in wheelGo.GetComponentsInChildren<MeshRenderer>())
 		{
