@@ -24,7 +24,7 @@ public class mbCarUpgrade : MonoBehaviour {
 		string slipstreamID = string.Empty;
 		// Drops any "(Clone)" style suffix from the instance name so the ID matches the prefab
 		// keys used below and in SetUpgrades.
-		string carID = transform.name.Split('(')[0].ToString();
+		string carID = transform.name.Split('(')[0];
 		// Must run before SetUpgrades, which looks the car up in Main.gCarPrefabs by this stored
 		// ID; the local carID here shadows the field.
 		SetID(carID);
@@ -192,7 +192,7 @@ public class mbCarUpgrade : MonoBehaviour {
 		{ Destroy(chassisGo); }
 		// Resources.Load returns null for a bad path, and Instantiate then throws, so every
 		// non-empty ID must name a prefab under Resources.
-		chassisGo = Instantiate(Resources.Load<GameObject>(upgradePath),chassisPosition.position,chassisPosition.rotation,chassisPosition) as GameObject;
+		chassisGo = Instantiate(Resources.Load<GameObject>(upgradePath),chassisPosition.position,chassisPosition.rotation,chassisPosition);
 
 		// Renderers are added on every call and never removed, so replacing a part leaves the
 		// destroyed part's renderers in the ghost list.
@@ -206,7 +206,7 @@ public class mbCarUpgrade : MonoBehaviour {
 	{
 		if(engineGo)
 		{ Destroy(engineGo); }
-		engineGo = Instantiate(Resources.Load<GameObject>(upgradePath),enginePosition.position,enginePosition.rotation,enginePosition) as GameObject;
+		engineGo = Instantiate(Resources.Load<GameObject>(upgradePath),enginePosition.position,enginePosition.rotation,enginePosition);
 		foreach(MeshRenderer mr in engineGo.GetComponentsInChildren<MeshRenderer>())
 		{
 			objectsToGhost.Add(mr);
@@ -217,7 +217,7 @@ public class mbCarUpgrade : MonoBehaviour {
 	{
 		if(wheelGo)
 		{ Destroy(wheelGo); }
-		wheelGo = Instantiate(Resources.Load<GameObject>(upgradePath),wheelPosition.position,wheelPosition.rotation,wheelPosition) as GameObject;
+		wheelGo = Instantiate(Resources.Load<GameObject>(upgradePath),wheelPosition.position,wheelPosition.rotation,wheelPosition);
 		mbRacer racer = GetComponent<mbRacer>();
 		// The racer rebuilds its wheel geometry from the new wheel transform; this must follow the
 		// instantiate.
@@ -233,21 +233,21 @@ public class mbCarUpgrade : MonoBehaviour {
 	{
 		if(gearboxGo)
 		{ Destroy(gearboxGo); }
-		gearboxGo = Instantiate(Resources.Load<GameObject>(upgradePath),gearboxPosition.position,gearboxPosition.rotation,gearboxPosition) as GameObject;
+		gearboxGo = Instantiate(Resources.Load<GameObject>(upgradePath),gearboxPosition.position,gearboxPosition.rotation,gearboxPosition);
 	}
 
 	public void SetAntenna(string upgradePath)
 	{
 		if(antennaGo)
 		{ Destroy(antennaGo); }
-		antennaGo = Instantiate(Resources.Load<GameObject>(upgradePath),antennaPosition.position,antennaPosition.rotation,antennaPosition) as GameObject;
+		antennaGo = Instantiate(Resources.Load<GameObject>(upgradePath),antennaPosition.position,antennaPosition.rotation,antennaPosition);
 	}
 
 	public void SetHat(string upgradePath)
 	{
 		if(hatGo)
 		{ Destroy(hatGo); }
-		hatGo = Instantiate(Resources.Load<GameObject>(upgradePath),hatPosition.position,hatPosition.rotation,hatPosition) as GameObject;
+		hatGo = Instantiate(Resources.Load<GameObject>(upgradePath),hatPosition.position,hatPosition.rotation,hatPosition);
 		
 	}
 	
@@ -255,7 +255,7 @@ public class mbCarUpgrade : MonoBehaviour {
 	{
 		if(slipstreamGo)
 		{ Destroy(slipstreamGo); }
-		slipstreamGo = Instantiate(Resources.Load<GameObject>(upgradePath),slipstreamPosition.position,slipstreamPosition.rotation,slipstreamPosition) as GameObject;
+		slipstreamGo = Instantiate(Resources.Load<GameObject>(upgradePath),slipstreamPosition.position,slipstreamPosition.rotation,slipstreamPosition);
 	}
 
 	public List<MeshRenderer> GetGhostObjects()
