@@ -7,9 +7,9 @@ using UnityEngine.UI;
 /// </summary>
 public class TextFadeOut : MonoBehaviour {
 	public float waitForFade = 0f;
-	float w = 0f;
+	float waitTimer = 0f;
 	public float fadeLength;
-	float t = 0f;
+	float fadeTimer = 0f;
 	Text text;
 	Color colour;
 
@@ -19,13 +19,13 @@ public class TextFadeOut : MonoBehaviour {
 	}
 
 	void Update () {
-	if (w >= waitForFade)
+	if (waitTimer >= waitForFade)
 	{
-			if (t < fadeLength)
+			if (fadeTimer < fadeLength)
 			{
-				t += Time.deltaTime;
-				float f = fadeLength / t;
-				// Alpha is 1 - t / fadeLength; with fadeLength 2 and t 0.5 it is 0.75.
+				fadeTimer += Time.deltaTime;
+				float f = fadeLength / fadeTimer;
+				// Alpha is 1 - fadeTimer / fadeLength; with fadeLength 2 and fadeTimer 0.5 it is 0.75.
 				colour.a = 1f - (1f/f);
 				text.color = colour;
 			}
@@ -36,7 +36,7 @@ public class TextFadeOut : MonoBehaviour {
 	}
 		else
 		{
-			w += Time.deltaTime;
+			waitTimer += Time.deltaTime;
 		}
 	}
 }

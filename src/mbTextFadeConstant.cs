@@ -7,9 +7,9 @@ using UnityEngine.UI;
 /// </summary>
 public class mbTextFadeConstant : MonoBehaviour {
 	public float waitForFade = 1.5f;
-	float w = 0f;
+	float waitTimer = 0f;
 	public float fadeLength = 1f;
-	float t = 0f;
+	float fadeTimer = 0f;
 	Text text;
 	Color colour;
 
@@ -18,20 +18,20 @@ public class mbTextFadeConstant : MonoBehaviour {
 		text.text = message;
 		colour = inColour;
 		text.color = colour;
-		w = 0f;
-		t = 0f;
+		waitTimer = 0f;
+		fadeTimer = 0f;
 	}
 
 	void Update () {
-		if (text == null || t >= fadeLength)
+		if (text == null || fadeTimer >= fadeLength)
 			return;
-		if (w < waitForFade)
+		if (waitTimer < waitForFade)
 		{
-			w += Time.deltaTime;
+			waitTimer += Time.deltaTime;
 			return;
 		}
-		t += Time.deltaTime;
-		colour.a = 1f - Mathf.Clamp01(t / fadeLength);
+		fadeTimer += Time.deltaTime;
+		colour.a = 1f - Mathf.Clamp01(fadeTimer / fadeLength);
 		text.color = colour;
 	}
 }
