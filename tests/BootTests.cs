@@ -5,7 +5,7 @@ using Xunit;
 
 public class BootTests
 {
-	// J1, J2 and J3's first step: the Loader waits 120 frames and loads GameScene, the start-up runs with no
+	// The start: the Loader waits 120 frames and loads GameScene, the start-up runs with no
 	// exception, the attract screen shows with the attract race running behind it (the cars have left the
 	// grid) under the director camera, which cuts to other subjects, and Return (the pad's Action1) goes on to
 	// the main menu; back on the attract screen, a click on the start button does too (the click reaches the

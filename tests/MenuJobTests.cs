@@ -1,4 +1,4 @@
-// J3-J7 through the host, each run from the start on typed keys, clicks and pads: the steps back through
+// The menus through the host, each run from the start on typed keys, clicks and pads: the steps back through
 // the menu, players joining on the keyboard and pads, both garages and the event tickets.
 using System;
 using System.IO;
@@ -27,9 +27,9 @@ public class MenuJobTests
 
 	static string[] Screens(string output) => output.Split('\n').Where(l => l.StartsWith("screens:")).Select(l => l.Substring(8).Trim()).ToArray();
 
-	// J3: Back (C, the pad's Action2) from the main menu, from car select with nobody joined (to the story,
+	// Back (C, the pad's Action2) from the main menu, from car select with nobody joined (to the story,
 	// then the main menu), from the events (to the pre-race garage) and from the pre-race garage (to car select,
-	// the players cleared; the screens after car select left the history, so Back goes on to the story). J4: the
+	// the players cleared; the screens after car select left the history, so Back goes on to the story). The
 	// keyboard player joins and must be ready before the garage.
 	[Fact]
 	public void BackReturnsAScreenFromEachStep()
@@ -47,7 +47,7 @@ public class MenuJobTests
 		Assert.DoesNotContain("Exception", output);
 	}
 
-	// J4 and J5's pre-race turns: the keyboard and three pads join; a pad's Back clears everyone; they join
+	// The pre-race turns: the keyboard and three pads join; a pad's Back clears everyone; they join
 	// again, one pad picks the Jaguar, all get ready; the garage takes each player in turn, then events, and
 	// the race starts split four ways.
 	[Fact]
@@ -75,7 +75,7 @@ public class MenuJobTests
 		Assert.DoesNotContain("Exception", output);
 	}
 
-	// J5: the garage from the main menu: a locked car shows the padlock and no Apply; Morris's second engine
+	// The garage from the main menu: a locked car shows the padlock and no Apply; Morris's second engine
 	// (owned at tier 1) shows the new upgrade badge and a better class; the third (not owned) is refused;
 	// Apply with the second engine and another colour saves the profile.
 	[Fact]
@@ -105,7 +105,7 @@ public class MenuJobTests
 		Assert.DoesNotContain("Exception", output);
 	}
 
-	// J6: the upgrade garage shows the tabs of the parts Morris owns; the arrow keys move the cursor over the
+	// The upgrade garage shows the tabs of the parts Morris owns; the arrow keys move the cursor over the
 	// two engines and stop at the grid's filled edge; the pick is in the save and there again when the garage
 	// reopens. In the pre-race setup the second player (a pad) starts from the first one's parts and keeps its
 	// own pick in MultiplayerSetup_1.
@@ -138,7 +138,7 @@ public class MenuJobTests
 		Assert.DoesNotContain("Exception", output);
 	}
 
-	// J7, after a start that went as far as the events (the pre-race garage saved the profile, with no event
+	// After a start that went as far as the events (the pre-race garage saved the profile, with no event
 	// chosen yet): a ticket per event with its name, a locked ticket for each of the two locked events, which the
 	// selection does not reach; the info text following left and right; submit on the second ticket starts the
 	// Sports race, and the events screen opens on it next time, with no tickets left over from the first time.
