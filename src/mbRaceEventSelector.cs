@@ -126,43 +126,43 @@ public class mbRaceEventSelector : MonoBehaviour,
         for (int j = 0; j < RaceEvent.NumUnlockedEvents(); j++) {
             string fileName = RaceEvent.UnlockedEventName(j);
 
-            Object obj = Resources.Load("Tickets/Ticket", typeof(GameObject));
+            Object ticketPrefab = Resources.Load("Tickets/Ticket", typeof(GameObject));
 
-            if (obj == null) {
+            if (ticketPrefab == null) {
                 Debug.LogError("Failed to find Resources/Tickets/" + fileName + " - race ticket ui");
             } else {
-                obj.name = fileName;
+                ticketPrefab.name = fileName;
                 if (fileName == lastEvent) {
                     mSelectedIdx = j;
                     infoText.text = RaceEvent.GetDescription(mSelectedIdx);
                 }
-                GameObject newObj = Instantiate(obj, Vector3.zero, Quaternion.identity) as GameObject;
-                Text myText = newObj.GetComponentInChildren<Text>();
+                GameObject ticket = Instantiate(ticketPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+                Text myText = ticket.GetComponentInChildren<Text>();
                 myText.text = RaceEvent.GetPrettyName(j);
 
-                Image myImage = newObj.GetComponent<Image>();
+                Image myImage = ticket.GetComponent<Image>();
                 Sprite mySprite = Resources.Load<Sprite>("LevelThumbs/" + RaceEvent.GetTicketThumb(j));
                 myImage.sprite = mySprite;
 
-                mTix[j] = newObj.GetComponent<RectTransform>();
+                mTix[j] = ticket.GetComponent<RectTransform>();
                 mTix[j].SetParent(transform);
                 mTix[j].SetAsFirstSibling();
 
                 if (!RaceEvent.gEventState[j].unlocked) {
-                    newObj.GetComponent<TicketEventTrigger>().unlocked = false;
+                    ticket.GetComponent<TicketEventTrigger>().unlocked = false;
                     GameObject lockObj = Instantiate(Main.mGlobal.uiMainMenu.lockPrefab);
-                    lockObj.transform.SetParent(newObj.transform);
+                    lockObj.transform.SetParent(ticket.transform);
                     lockObj.transform.localPosition = Vector3.zero;
                 } else {
-                    newObj.GetComponent<TicketEventTrigger>().unlocked = true;
+                    ticket.GetComponent<TicketEventTrigger>().unlocked = true;
                 }
 
                 
             }
         }
-        Object lockObject = Resources.Load("Tickets/Locked", typeof(GameObject));
+        Object lockedTicketPrefab = Resources.Load("Tickets/Locked", typeof(GameObject));
         for (int j = RaceEvent.NumUnlockedEvents(); j < RaceEvent.NumEvents(); j++) {
-            mTix[j] = (Instantiate(lockObject, Vector3.zero, Quaternion.identity) as GameObject).GetComponent<RectTransform>(); 
+            mTix[j] = (Instantiate(lockedTicketPrefab, Vector3.zero, Quaternion.identity) as GameObject).GetComponent<RectTransform>(); 
             mTix[j].SetParent(transform);
             mTix[j].SetAsLastSibling();
         }
