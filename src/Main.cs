@@ -553,7 +553,7 @@ public static class Main
 		{
 			PlayerInfo lead = gPlayerInfo[0];
 			if (thisClass == null)
-				thisClass = GetCarClass(lead.selectedEngine, lead.selectedWheels, lead.selectedChasis);
+				thisClass = GetCarClass(lead.selectedEngine, lead.selectedWheels, lead.selectedChassis);
 			if (gAIUpgrades == null)
 				GetAIUpgrades(thisClass, kMaxPlayers);
 		}
@@ -677,7 +677,7 @@ public static class Main
 
 			engine = info.selectedEngine;
 			wheels = info.selectedWheels;
-			chassis = info.selectedChasis;
+			chassis = info.selectedChassis;
 			handicap = 0.0f;
 		}
 		else

@@ -35,7 +35,7 @@ public class PlayerInfo
 
     public int selectedEngine;
     public int selectedWheels;
-    public int selectedChasis;
+    public int selectedChassis;
     public string selectedCar;
 
     public void SetColour(tHSV inColour)
