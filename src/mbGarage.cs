@@ -145,18 +145,18 @@ public class mbGarage : MonoBehaviour
 			{
 				// Every wheel mesh under the chosen tier is outlined, since a tier holds several
 				// wheel children.
-				var wp = carRenders[selectedCarID].wheelsParent.GetChild(carRenders[selectedCarID].selectedWheels);
-				for (int j = 0; j < wp.childCount; j++)
+				var wheelTier = carRenders[selectedCarID].wheelsParent.GetChild(carRenders[selectedCarID].selectedWheels);
+				for (int j = 0; j < wheelTier.childCount; j++)
 				{
-					Ont.SetLayer(wp.GetChild(j), LayerMask.NameToLayer("GarageEdgeLayer"));
+					Ont.SetLayer(wheelTier.GetChild(j), LayerMask.NameToLayer("GarageEdgeLayer"));
 				}
 			}
 			else
 			{
-				var wp = carRenders[selectedCarID].wheelsParent.GetChild(carRenders[selectedCarID].selectedWheels);
-				for (int j = 0; j < wp.childCount; j++)
+				var wheelTier = carRenders[selectedCarID].wheelsParent.GetChild(carRenders[selectedCarID].selectedWheels);
+				for (int j = 0; j < wheelTier.childCount; j++)
 				{
-					Ont.SetLayer(wp.GetChild(j), LayerMask.NameToLayer("CarPreview"));
+					Ont.SetLayer(wheelTier.GetChild(j), LayerMask.NameToLayer("CarPreview"));
 				}
 			}
 
@@ -645,32 +645,32 @@ public class mbGarage : MonoBehaviour
 
 	string ThisClass()
 	{
-		var x = carRenders[selectedCarID].selectedEngine;
+		var engine = carRenders[selectedCarID].selectedEngine;
 		// Jetcars have no wheel choice, so the class is computed with wheel tier 3.
-		var x1 = 3; // Default for jetcar
+		var wheels = 3; // Default for jetcar
 		if (Main.gCarList[selectedCarID].mCategory != "jetcar")
 		{
-			x1 = carRenders[selectedCarID].selectedWheels;
+			wheels = carRenders[selectedCarID].selectedWheels;
 		}
-		var x2 = carRenders[selectedCarID].selectedChassis;
+		var chassis = carRenders[selectedCarID].selectedChassis;
 
-		return Main.GetCarClass(x, x1, x2);
+		return Main.GetCarClass(engine, wheels, chassis);
 	}
 
 	void UpdateClass()
 	{
-		var thc = ThisClass();
+		var carClass = ThisClass();
 
 		// Any class other than A, B or C is shown in red.
 		var col = Color.red;
-		if (thc == "A")
+		if (carClass == "A")
 		{ col = Color.green; }
-		else if (thc == "B")
+		else if (carClass == "B")
 		{ col = Color.cyan; }
-		else if (thc == "C")
+		else if (carClass == "C")
 		{ col = Color.blue; }
 
-		classText.text = "Class: " + thc;
+		classText.text = "Class: " + carClass;
 		classText.color = col;
 	}
 
@@ -712,14 +712,14 @@ public class mbGarage : MonoBehaviour
 	{
 		// A flag is true when the chosen index exceeds the profile tier. Any true flag (wheels
 		// ignored on jetcars) shows a message and stops before anything is stored.
-		var ti = carRenders[selectedCarID].selectedEngine > cPlayerProfile.gCurrent.carUpgrades[selectedCarID].engine;
-		var ti1 = carRenders[selectedCarID].selectedWheels > cPlayerProfile.gCurrent.carUpgrades[selectedCarID].wheels;
-		var ti2 = carRenders[selectedCarID].selectedChassis > cPlayerProfile.gCurrent.carUpgrades[selectedCarID].chassis;
-		if (ti)
+		var engineLocked = carRenders[selectedCarID].selectedEngine > cPlayerProfile.gCurrent.carUpgrades[selectedCarID].engine;
+		var wheelsLocked = carRenders[selectedCarID].selectedWheels > cPlayerProfile.gCurrent.carUpgrades[selectedCarID].wheels;
+		var chassisLocked = carRenders[selectedCarID].selectedChassis > cPlayerProfile.gCurrent.carUpgrades[selectedCarID].chassis;
+		if (engineLocked)
 		{
-			if (ti1 && Main.gCarList[selectedCarID].mCategory != "jetcar")
+			if (wheelsLocked && Main.gCarList[selectedCarID].mCategory != "jetcar")
 			{
-				if (ti2)
+				if (chassisLocked)
 				{
 					SaveFeedback("Engine, Slipstream and Wheels not unlocked!\nPlay more Races!", false);
 				}
@@ -731,7 +731,7 @@ public class mbGarage : MonoBehaviour
 			}
 			else
 			{
-				if (ti2)
+				if (chassisLocked)
 				{
 					SaveFeedback("Engine and Slipstream not unlocked!\nPlay more Races!", false);
 				}
@@ -742,9 +742,9 @@ public class mbGarage : MonoBehaviour
 				return;
 			}
 		}
-		else if (ti1 && Main.gCarList[selectedCarID].mCategory != "jetcar")
+		else if (wheelsLocked && Main.gCarList[selectedCarID].mCategory != "jetcar")
 		{
-			if (ti2)
+			if (chassisLocked)
 			{
 				SaveFeedback("Slipstream and Wheels not unlocked!\nPlay more Races!", false);
 			}
@@ -756,7 +756,7 @@ public class mbGarage : MonoBehaviour
 		}
 		else
 		{
-			if (ti2)
+			if (chassisLocked)
 			{
 				SaveFeedback("Slipstream not unlocked!\nPlay more Races!", false);
 				return;
@@ -786,11 +786,11 @@ public class mbGarage : MonoBehaviour
 			int colour = carRenders[selectedCarID].selectedColour;
 
 			// Going against protocol and just modifying the variables directly for each car
-			MultiplayerSettings mc = new MultiplayerSettings();
-			mc.selectedEngine = selectedEngine;
-			mc.selectedWheels = selectedWheels;
-			mc.selectedColour = colour;
-			var json = JsonUtility.ToJson(mc);
+			MultiplayerSettings settings = new MultiplayerSettings();
+			settings.selectedEngine = selectedEngine;
+			settings.selectedWheels = selectedWheels;
+			settings.selectedColour = colour;
+			var json = JsonUtility.ToJson(settings);
 			// Stored as JSON under "P<index>_CarSettings". For example, the second player (index
 			// 1) writes "P1_CarSettings".
 			PlayerPrefs.SetString("P" + (player) + "_CarSettings", json);
@@ -826,14 +826,14 @@ public class mbGarage : MonoBehaviour
 	{
 		// Any upgrade above its profile tier blocks the save. Every blocked combination shows the
 		// same localized message.
-		var ti = carRenders[selectedCarID].selectedEngine > cPlayerProfile.gCurrent.carUpgrades[selectedCarID].engine;
-		var ti1 = carRenders[selectedCarID].selectedWheels > cPlayerProfile.gCurrent.carUpgrades[selectedCarID].wheels;
-		var ti2 = carRenders[selectedCarID].selectedChassis > cPlayerProfile.gCurrent.carUpgrades[selectedCarID].chassis;
-		if (ti)
+		var engineLocked = carRenders[selectedCarID].selectedEngine > cPlayerProfile.gCurrent.carUpgrades[selectedCarID].engine;
+		var wheelsLocked = carRenders[selectedCarID].selectedWheels > cPlayerProfile.gCurrent.carUpgrades[selectedCarID].wheels;
+		var chassisLocked = carRenders[selectedCarID].selectedChassis > cPlayerProfile.gCurrent.carUpgrades[selectedCarID].chassis;
+		if (engineLocked)
 		{
-			if (ti1 && Main.gCarList[selectedCarID].mCategory != "jetcar")
+			if (wheelsLocked && Main.gCarList[selectedCarID].mCategory != "jetcar")
 			{
-				if (ti2)
+				if (chassisLocked)
 				{
 					SaveFeedback(Language.Get("NOT_UNLOCKED") +"\n"+ Language.Get("PLAY_MORE"), false);
 				}
@@ -845,7 +845,7 @@ public class mbGarage : MonoBehaviour
 			}
 			else
 			{
-				if (ti2)
+				if (chassisLocked)
 				{
 					SaveFeedback(Language.Get("NOT_UNLOCKED") +"\n"+ Language.Get("PLAY_MORE"), false);
 				}
@@ -856,9 +856,9 @@ public class mbGarage : MonoBehaviour
 				return;
 			}
 		}
-		else if (ti1)
+		else if (wheelsLocked)
 		{
-			if (ti2)
+			if (chassisLocked)
 			{
 				SaveFeedback(Language.Get("NOT_UNLOCKED") +"\n"+ Language.Get("PLAY_MORE"), false);
 			}
@@ -870,7 +870,7 @@ public class mbGarage : MonoBehaviour
 		}
 		else
 		{
-			if (ti2)
+			if (chassisLocked)
 			{
 				SaveFeedback(Language.Get("NOT_UNLOCKED") +"\n"+ Language.Get("PLAY_MORE"), false);
 				return;
@@ -1094,10 +1094,10 @@ public class mbGarage : MonoBehaviour
 		newWheelUpgradeIcon.SetActive(false);
 
 		// Setting Wheels Layer (CarPreview)
-		var wcps = carRenders[selectedCarID].wheelsParent.GetChild(carRenders[selectedCarID].selectedWheels);
-		for (int j = 0; j < wcps.childCount; j++)
+		var oldWheelTier = carRenders[selectedCarID].wheelsParent.GetChild(carRenders[selectedCarID].selectedWheels);
+		for (int j = 0; j < oldWheelTier.childCount; j++)
 		{
-			Ont.SetLayer(wcps.GetChild(j), LayerMask.NameToLayer("CarPreview"));
+			Ont.SetLayer(oldWheelTier.GetChild(j), LayerMask.NameToLayer("CarPreview"));
 		}
 
 		if (carRenders[selectedCarID].selectedWheels < carRenders[selectedCarID].wheelsParent.childCount - 1)
@@ -1110,10 +1110,10 @@ public class mbGarage : MonoBehaviour
 			else { wheelSelector.GetComponent<Image>().color = unavailableUpgradeColour; }
 		}
 
-		var wcp = carRenders[selectedCarID].wheelsParent.GetChild(carRenders[selectedCarID].selectedWheels);
-		for (int j = 0; j < wcp.childCount; j++)
+		var newWheelTier = carRenders[selectedCarID].wheelsParent.GetChild(carRenders[selectedCarID].selectedWheels);
+		for (int j = 0; j < newWheelTier.childCount; j++)
 		{
-			Ont.SetLayer(wcp.GetChild(j), LayerMask.NameToLayer("GarageEdgeLayer"));
+			Ont.SetLayer(newWheelTier.GetChild(j), LayerMask.NameToLayer("GarageEdgeLayer"));
 		}
 
 		// If execution gets this far, we've found a new editable item, update the value
@@ -1142,10 +1142,10 @@ public class mbGarage : MonoBehaviour
 		newWheelUpgradeIcon.SetActive(false);
 
 		// Setting Wheels Layer (CarPreview)
-		var wcps = carRenders[selectedCarID].wheelsParent.GetChild(carRenders[selectedCarID].selectedWheels);
-		for (int j = 0; j < wcps.childCount; j++)
+		var oldWheelTier = carRenders[selectedCarID].wheelsParent.GetChild(carRenders[selectedCarID].selectedWheels);
+		for (int j = 0; j < oldWheelTier.childCount; j++)
 		{
-			Ont.SetLayer(wcps.GetChild(j), LayerMask.NameToLayer("CarPreview"));
+			Ont.SetLayer(oldWheelTier.GetChild(j), LayerMask.NameToLayer("CarPreview"));
 		}
 
 		if (carRenders[selectedCarID].selectedWheels > 0) { carRenders[selectedCarID].selectedWheels--; }
@@ -1154,10 +1154,10 @@ public class mbGarage : MonoBehaviour
 		{ wheelSelector.GetComponent<Image>().color = Color.white; }
 		else { wheelSelector.GetComponent<Image>().color = unavailableUpgradeColour; }
 
-		var wcp = carRenders[selectedCarID].wheelsParent.GetChild(carRenders[selectedCarID].selectedWheels);
-		for (int j = 0; j < wcp.childCount; j++)
+		var newWheelTier = carRenders[selectedCarID].wheelsParent.GetChild(carRenders[selectedCarID].selectedWheels);
+		for (int j = 0; j < newWheelTier.childCount; j++)
 		{
-			Ont.SetLayer(wcp.GetChild(j), LayerMask.NameToLayer("GarageEdgeLayer"));
+			Ont.SetLayer(newWheelTier.GetChild(j), LayerMask.NameToLayer("GarageEdgeLayer"));
 		}
 
 		// If execution gets this far, we've found a new editable item, update the value
