@@ -421,16 +421,15 @@ public class OptionsManager : MonoBehaviour
 
     /// <summary>
     /// Expects "W x H", e.g. "1920 x 1080". Splitting on 'x' gives "1920 " and " 1080"; joined as
-    /// "1920  1080", the first space moves "1920" into heightString and the rest collects "1080".
-    /// The names are swapped, so width is parsed from heightString. Input without an 'x' throws on
-    /// resArray[1].
+    /// "1920  1080", the first space moves "1920" into widthString and the rest collects "1080".
+    /// Input without an 'x' throws on resArray[1].
     /// </summary>
     public Vector2 ResolutionFromString(string input)
     {
         string[] resArray = input.Split('x');
+        string digits = string.Empty;
         string widthString = string.Empty;
         string heightString = string.Empty;
-        string finalWidth = string.Empty;
         char c;
 
         string largeString = resArray[0] + resArray[1];
@@ -439,19 +438,19 @@ public class OptionsManager : MonoBehaviour
             c = largeString[i];
             if (c != ' ')
             {
-                widthString += c;
+                digits += c;
             }
-            else if (string.IsNullOrEmpty(heightString))
+            else if (string.IsNullOrEmpty(widthString))
             {
-                heightString = widthString;
-                widthString = string.Empty;
+                widthString = digits;
+                digits = string.Empty;
             }
         }
 
-        finalWidth = widthString;
+        heightString = digits;
 
-        int width = int.Parse(heightString);
-        int height = int.Parse(finalWidth);
+        int width = int.Parse(widthString);
+        int height = int.Parse(heightString);
 
         return new Vector2(width, height);
     }
