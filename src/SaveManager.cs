@@ -339,8 +339,6 @@ public static class SaveManager
                     //See if the available upgrades contain a upgrade that this player has and applies to this car
                     if (upgrade.cars.Contains(car))
                     {
-                        string upgradeType = upgrade.upgradeType.ToString();
-                            
                         SetCarUpgrade(currentPlayer, car, upgrade.id, upgrade.upgradeType.ToString());
                     }
                 }
@@ -982,9 +980,7 @@ public static class SaveManager
             binForm.Binder = new SaveFileBinder();
             memStream.Write(arrBytes, 0, arrBytes.Length);
             memStream.Seek(0, SeekOrigin.Begin);
-            var obj = (GameSave) binForm.Deserialize(memStream);
-
-            return obj;
+            return (GameSave) binForm.Deserialize(memStream);
         }
     }
 
