@@ -426,30 +426,30 @@ public class SaveManagerUIHook : MonoBehaviour {
 	/// <summary>
 	/// The toggle's GameObject name is used as the car id, so it must match the id the save uses.
 	/// </summary>
-	public void AddCar (Toggle carType) {
+	public void AddCar (Toggle carToggle) {
 		if (updateWithToggles) {
-			if (carType.isOn)
-				SaveManager.gameSave.AddCar (Main.playerEditingCar, Main.ccLevel, carType.name);
+			if (carToggle.isOn)
+				SaveManager.gameSave.AddCar (Main.playerEditingCar, Main.ccLevel, carToggle.name);
 			else
-				SaveManager.gameSave.RemoveCar (Main.ccLevel, carType.name);
+				SaveManager.gameSave.RemoveCar (Main.ccLevel, carToggle.name);
 		}
 	}
 
-	public void AddUpgrade (Toggle upgradeType) {
+	public void AddUpgrade (Toggle upgradeToggle) {
 		if (updateWithToggles) {
-			if (upgradeType.isOn)
-				SaveManager.gameSave.AddUpgrade (Main.ccLevel, upgradeType.name);
+			if (upgradeToggle.isOn)
+				SaveManager.gameSave.AddUpgrade (Main.ccLevel, upgradeToggle.name);
 			else
-				SaveManager.gameSave.RemoveUpgrade (Main.ccLevel, upgradeType.name);
+				SaveManager.gameSave.RemoveUpgrade (Main.ccLevel, upgradeToggle.name);
 		}
 	}
 
-	public void AddCup (Toggle cupID) {
+	public void AddCup (Toggle cupToggle) {
 		if (updateWithToggles) {
-			if (cupID.isOn)
-				SaveManager.gameSave.AddCup (Main.ccLevel, cupID.name);
+			if (cupToggle.isOn)
+				SaveManager.gameSave.AddCup (Main.ccLevel, cupToggle.name);
 			else
-				SaveManager.gameSave.RemoveCup (Main.ccLevel, cupID.name);
+				SaveManager.gameSave.RemoveCup (Main.ccLevel, cupToggle.name);
 		}
 	}
 
