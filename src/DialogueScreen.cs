@@ -115,8 +115,8 @@ public class DialogueScreen : MonoBehaviour
         }
         else
         {
-            Button choice = CreateChoiceView("Done");
-            choice.onClick.AddListener (()=>{
+            Button doneButton = CreateChoiceView("Done");
+            doneButton.onClick.AddListener (()=>{
                 EndStory ();
             });
         }
@@ -138,18 +138,18 @@ public class DialogueScreen : MonoBehaviour
     Button CreateChoiceView (string text)
     {
         // Creates the button from a prefab
-		Button choice = Instantiate (buttonPrefab);
+		Button button = Instantiate (buttonPrefab);
 		
 		// Gets the text from the button prefab
-		var buttonText = choice.GetComponentInChildren<Text> ();
+		var buttonText = button.GetComponentInChildren<Text> ();
 		buttonText.text = text;
-		choice.transform.SetParent (buttonParent, false);
+		button.transform.SetParent (buttonParent, false);
 		
 		// Make the button expand to fit the text
-		HorizontalLayoutGroup layoutGroup = choice.GetComponent <HorizontalLayoutGroup> ();
+		HorizontalLayoutGroup layoutGroup = button.GetComponent <HorizontalLayoutGroup> ();
 		layoutGroup.childForceExpandHeight = false;
-        buttons.Add (choice);
-        return choice;
+        buttons.Add (button);
+        return button;
     }
     List<Button> buttons = new List<Button>();
 }
