@@ -92,8 +92,8 @@ public class DialogueScreen : MonoBehaviour
             if (result.Length > 2)
             {
                 // Display the text on screen!
-                characterName = result[1].ToString();
-                textToWrite = result[2].ToString();
+                characterName = result[1];
+                textToWrite = result[2];
             }
             else
             {
