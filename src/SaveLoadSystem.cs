@@ -7,7 +7,7 @@ public abstract class SaveLoadSystem : MonoBehaviour {
 	/// <summary>
 	/// Only the first system registers; later calls return false and change nothing.
 	/// </summary>
-	public static bool RegistInstance(SaveLoadSystem system){
+	public static bool RegisterInstance(SaveLoadSystem system){
 		if(SaveLoadSystem.instance != null){
 			return false;
 		}
@@ -28,7 +28,7 @@ public abstract class SaveLoadSystem : MonoBehaviour {
 
 	void OnEnable() {
 		// The result is ignored, so a second enabled system quietly stays unregistered.
-		SaveLoadSystem.RegistInstance(this);
+		SaveLoadSystem.RegisterInstance(this);
 	}
 
 	protected abstract bool IsWorking();
