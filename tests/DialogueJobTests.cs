@@ -1,5 +1,6 @@
-// J17 and J24's demo state through the host, and the story line rule that the shipped story does not reach.
-// (J24's achievement unlock is in ToolsJobTests' dev panel test; the workshop publish and the cloud copy are in LibsTests.)
+// The career story and the platform's demo state through the host, and the story line rule that the shipped story
+// does not reach. (The achievement unlock and the workshop publish are in ToolsJobTests; the save's cloud copy is in
+// SettingsJobTests.)
 using System;
 using System.Reflection;
 using UnityEngine;
@@ -12,7 +13,7 @@ public class DialogueJobTests
 {
 	const string Welcome = "Welcome to the track, rookie. You can't race on foot, so first you need a car.";
 
-	// J17: Race on a new profile (careerProgress 0) opens the career story: the mechanic's line grows letter by
+	// Race on a new profile (careerProgress 0) opens the career story: the mechanic's line grows letter by
 	// letter, his name and portrait show with the story's two choices, one below the other: Down and Return take the
 	// second, whose answer's choice plays on to Done, which opens car select.
 	[Fact]
@@ -36,7 +37,7 @@ public class DialogueJobTests
 		Assert.DoesNotContain("Exception", output);
 	}
 
-	// J17: a story line with one percent sign (a figure in plain text) is written as it is; only "%Speaker%Text"
+	// A story line with one percent sign (a figure in plain text) is written as it is; only "%Speaker%Text"
 	// names a speaker.
 	[Fact]
 	public void ALineWithAPercentSignIsPlainText()
@@ -67,7 +68,7 @@ public class DialogueJobTests
 		Assert.Equal("You keep 50% of the prize.\n", text.text);
 	}
 
-	// J24: the platform answers "not bought": the attract screen shows the demo label, the main menu the demo
+	// The platform answers "not bought": the attract screen shows the demo label, the main menu the demo
 	// text and the buy button.
 	[Fact]
 	public void UnboughtGameShowsTheDemoLabelAndBuyButton()
