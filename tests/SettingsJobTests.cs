@@ -1,5 +1,5 @@
-// J13-J16 and J18 through the host (a fresh process per run; one PlayerPrefs file for two runs is a restart),
-// and the save rules they rest on.
+// The save, the cheat menu, the options, the languages and the music through the host (a fresh process per run;
+// one PlayerPrefs file for two runs is a restart), and the save rules they rest on.
 using System;
 using System.IO;
 using System.Linq;
@@ -24,7 +24,7 @@ public class SettingsJobTests
 	static string[] Upgrades(SaveManager.CCSave cc) => Enumerable.Range(0, cc.NumUpgrades).Select(cc.GetUpgrade).ToArray();
 	static string[] Cups(SaveManager.CCSave cc) => Enumerable.Range(0, cc.NumCups).Select(cc.GetCup).ToArray();
 
-	// J13: a car unlocked and a part picked in one run are in the save the next start loads, and in its cloud
+	// A car unlocked and a part picked in one run are in the save the next start loads, and in its cloud
 	// copy; the save's local and cloud choice buttons load their copy.
 	[Fact]
 	public void ProgressOfOneRunIsThereAfterARestart()
@@ -49,7 +49,7 @@ public class SettingsJobTests
 		Assert.Equal(new[] { "Morris1" }, Cars(SavedGame(prefs).cc100));
 	}
 
-	// J13: a legacy profile (SaveSlot1) found at the first start goes into the 50 and 100 classes, its
+	// A legacy profile (SaveSlot1) found at the first start goes into the 50 and 100 classes, its
 	// car ids mapped to the upgrade names (Racer_Space -> SpaceRacer...), and is then removed.
 	[Fact]
 	public void LegacyProfileIsConvertedIntoTheFiftyAndHundredClasses()
@@ -94,7 +94,7 @@ public class SettingsJobTests
 		}
 	}
 
-	// J13: the part picks of players 2-4 go to their own setup; each pick keeps the ones before it, and a
+	// The part picks of players 2-4 go to their own setup; each pick keeps the ones before it, and a
 	// setup made for one car is not laid over another car.
 	[Fact]
 	public void LocalPlayersKeepTheirOwnPartsForTheirCar()
@@ -120,7 +120,7 @@ public class SettingsJobTests
 		});
 	}
 
-	// J13: a deleted profile takes its event progress with it: the new profile starts the events afresh, and
+	// A deleted profile takes its event progress with it: the new profile starts the events afresh, and
 	// so does its save.
 	[Fact]
 	public void DeletingTheProfileStartsTheEventsAfresh()
@@ -144,7 +144,7 @@ public class SettingsJobTests
 		});
 	}
 
-	// J14: the cc buttons set the level and the toggles show that level's part of the save; a toggle adds
+	// The cheat menu's cc buttons set the level and the toggles show that level's part of the save; a toggle adds
 	// to it or removes from it.
 	[Fact]
 	public void CheatTogglesEditTheSaveOfTheChosenCcLevel()
@@ -170,7 +170,7 @@ public class SettingsJobTests
 		Assert.Empty(Cups(save.cc100));
 	}
 
-	// J15: graphics rows with up/down (Down from Back wraps to the minimap row), apply (in force after a
+	// Options: graphics rows with up/down (Down from Back wraps to the minimap row), apply (in force after a
 	// restart: quality and minimap), panels with A/S and the bumpers, an audio slider (mixer and PlayerPrefs,
 	// in force after a restart), the controls panel's Back, and Back to the pause screen during a race.
 	[Fact]
@@ -207,7 +207,7 @@ public class SettingsJobTests
 		Assert.DoesNotContain("Exception", first + second);
 	}
 
-	// J16: the labels come from the language tables (unescaped); the dropdown lists the languages by name, on the
+	// The labels come from the language tables (unescaped); the dropdown lists the languages by name, on the
 	// current one; the language list scrolls to the item selected; choosing the other language changes the labels
 	// at once, on the open screen and the others.
 	[Fact]
@@ -230,7 +230,7 @@ public class SettingsJobTests
 		Assert.DoesNotContain("Exception", output);
 	}
 
-	// J18: the attract music plays behind the menus, with a select sound as an element is selected; a race
+	// The attract music plays behind the menus, with a select sound as an element is selected; a race
 	// start fades it out and the race music starts after its delay; a race quit before that delay goes back to the
 	// attract music, which its race music does not replace.
 	[Fact]
