@@ -9,7 +9,7 @@
 //   pad N CONTROL  press an InControl control (Action1, DPadRight...) on game pad N (plugged in on first use);
 //                  pad N hold CONTROL / pad N release CONTROL keep it down / let it go
 //   quit           (also at the end of the input, or when the game quits)
-// Other commands come from the job parts of the host (Tools.Command: state, type TEXT, mouse X Y, mouseclick;
+// Other commands come from other parts of the host (Tools.Command: state, type TEXT, mouse X Y, mouseclick;
 // Options.Command: settings).
 using System;
 using System.Globalization;

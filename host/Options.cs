@@ -120,7 +120,7 @@ public static class Options
 		return p;
 	}
 
-	// "settings": what the screen print does not show of the settings jobs: the music player's source, the
+	// "settings": what the screen print does not show of the settings: the music player's source, the
 	// mixer volumes, the other sounds playing (UI select sounds) and how far the language list is scrolled.
 	public static bool Command(string name, string arg, System.IO.TextWriter output)
 	{
