@@ -51,7 +51,7 @@ public class cSimpleEngine
 		mThrottle = Mathf.Clamp(inThrottlePos, 0.001f, 1.0f);
 
 		// Boost scales the ceiling, so a boost level of zero gives a target of zero and makes
-		// ProporionalRevs divide by zero.
+		// ProportionalRevs divide by zero.
 		mTargetRevs = mThrottle*(mRevLimit * mBoostLevel);
 
 		if(mRevs < mTargetRevs)
@@ -98,7 +98,7 @@ public class cSimpleEngine
 		
 	}
 
-	public float ProporionalRevs()
+	public float ProportionalRevs()
 	{
 		return Mathf.Abs(mRevs)/(mRevLimit * mBoostLevel);
 	}

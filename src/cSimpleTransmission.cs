@@ -114,7 +114,7 @@ public class cSimpleTransmission
 			mDriveWheels[i].SetTorque(torque*averageFactor);
 		}
 
-		float engineRevs = mEngine.ProporionalRevs();
+		float engineRevs = mEngine.ProportionalRevs();
 
 		// Check if its time to consider a shift.
 		mGearShiftTimer += Time.deltaTime;
