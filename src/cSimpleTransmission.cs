@@ -130,7 +130,7 @@ public class cSimpleTransmission
 		}
 		else if(mGearShiftTimer > kAutoTimeBetweenShifts && !skidding)
 		{
-			int nuMat = mGear;
+			int newGear = mGear;
 			float optimalRevs = 0.6f;
 
 			// Try right gear
@@ -141,26 +141,26 @@ public class cSimpleTransmission
 			// Upshift threshold falls with gear: 0.95 in first gear, 0.83 in gear 6.
 			if(engineRevs > (0.95f - mGear*0.02f))
 			{
-				nuMat ++;
+				newGear ++;
 			}
 			else if(potentialRevRight < currentGap)
 			{
-				nuMat--;
+				newGear--;
 
 				// double shift down if possible
 				float optimDoubleGap = engineRevs/(GearRatio(mGear - 2)/mGearRatio);
 				optimDoubleGap = Mathf.Abs(optimDoubleGap - optimalRevs);
 				if(optimDoubleGap < potentialRevRight)
 				{
-					nuMat--;
+					newGear--;
 				}
 			}
 			
 			// Shifts outside 0 .. mNumGears-1 are dropped, so a double downshift from gear 1 is
 			// discarded entirely.
-			if(nuMat > -1 && nuMat < mNumGears && nuMat != mGear)
+			if(newGear > -1 && newGear < mNumGears && newGear != mGear)
 			{
-				ShiftToGear(nuMat);
+				ShiftToGear(newGear);
 			}
 		}
 	}
