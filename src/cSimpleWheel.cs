@@ -117,7 +117,7 @@ public class cSimpleWheel
 	public void FixedUpdate(float deltaTime)
 	{
 		bool isReplay = mbReplayable.IsReplay();
-		float sir = 0.0f;
+		float sinkAmount = 0.0f;
 		float devGrip = 0.0f;
 		Vector3 susOffsetPos = mTransform.position;
 		Vector3 susUp = mTransform.up;
@@ -152,11 +152,11 @@ public class cSimpleWheel
 			mSusPos /= suspensionVelocity;
 			mSusPos -= mWheelRad;
 			mSusPos/=mSusTravel;
-			// sir keeps the unclamped value; it is positive only when the wheel is below its
+			// sinkAmount keeps the unclamped value; it is positive only when the wheel is below its
 			// travel, which triggers the push-out force.
-			sir = mSusPos;
+			sinkAmount = mSusPos;
 			mSusPos = Mathf.Clamp(mSusPos, 0.0001f, 0.9999f);
-			sir = Mathf.Clamp(-sir, 0.0f, 1.0f);
+			sinkAmount = Mathf.Clamp(-sinkAmount, 0.0f, 1.0f);
 			
 			// Exponential smoothing keeping 70% of the previous value each step.
 			mDampedDownforce = 0.7f*mDampedDownforce + 0.3f*(1.0f-mSusPos);
@@ -214,11 +214,11 @@ public class cSimpleWheel
 			float grip = 1.0f - mSlide;
 			// mSlide not usually used
 
-			float forwardPointVelocity = Vector3.Dot(wheelPointVelocity, wheelSideways);
+			float sidewaysPointVelocity = Vector3.Dot(wheelPointVelocity, wheelSideways);
 			
 			// The sideways velocity at the contact point, opposed by a force scaled by sprung mass
 			// and tyre grip.
-			side = forwardPointVelocity * mSprungMass *(-0.003f) * mTyreGrip;
+			side = sidewaysPointVelocity * mSprungMass *(-0.003f) * mTyreGrip;
 
 			float gripLimit = mTyreGrip*devGrip*15.5f;
 			
@@ -262,10 +262,10 @@ public class cSimpleWheel
 				// Scales forces down as the wheel tilts away from the ground plane.
 				sideAlignment = Ont.QuadUnitFloat(sideAlignment, 1.0f);
 
-				if(sir > 0.0f)
+				if(sinkAmount > 0.0f)
 				{
 					// push out of the ground when the wheel has sunk below its travel
-					Vector3 pushOut = sir * 10.0f * mGroundnormal;
+					Vector3 pushOut = sinkAmount * 10.0f * mGroundnormal;
 					mRigidbody.AddForceAtPosition(pushOut, forcePos, ForceMode.VelocityChange);
 				}
 
