@@ -88,8 +88,7 @@ public class cSimpleTransmission
 		mAxleSpeed = 0.0f;
 		// Averages wheel rpm across drive wheels; with an empty but non-null list this divides by
 		// zero.
-		float averageWheelWeighting = 1.0f/mDriveWheels.Count;
-		float averageFactor =  averageWheelWeighting;
+		float averageFactor = 1.0f/mDriveWheels.Count;
 		for(int i=0; i<mDriveWheels.Count; i++)
 		{
 			mAxleSpeed += averageFactor * mDriveWheels[i].GetRpm();

@@ -345,8 +345,7 @@ public class cSimpleWheel
 		}
 		else
 		{
-			float amount = 1.0f;
-			return amount; 
+			return 1.0f;
 		}
 	}
 
