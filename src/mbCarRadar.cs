@@ -93,14 +93,14 @@ public class mbCarRadar : MonoBehaviour
 			for(int i=0; i<Main.gNumPlayers; i++)
 			{
 				tCarMarker pipData = mMarker[i];
-				mbRacer nuCar = Main.gPlayerInfo[i].raceCar;
+				mbRacer markedCar = Main.gPlayerInfo[i].raceCar;
 
-				if(nuCar!=null)
+				if(markedCar!=null)
 				{
 					pipData.active = true;
 
-					float xFac = nuCar.mLanePosition - mCar.mLanePosition;
-					float yFac = nuCar.mTrackPosition - mCar.mTrackPosition;
+					float xFac = markedCar.mLanePosition - mCar.mLanePosition;
+					float yFac = markedCar.mTrackPosition - mCar.mTrackPosition;
 
 					pipData.xRelPos = NormaliseX(xFac);
 					pipData.yRelPos = NormaliseY(yFac);
