@@ -728,7 +728,7 @@ public class mbRacer : MonoBehaviour
 		float totErr = Mathf.Abs(targetPos.x-targetOfs.x);
 
 		// Vertical curvature thing
-		totErr += Mathf.Max(targetPos.y * kSlipStreamMaxVol, 0.0f);
+		totErr += Mathf.Max(targetPos.y * 0.3f, 0.0f);
 		totErr *= kAiLookAheadDist / aimDist;
 
 		// Bring into final Value form
@@ -895,7 +895,7 @@ public class mbRacer : MonoBehaviour
 
 			Vector3 missileForce = transform.up * 60000;
 
-			Vector3 impactPoint = mRigidbody.worldCenterOfMass + transform.forward * 2.5f + transform.right * (0.5f - Ont.RndFloat()) * kSlipStreamMaxVol;
+			Vector3 impactPoint = mRigidbody.worldCenterOfMass + transform.forward * 2.5f + transform.right * (0.5f - Ont.RndFloat()) * 0.3f;
 			mRigidbody.AddForceAtPosition(missileForce, impactPoint, ForceMode.Impulse);
 
 			audio.mJumpSound.enabled = true;
@@ -1269,7 +1269,7 @@ public class mbRacer : MonoBehaviour
 				switch (offensivePickup) {
 					case OffensivePickups.Missile:
 					//Work out missile position
-					missilePos += transform.forward * kMaxAngularVelocity;
+					missilePos += transform.forward * 10.0f;
 					missilePos += transform.up;
 
 					GameObject missile = Instantiate(Main.mGlobal.prefabs.pickups.projectile, missilePos, transform.rotation) as GameObject;
@@ -1544,7 +1544,7 @@ public class mbRacer : MonoBehaviour
       
 		// Far off to the side, the car aims 60 units plus camber above the road so it clears the
 		// edge. Near the centreline it aims only 5 units above.
-		if (Mathf.Abs(Vector3.Dot(delta, landSeg.mLeft)) > ri.mRoadWidth * kSlipStreamMaxVol ) {
+		if (Mathf.Abs(Vector3.Dot(delta, landSeg.mLeft)) > ri.mRoadWidth * 0.3f ) {
 			aimPos += landSeg.mUp * (60.0f + landSeg.mCamber);
 		} else {
 			aimPos += landSeg.mUp * (5.0f + landSeg.mCamber);
@@ -2113,9 +2113,9 @@ public class mbRacer : MonoBehaviour
 		}
 		else {
 			float pulse = Ont.Perlin(Main.gGameTime * 4 * 7.2f, mRndSeed * 0.1f, mRndSeed * 0.01f);
-			str += pulse * kSlipStreamMaxVol;
+			str += pulse * 0.3f;
 
-			Color burnerCol = new Color(Mathf.Clamp01(str * 2), Mathf.Clamp01(str * kSlipStreamMaxVol), Mathf.Clamp01((str - 1) * 9), Mathf.Clamp01(str * 2));
+			Color burnerCol = new Color(Mathf.Clamp01(str * 2), Mathf.Clamp01(str * 0.3f), Mathf.Clamp01((str - 1) * 9), Mathf.Clamp01(str * 2));
 			mAfterburnerMat.SetColor(mAfterburnerTintIdx, burnerCol);
 		}
 
@@ -2129,13 +2129,13 @@ public class mbRacer : MonoBehaviour
 		//Slider for boost
 		if (Main.IsHumanPlayer(playerIdx, false)) {
 			if (Main.mGlobal.sceneReferences.uiElements.slipstreamSliders[playerIdx] != null) {
-				float realpow = Ont.CurveToOne(mEngine.GetBoostLevel() - 1, kTune_Drag);
+				float realpow = Ont.CurveToOne(mEngine.GetBoostLevel() - 1, 0.2f);
 				if (realpow < 0) {
 					realpow = 0;
 				}
 
 				Slider boostSlider = Main.mGlobal.sceneReferences.uiElements.slipstreamSliders[playerIdx];
-				realpow = Ont.EaseTo(boostSlider.value, realpow, kMaxAngularVelocity, Time.deltaTime);
+				realpow = Ont.EaseTo(boostSlider.value, realpow, 10.0f, Time.deltaTime);
 				boostSlider.value = realpow;
 			}
 		}
@@ -2151,7 +2151,7 @@ public class mbRacer : MonoBehaviour
 					aftPt.emissionRate = 0;
 				}
 
-				aftPt.startLifetime = str * kSlipstreamPulseRate;
+				aftPt.startLifetime = str * 0.1f;
 			}
 		}
 	}
@@ -2237,7 +2237,7 @@ public class mbRacer : MonoBehaviour
 		float steerSens = 0.1f + 160.0f / mSpeed; 
 
 
-		if (mThrottle > kStdSlipstreamStrength) {
+		if (mThrottle > 0.8f) {
 			steerSens *= 0.67f;
 		}
 		else {
@@ -2427,7 +2427,7 @@ public class mbRacer : MonoBehaviour
 	{
 		if (mHasGravity)
 		{
-			mUndercarriageState = Ont.EaseTo(mUndercarriageState, 1.0f, kMaxAngularVelocity, Time.deltaTime);
+			mUndercarriageState = Ont.EaseTo(mUndercarriageState, 1.0f, 10.0f, Time.deltaTime);
 		}
 		else
 		{
@@ -2658,10 +2658,10 @@ public class mbRacer : MonoBehaviour
 				// donor's.
 				usStr *= acceptor.mSlipstreamStrength;
 				
-				// The leading car also gains a little slipstream, scaled by kTune_Drag (0.2). Both
+				// The leading car also gains a little slipstream, scaled by 0.2. Both
 				// cars use the receiver's growth rate as the blend factor of an exponential moving
 				// average.
-				donor.mSlipStream = donor.mSlipStream * (1 - acceptor.mSlipstreamGrowthRate) + acceptor.mSlipstreamGrowthRate * usStr * kTune_Drag;
+				donor.mSlipStream = donor.mSlipStream * (1 - acceptor.mSlipstreamGrowthRate) + acceptor.mSlipstreamGrowthRate * usStr * 0.2f;
 
 				// The receiver's share is boosted by 4.5 before blending. With a growth rate of
 				// 0.004, each frame moves mSlipStream 0.4% of the way towards that target.
@@ -2703,11 +2703,11 @@ public class mbRacer : MonoBehaviour
 					acceptor.mSlipstreamEmitCtr += kSlipstreamPulseRate;
 
 					float hv = acceptor.mPrimaryStreamee.mTrackPosition - acceptor.mTrackPosition;
-					hv = 0.06f + 2.8f * Ont.CurveToOne(hv, kSlipstreamPulseRate);
+					hv = 0.06f + 2.8f * Ont.CurveToOne(hv, 0.1f);
 					
 					Vector3 p = acceptor.mPrimaryStreamee.transform.position + acceptor.mPrimaryStreamee.transform.up * 1.5f;
 
-					ptclColour = new Color(0.1f * streamee, kTune_Drag * streamee, 0.4f * streamee, streamee);
+					ptclColour = new Color(0.1f * streamee, 0.2f * streamee, 0.4f * streamee, streamee);
 					if (Main.MaxParticles > 0) {
 						Main.mGlobal.sceneReferences.mSlipstream.Emit(p, Vector3.zero, 10.0f, hv, ptclColour);
 					}
@@ -3121,7 +3121,7 @@ public class mbRacer : MonoBehaviour
 		}
 
 		if (hit) {
-			mSlipStream *= kStdSlipstreamStrength;
+			mSlipStream *= 0.8f;
 		}
 
 		mLastForcefieldTime = Time.time;
