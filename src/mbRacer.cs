@@ -1604,7 +1604,7 @@ public class mbRacer : MonoBehaviour
 		if (fireOverFront) {
 			float alignProd = Vector3.Dot(transform.up, landSeg.mUp);
 			if (alignProd < 0.7f) {
-				alignProd = 5.0f;
+				alignProd = kFinalApproachRollSpd;
 				if (alignProd < 0.0f) {
 				  alignProd *= 4.0f;
 				}
@@ -3094,11 +3094,11 @@ public class mbRacer : MonoBehaviour
 		if (projVelDir < 1.4f) {
 			projVelDir = 1.4f;
 		}
-		projVelDir *= 100 * mRigidbody.mass;
+		projVelDir *= kForcefieldStrength * mRigidbody.mass;
 
 
 		Vector3 pushPt = mWheel[0].mTransform.position + mWheel[1].mTransform.position;
-		pushPt = pushPt * 0.0f + mRigidbody.worldCenterOfMass * 1.0f;
+		pushPt = pushPt * kForcefieldTurnAmount + mRigidbody.worldCenterOfMass * 1.0f;
 		mRigidbody.AddForceAtPosition(tgtDir * projVelDir, pushPt);
 		hit = true;
 
