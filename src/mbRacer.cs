@@ -2469,24 +2469,24 @@ public class mbRacer : MonoBehaviour
 		//----- Search for current segment -----
 		mbRoadGen rg = mCurrentSeg.mRoad;
 
-		mbRoadSeg oldSeg = null;
+		mbRoadSeg segAhead = null;
 		mbRoadSeg newSeg = mCurrentSeg;
 		newSeg = rg.IterateToContainingSeg(newSeg, transform.position);
 		if (newSeg == null) {
 			newSeg = mCurrentSeg;
 		}
-		// oldSeg here is the next segment ahead. The two sub-segment positions are used to
+		// segAhead is the segment after newSeg. The two sub-segment positions are used to
 		// interpolate how far through newSeg the car is.
-		oldSeg = rg.GetSeg(newSeg.mSegIdx + 1);
+		segAhead = rg.GetSeg(newSeg.mSegIdx + 1);
 		float pos = newSeg.SubSegPosition(transform.position);
 
 		float f = 0;
 
-		if (oldSeg != null) {
-			float a1 = oldSeg.SubSegPosition(transform.position);
+		if (segAhead != null) {
+			float posAhead = segAhead.SubSegPosition(transform.position);
 			// f is the fraction where the car lies between the two segment planes. For example,
-			// pos 2 and a1 -6 give f = 2/8 = 0.25. If oldSeg is null, f stays 0.
-			f = pos / (pos - a1);
+			// pos 2 and posAhead -6 give f = 2/8 = 0.25. If segAhead is null, f stays 0.
+			f = pos / (pos - posAhead);
 		}
 
 
@@ -2508,11 +2508,11 @@ public class mbRacer : MonoBehaviour
 		// Gravity is blended between the up vectors of the two nearest segment centres. Past the
 		// midpoint the pair shifts one segment ahead; otherwise f is offset by 0.5 so the blend
 		// stays continuous across the boundary.
-		if (f > 0.5f && oldSeg != null) {
-			mbRoadSeg nextSeg = rg.GetSeg(oldSeg.mSegIdx + 1);
+		if (f > 0.5f && segAhead != null) {
+			mbRoadSeg nextSeg = rg.GetSeg(segAhead.mSegIdx + 1);
 			if (nextSeg != null) {
-				newSeg = oldSeg;
-				oldSeg = nextSeg;
+				newSeg = segAhead;
+				segAhead = nextSeg;
 			}
 			else {
 				f = 1.0f;
@@ -2523,11 +2523,11 @@ public class mbRacer : MonoBehaviour
 		}
 
 
-		if (oldSeg == null) {
+		if (segAhead == null) {
 			mGravDir = newSeg.mUp;
 		}
 		else {
-			mGravDir = newSeg.mUp * (1.0f - f) + oldSeg.mUp * f;          // Same as lerp
+			mGravDir = newSeg.mUp * (1.0f - f) + segAhead.mUp * f;          // Same as lerp
 		}
 		// Gravity points opposite the blended road up, so cars stick to banked, vertical or
 		// inverted road.
