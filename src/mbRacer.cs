@@ -1814,9 +1814,8 @@ public class mbRacer : MonoBehaviour
 	}
 
 	void SetGhostTimerIcon(Image img) {
-		float top = ((ghostTimer * 100) / lastUsedGhostTimer);
-		float tapHam = top / 100;
-		img.fillAmount = tapHam;
+		float percent = ((ghostTimer * 100) / lastUsedGhostTimer);
+		img.fillAmount = percent / 100;
 	}
 
 	/// <summary>
@@ -1902,9 +1901,8 @@ public class mbRacer : MonoBehaviour
 	}
 
 	void SetShieldTimerIcon(Image img) {
-		float top = ((shieldtimer * 100) / lastUsedShieldtimer);
-		float tapHam = top / 100;
-		img.fillAmount = tapHam;
+		float percent = ((shieldtimer * 100) / lastUsedShieldtimer);
+		img.fillAmount = percent / 100;
 	}
 
 	/// <summary>
