@@ -1674,10 +1674,10 @@ public class mbRacer : MonoBehaviour
 				if (curSkidAmount > 1.4f && Ont.RndFloat() < kSmokeChance) {
 					Vector3 smokePos = references.mWheelGeom[i].position;
 
-					Vector3 dt = mRigidbody.velocity * 0.9f + references.mWheelGeom[i].up * 3.6f;
+					Vector3 smokeVel = mRigidbody.velocity * 0.9f + references.mWheelGeom[i].up * 3.6f;
 
 					if (Main.MaxParticles > 0) {
-						Main.mGlobal.sceneReferences.mSmoke.Emit(smokePos, dt, 1.0f, 2.0f, new Color(0.7f, 0.7f, 0.7f, 0.5f));
+						Main.mGlobal.sceneReferences.mSmoke.Emit(smokePos, smokeVel, 1.0f, 2.0f, new Color(0.7f, 0.7f, 0.7f, 0.5f));
 					}
 				}
 			}
@@ -2292,10 +2292,10 @@ public class mbRacer : MonoBehaviour
 			//Tyre Smoke
 			if (tyreSlip > 0.2f && Ont.RndFloat() < kSmokeChance && references.mWheelGeom[i] != null) {
 				Vector3 smokePos = references.mWheelGeom[i].position;
-				Vector3 dt = mRigidbody.velocity * 0.9f + references.mWheelGeom[i].up * 3.6f;
+				Vector3 smokeVel = mRigidbody.velocity * 0.9f + references.mWheelGeom[i].up * 3.6f;
 
 				if (Main.MaxParticles > 0) {
-					Main.mGlobal.sceneReferences.mSmoke.Emit(smokePos, dt, 1.0f, 2.0f, new Color(0.7f, 0.7f, 0.7f, 0.5f));
+					Main.mGlobal.sceneReferences.mSmoke.Emit(smokePos, smokeVel, 1.0f, 2.0f, new Color(0.7f, 0.7f, 0.7f, 0.5f));
 				}
 			}
 		}
@@ -2700,14 +2700,14 @@ public class mbRacer : MonoBehaviour
 					// rhythm steady when a frame overshoots below zero.
 					acceptor.mSlipstreamEmitCtr += kSlipstreamPulseRate;
 
-					float hv = acceptor.mPrimaryStreamee.mTrackPosition - acceptor.mTrackPosition;
-					hv = 0.06f + 2.8f * Ont.CurveToOne(hv, 0.1f);
+					float life = acceptor.mPrimaryStreamee.mTrackPosition - acceptor.mTrackPosition;
+					life = 0.06f + 2.8f * Ont.CurveToOne(life, 0.1f);
 					
-					Vector3 p = acceptor.mPrimaryStreamee.transform.position + acceptor.mPrimaryStreamee.transform.up * 1.5f;
+					Vector3 emitPos = acceptor.mPrimaryStreamee.transform.position + acceptor.mPrimaryStreamee.transform.up * 1.5f;
 
 					ptclColour = new Color(0.1f * streamee, 0.2f * streamee, 0.4f * streamee, streamee);
 					if (Main.MaxParticles > 0) {
-						Main.mGlobal.sceneReferences.mSlipstream.Emit(p, Vector3.zero, 10.0f, hv, ptclColour);
+						Main.mGlobal.sceneReferences.mSlipstream.Emit(emitPos, Vector3.zero, 10.0f, life, ptclColour);
 					}
 				}
 			}
@@ -2992,14 +2992,14 @@ public class mbRacer : MonoBehaviour
 		for (int i = 0; i < numSparks; i++) {
 			Vector3 point = col.contacts[0].point;
 
-			Vector3 sv;
+			Vector3 sparkVel;
 
-			sv = col.relativeVelocity * 0.65f + mRigidbody.velocity * 0.95f;
-			Ont.Vec3AddNoise(sv, out sv, 20.0f, Ont.Rnd());
-			sv += mGravDir * -13f;
+			sparkVel = col.relativeVelocity * 0.65f + mRigidbody.velocity * 0.95f;
+			Ont.Vec3AddNoise(sparkVel, out sparkVel, 20.0f, Ont.Rnd());
+			sparkVel += mGravDir * -13f;
 
 			if (Main.mGlobal != null && Main.MaxParticles > 0) {
-				Main.mGlobal.sceneReferences.mSparks.Emit(point, sv, 0.6f, 0.4f, Color.white);
+				Main.mGlobal.sceneReferences.mSparks.Emit(point, sparkVel, 0.6f, 0.4f, Color.white);
 			}
 		}
 
@@ -3109,10 +3109,10 @@ public class mbRacer : MonoBehaviour
 		_emitParams.position = sparkPos;
 
 		// Orient the particles against the wall, with a random up direction along its surface.
-		Vector3 junk = ((0.5f - Ont.RndFloat()) * other.transform.up)
+		Vector3 sparkUp = ((0.5f - Ont.RndFloat()) * other.transform.up)
 				+ ((0.5f - Ont.RndFloat()) * other.transform.forward);
 
-		_emitParams.rotation3D = Quaternion.LookRotation(other.transform.right, junk).eulerAngles;
+		_emitParams.rotation3D = Quaternion.LookRotation(other.transform.right, sparkUp).eulerAngles;
 
 		if (Main.MaxParticles > 0) {
 			Main.mGlobal.sceneReferences.mForcefield.Emit(_emitParams, 2);
