@@ -664,7 +664,7 @@ public class mbRacer : MonoBehaviour
 		float aimDist = kAiLookAheadDist;
 
 		Vector3 targetPos;
-		Vector3 q;
+		Vector3 lineErr;
 
 		// Target position
 		Vector3 targetOfs = Vector3.zero;
@@ -722,9 +722,9 @@ public class mbRacer : MonoBehaviour
 		targetPos = RelPos(targetPos, aiNextRoadPos , aiNextRoadOrient);
 	 
 		// Distance from ideal line and horiz error sensitifity
-		q = (targetPos - targetOfs);
+		lineErr = (targetPos - targetOfs);
 
-		float horizErr = q.x;
+		float horizErr = lineErr.x;
 		float totErr = Mathf.Abs(targetPos.x-targetOfs.x);
 
 		// Vertical curvature thing
@@ -1575,15 +1575,15 @@ public class mbRacer : MonoBehaviour
 		// Move towards the desired position
 		Vector3 moveDelta = aimPos - transform.position;
 		moveDelta = moveDelta.normalized * spd;
-		Vector3 a = moveDelta - mRigidbody.velocity;
+		Vector3 accel = moveDelta - mRigidbody.velocity;
 		
 		Vector3 tgtDir = Vector3.Cross(transform.forward, moveDelta.normalized);
 		Vector3 reOrient = -1.0f * mRigidbody.angularVelocity;
 		mRigidbody.AddTorque(reOrient + tgtDir * 2.2f, ForceMode.Acceleration);
 		// When the needed velocity change opposes the current velocity, it is tripled so the car
 		// brakes out of a wrong-way drift faster.
-		if (Vector3.Dot(a, mRigidbody.velocity) < 0.0f) {
-			a *= 3.0f;
+		if (Vector3.Dot(accel, mRigidbody.velocity) < 0.0f) {
+			accel *= 3.0f;
 		}
 		
 		float accelPow = 1.2f;
@@ -1595,7 +1595,7 @@ public class mbRacer : MonoBehaviour
 		// straight ahead. This favours flying nose-first.
 		accelPow *= (1.0f + Vector3.Dot(moveDelta.normalized, transform.forward));
 
-		mRigidbody.AddForce(a * accelPow, ForceMode.Acceleration);
+		mRigidbody.AddForce(accel * accelPow, ForceMode.Acceleration);
 		
 		// The chosen segment is stored so the next frame searches around it, not from scratch.
 		mRecoveryRoadSegIdx = landSeg.mSegIdx;
@@ -2633,14 +2633,14 @@ public class mbRacer : MonoBehaviour
 					continue;
 				}
 
-				float usStr = SlipstreamStr(racerA, racerB);
+				float slipStr = SlipstreamStr(racerA, racerB);
 
-				if (usStr == 0.0f) {
+				if (slipStr == 0.0f) {
 					continue;
 				}
 				
 				mbRacer donor, acceptor;
-				if (usStr > 0.0f) {
+				if (slipStr > 0.0f) {
 					// racerB has the influence on racerA
 					donor = racerB;
 					acceptor = racerA;
@@ -2649,28 +2649,28 @@ public class mbRacer : MonoBehaviour
 					// racerA has the influence on racerB
 					donor = racerA;
 					acceptor = racerB;
-					usStr *= -1.0f;
+					slipStr *= -1.0f;
 				}
 
 				// The receiving car's own class and tuning strength scale the effect, not the
 				// donor's.
-				usStr *= acceptor.mSlipstreamStrength;
+				slipStr *= acceptor.mSlipstreamStrength;
 				
 				// The leading car also gains a little slipstream, scaled by 0.2. Both
 				// cars use the receiver's growth rate as the blend factor of an exponential moving
 				// average.
-				donor.mSlipStream = donor.mSlipStream * (1 - acceptor.mSlipstreamGrowthRate) + acceptor.mSlipstreamGrowthRate * usStr * 0.2f;
+				donor.mSlipStream = donor.mSlipStream * (1 - acceptor.mSlipstreamGrowthRate) + acceptor.mSlipstreamGrowthRate * slipStr * 0.2f;
 
 				// The receiver's share is boosted by 4.5 before blending. With a growth rate of
 				// 0.004, each frame moves mSlipStream 0.4% of the way towards that target.
-				usStr *= 0.9f * 5.0f;
-				acceptor.mSlipStream = acceptor.mSlipStream * (1 - acceptor.mSlipstreamGrowthRate) + acceptor.mSlipstreamGrowthRate * usStr;
+				slipStr *= 0.9f * 5.0f;
+				acceptor.mSlipStream = acceptor.mSlipStream * (1 - acceptor.mSlipstreamGrowthRate) + acceptor.mSlipstreamGrowthRate * slipStr;
 				
 				// Only the strongest donor this frame is remembered. It decides where the
 				// slipstream particles are drawn.
-				if (usStr > acceptor.mPrimaryStreameePow) {
+				if (slipStr > acceptor.mPrimaryStreameePow) {
 					acceptor.mPrimaryStreamee = donor;
-					acceptor.mPrimaryStreameePow = usStr;
+					acceptor.mPrimaryStreameePow = slipStr;
 				}
 			}
 		}
