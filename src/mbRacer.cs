@@ -393,7 +393,7 @@ public class mbRacer : MonoBehaviour
 	private cSimpleTransmission mGearbox;
 	private cSimpleEngine mEngine;
 
-	private List<int> playerListingList = new List<int>();
+	private List<int> carsAhead = new List<int>();
 	private List<mbRacer> nearbyCars = new List<mbRacer>();
 
 	//Name options
@@ -570,13 +570,13 @@ public class mbRacer : MonoBehaviour
 			for (int i = 0; i < Main.gPlayerInfo.Length; i++) {
 				if (Main.gPlayerInfo[i].raceCar != null) {
 					if (Main.gPlayerInfo[i].raceCar.mTrackPosition > mTrackPosition || Main.gPlayerInfo[i].GetResult() != -1) {
-						playerListingList.Add(0);
+						carsAhead.Add(0);
 					}
 				}
 			}
-			racePos = playerListingList.Count + 1;
+			racePos = carsAhead.Count + 1;
 
-			playerListingList.Clear();
+			carsAhead.Clear();
 		}
 		else {
 			racePos = RaceEvent.GetCurrentRace().numRacers;
@@ -1935,9 +1935,9 @@ public class mbRacer : MonoBehaviour
 		minigunPool.gameObject.SetActive(false);
 		minigunPool.name = "Minigun Pool";
 
-		int pageSize = 50;
+		int poolSize = 50;
 
-		for (int i = 0; i < pageSize; i++) {
+		for (int i = 0; i < poolSize; i++) {
 			GameObject bullet = Instantiate(Main.mGlobal.prefabs.pickups.minigunBullet, minigunPool.position + RandomVector3(-0.25f, 0.25f), transform.rotation, minigunPool) as GameObject;
 			minigunBullets.Add(bullet.transform);
 			Main.mGlobal.missilesInPlay.Add(bullet);
@@ -1945,23 +1945,23 @@ public class mbRacer : MonoBehaviour
 			bullet.name = Main.mGlobal.prefabs.pickups.minigunBullet.name;
 		}
 
-		minigunTimers = new float[pageSize];
+		minigunTimers = new float[poolSize];
 	}
 
 	void SetupUpgrades() {
 		if (IsPlayerControlled()) {
-			string[] finalGo = SaveManager.gameSave.GetSelectedUpgrade(Main.ccLevel, Main.gPlayerInfo[playerIdx].selectedCar, playerIdx);
+			string[] upgrades = SaveManager.gameSave.GetSelectedUpgrade(Main.ccLevel, Main.gPlayerInfo[playerIdx].selectedCar, playerIdx);
 
 			mbCarUpgrade upgrader = GetComponent<mbCarUpgrade>();
 			upgrader.SetID(Main.gPlayerInfo[playerIdx].selectedCar);
 
 			//Only if we get meaningful returns from the selected upgrade (invalid choices return null)
 
-			if (finalGo == null) {
+			if (upgrades == null) {
 				return;
 			}
 
-			upgrader.SetUpgrades(finalGo[0], finalGo[1], finalGo[2], finalGo[3], finalGo[4], finalGo[5], finalGo[6], finalGo[7], finalGo[8], finalGo[9], finalGo[10]);
+			upgrader.SetUpgrades(upgrades[0], upgrades[1], upgrades[2], upgrades[3], upgrades[4], upgrades[5], upgrades[6], upgrades[7], upgrades[8], upgrades[9], upgrades[10]);
 		}
 
 		for (int i = 0; i < transform.GetChild(1).childCount; i++) {
@@ -3409,12 +3409,12 @@ public class mbRacer : MonoBehaviour
 
 		front -= carTuning.mCenterOfMass.z;
 
-		float a = front / wheelBase;
-		float b = a;
-		int oopCtr = 0;
-		while (a < 0.5f || a > 0.6f)
+		float frontShare = front / wheelBase;
+		float firstShare = frontShare;
+		int steps = 0;
+		while (frontShare < 0.5f || frontShare > 0.6f)
 		{
-			if (a > 0.6f) {
+			if (frontShare > 0.6f) {
 				carTuning.mCenterOfMass.z += 0.3f;
 			}
 			else {
@@ -3422,20 +3422,20 @@ public class mbRacer : MonoBehaviour
 			}
 
 			front = mWheel[0].GetForcePoint().z - carTuning.mCenterOfMass.z;
-			a = front / wheelBase;
-			oopCtr++;
+			frontShare = front / wheelBase;
+			steps++;
 
-			if (oopCtr > 10) {
+			if (steps > 10) {
 				break;
 			}
 		}
-		if (b != a) {
+		if (firstShare != frontShare) {
 			mRigidbody.centerOfMass = carTuning.mCenterOfMass;
 		}
 
-		a = Mathf.Clamp01(a);
+		frontShare = Mathf.Clamp01(frontShare);
 
-		float front_weight = a;
+		float front_weight = frontShare;
 		float rear_weight = 1.0f - front_weight;
 
 		mWheel[0].SetSprungMass(mStandardMass * 0.5f * rear_weight);
