@@ -1074,8 +1074,7 @@ public class mbRacer : MonoBehaviour
 
 
 		//Swap view
-		bool viewButton = false;
-		viewButton = Main.mGlobal.variables.keyInputs.ChangeViewUp(keyboardControlled, playerIdx);
+		bool viewButton = Main.mGlobal.variables.keyInputs.ChangeViewUp(keyboardControlled, playerIdx);
 
 		if (viewButton) {
 			//If has first person
@@ -2095,8 +2094,7 @@ public class mbRacer : MonoBehaviour
 
 		particles.mBurning.emissionRate = ctr * mSmokeRate;
 
-		float str = 0.0f;
-		str = mThrottle;
+		float str = mThrottle;
 		if (str > 1.0f) {
 			str = 1.0f;
 		}
@@ -3393,8 +3391,7 @@ public class mbRacer : MonoBehaviour
 
 	public int NumGearsForCar()
 	{
-		int gears = Main.mGlobal.variables.cc.NumGears(Main.mGlobal.variables.currentCC);
-		return gears;
+		return Main.mGlobal.variables.cc.NumGears(Main.mGlobal.variables.currentCC);
 	}
 
 
