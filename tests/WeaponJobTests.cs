@@ -5,7 +5,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-/// J9, each weapon whose effect takes its own path in the game's code, through the host from the start. Player 1
+/// Each weapon whose effect takes its own path in the game's code, through the host from the start. Player 1
 /// steers by the race print alone: to the lane of a pickup of the kind it wants, then to the lane of the car it
 /// aims at, and uses the weapon when that car is where the weapon reaches it.
 public class WeaponJobTests
