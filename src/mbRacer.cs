@@ -587,7 +587,7 @@ public class mbRacer : MonoBehaviour
 				return;
 		}
 
-		AmmendStartBoost();
+		AmendStartBoost();
 
 		if (!IsPlayerControlled() && !remotelyControlled && !locallyControlled || Main.mState == Main.eGameState.Overview) {
 			AiUpdate();
@@ -800,7 +800,7 @@ public class mbRacer : MonoBehaviour
 	/// After the start the boost multiplier drifts back to 1 over the configured boost or fail
 	/// length. Within 0.01 of 1 it snaps to exactly 1.
 	/// </summary>
-	void AmmendStartBoost() {
+	void AmendStartBoost() {
 		if (!Main.underStartersOrders) {
 			if (startBoostMult > 1.01) {
 				startBoostMult -= Time.deltaTime / Main.mGlobal.variables.startBoostLength;
