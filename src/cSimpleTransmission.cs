@@ -88,8 +88,7 @@ public class cSimpleTransmission
 		mAxleSpeed = 0.0f;
 		// Averages wheel rpm across drive wheels; with an empty but non-null list this divides by
 		// zero.
-		float averageWheelWeighting = 1.0f/mDriveWheels.Count;
-		float averageFactor =  averageWheelWeighting;
+		float averageFactor = 1.0f/mDriveWheels.Count;
 		for(int i=0; i<mDriveWheels.Count; i++)
 		{
 			mAxleSpeed += averageFactor * mDriveWheels[i].GetRpm();
@@ -114,7 +113,7 @@ public class cSimpleTransmission
 			mDriveWheels[i].SetTorque(torque*averageFactor);
 		}
 
-		float engineRevs = mEngine.ProporionalRevs();
+		float engineRevs = mEngine.ProportionalRevs();
 
 		// Check if its time to consider a shift.
 		mGearShiftTimer += Time.deltaTime;
@@ -130,7 +129,7 @@ public class cSimpleTransmission
 		}
 		else if(mGearShiftTimer > kAutoTimeBetweenShifts && !skidding)
 		{
-			int nuMat = mGear;
+			int newGear = mGear;
 			float optimalRevs = 0.6f;
 
 			// Try right gear
@@ -141,26 +140,26 @@ public class cSimpleTransmission
 			// Upshift threshold falls with gear: 0.95 in first gear, 0.83 in gear 6.
 			if(engineRevs > (0.95f - mGear*0.02f))
 			{
-				nuMat ++;
+				newGear ++;
 			}
 			else if(potentialRevRight < currentGap)
 			{
-				nuMat--;
+				newGear--;
 
 				// double shift down if possible
 				float optimDoubleGap = engineRevs/(GearRatio(mGear - 2)/mGearRatio);
 				optimDoubleGap = Mathf.Abs(optimDoubleGap - optimalRevs);
 				if(optimDoubleGap < potentialRevRight)
 				{
-					nuMat--;
+					newGear--;
 				}
 			}
 			
 			// Shifts outside 0 .. mNumGears-1 are dropped, so a double downshift from gear 1 is
 			// discarded entirely.
-			if(nuMat > -1 && nuMat < mNumGears && nuMat != mGear)
+			if(newGear > -1 && newGear < mNumGears && newGear != mGear)
 			{
-				ShiftToGear(nuMat);
+				ShiftToGear(newGear);
 			}
 		}
 	}

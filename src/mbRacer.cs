@@ -393,7 +393,7 @@ public class mbRacer : MonoBehaviour
 	private cSimpleTransmission mGearbox;
 	private cSimpleEngine mEngine;
 
-	private List<int> playerListingList = new List<int>();
+	private List<int> carsAhead = new List<int>();
 	private List<mbRacer> nearbyCars = new List<mbRacer>();
 
 	//Name options
@@ -570,13 +570,13 @@ public class mbRacer : MonoBehaviour
 			for (int i = 0; i < Main.gPlayerInfo.Length; i++) {
 				if (Main.gPlayerInfo[i].raceCar != null) {
 					if (Main.gPlayerInfo[i].raceCar.mTrackPosition > mTrackPosition || Main.gPlayerInfo[i].GetResult() != -1) {
-						playerListingList.Add(0);
+						carsAhead.Add(0);
 					}
 				}
 			}
-			racePos = playerListingList.Count + 1;
+			racePos = carsAhead.Count + 1;
 
-			playerListingList.Clear();
+			carsAhead.Clear();
 		}
 		else {
 			racePos = RaceEvent.GetCurrentRace().numRacers;
@@ -587,7 +587,7 @@ public class mbRacer : MonoBehaviour
 				return;
 		}
 
-		AmmendStartBoost();
+		AmendStartBoost();
 
 		if (!IsPlayerControlled() && !remotelyControlled && !locallyControlled || Main.mState == Main.eGameState.Overview) {
 			AiUpdate();
@@ -664,7 +664,7 @@ public class mbRacer : MonoBehaviour
 		float aimDist = kAiLookAheadDist;
 
 		Vector3 targetPos;
-		Vector3 q;
+		Vector3 lineErr;
 
 		// Target position
 		Vector3 targetOfs = Vector3.zero;
@@ -722,13 +722,13 @@ public class mbRacer : MonoBehaviour
 		targetPos = RelPos(targetPos, aiNextRoadPos , aiNextRoadOrient);
 	 
 		// Distance from ideal line and horiz error sensitifity
-		q = (targetPos - targetOfs);
+		lineErr = (targetPos - targetOfs);
 
-		float horizErr = q.x;
+		float horizErr = lineErr.x;
 		float totErr = Mathf.Abs(targetPos.x-targetOfs.x);
 
 		// Vertical curvature thing
-		totErr += Mathf.Max(targetPos.y * kSlipStreamMaxVol, 0.0f);
+		totErr += Mathf.Max(targetPos.y * 0.3f, 0.0f);
 		totErr *= kAiLookAheadDist / aimDist;
 
 		// Bring into final Value form
@@ -800,7 +800,7 @@ public class mbRacer : MonoBehaviour
 	/// After the start the boost multiplier drifts back to 1 over the configured boost or fail
 	/// length. Within 0.01 of 1 it snaps to exactly 1.
 	/// </summary>
-	void AmmendStartBoost() {
+	void AmendStartBoost() {
 		if (!Main.underStartersOrders) {
 			if (startBoostMult > 1.01) {
 				startBoostMult -= Time.deltaTime / Main.mGlobal.variables.startBoostLength;
@@ -895,7 +895,7 @@ public class mbRacer : MonoBehaviour
 
 			Vector3 missileForce = transform.up * 60000;
 
-			Vector3 impactPoint = mRigidbody.worldCenterOfMass + transform.forward * 2.5f + transform.right * (0.5f - Ont.RndFloat()) * kSlipStreamMaxVol;
+			Vector3 impactPoint = mRigidbody.worldCenterOfMass + transform.forward * 2.5f + transform.right * (0.5f - Ont.RndFloat()) * 0.3f;
 			mRigidbody.AddForceAtPosition(missileForce, impactPoint, ForceMode.Impulse);
 
 			audio.mJumpSound.enabled = true;
@@ -1074,8 +1074,7 @@ public class mbRacer : MonoBehaviour
 
 
 		//Swap view
-		bool viewButton = false;
-		viewButton = Main.mGlobal.variables.keyInputs.ChangeViewUp(keyboardControlled, playerIdx);
+		bool viewButton = Main.mGlobal.variables.keyInputs.ChangeViewUp(keyboardControlled, playerIdx);
 
 		if (viewButton) {
 			//If has first person
@@ -1269,7 +1268,7 @@ public class mbRacer : MonoBehaviour
 				switch (offensivePickup) {
 					case OffensivePickups.Missile:
 					//Work out missile position
-					missilePos += transform.forward * kMaxAngularVelocity;
+					missilePos += transform.forward * 10.0f;
 					missilePos += transform.up;
 
 					GameObject missile = Instantiate(Main.mGlobal.prefabs.pickups.projectile, missilePos, transform.rotation) as GameObject;
@@ -1544,7 +1543,7 @@ public class mbRacer : MonoBehaviour
       
 		// Far off to the side, the car aims 60 units plus camber above the road so it clears the
 		// edge. Near the centreline it aims only 5 units above.
-		if (Mathf.Abs(Vector3.Dot(delta, landSeg.mLeft)) > ri.mRoadWidth * kSlipStreamMaxVol ) {
+		if (Mathf.Abs(Vector3.Dot(delta, landSeg.mLeft)) > ri.mRoadWidth * 0.3f ) {
 			aimPos += landSeg.mUp * (60.0f + landSeg.mCamber);
 		} else {
 			aimPos += landSeg.mUp * (5.0f + landSeg.mCamber);
@@ -1575,15 +1574,15 @@ public class mbRacer : MonoBehaviour
 		// Move towards the desired position
 		Vector3 moveDelta = aimPos - transform.position;
 		moveDelta = moveDelta.normalized * spd;
-		Vector3 a = moveDelta - mRigidbody.velocity;
+		Vector3 accel = moveDelta - mRigidbody.velocity;
 		
 		Vector3 tgtDir = Vector3.Cross(transform.forward, moveDelta.normalized);
 		Vector3 reOrient = -1.0f * mRigidbody.angularVelocity;
 		mRigidbody.AddTorque(reOrient + tgtDir * 2.2f, ForceMode.Acceleration);
 		// When the needed velocity change opposes the current velocity, it is tripled so the car
 		// brakes out of a wrong-way drift faster.
-		if (Vector3.Dot(a, mRigidbody.velocity) < 0.0f) {
-			a *= 3.0f;
+		if (Vector3.Dot(accel, mRigidbody.velocity) < 0.0f) {
+			accel *= 3.0f;
 		}
 		
 		float accelPow = 1.2f;
@@ -1595,7 +1594,7 @@ public class mbRacer : MonoBehaviour
 		// straight ahead. This favours flying nose-first.
 		accelPow *= (1.0f + Vector3.Dot(moveDelta.normalized, transform.forward));
 
-		mRigidbody.AddForce(a * accelPow, ForceMode.Acceleration);
+		mRigidbody.AddForce(accel * accelPow, ForceMode.Acceleration);
 		
 		// The chosen segment is stored so the next frame searches around it, not from scratch.
 		mRecoveryRoadSegIdx = landSeg.mSegIdx;
@@ -1604,7 +1603,7 @@ public class mbRacer : MonoBehaviour
 		if (fireOverFront) {
 			float alignProd = Vector3.Dot(transform.up, landSeg.mUp);
 			if (alignProd < 0.7f) {
-				alignProd = 5.0f;
+				alignProd = kFinalApproachRollSpd;
 				if (alignProd < 0.0f) {
 				  alignProd *= 4.0f;
 				}
@@ -1674,10 +1673,10 @@ public class mbRacer : MonoBehaviour
 				if (curSkidAmount > 1.4f && Ont.RndFloat() < kSmokeChance) {
 					Vector3 smokePos = references.mWheelGeom[i].position;
 
-					Vector3 dt = mRigidbody.velocity * 0.9f + references.mWheelGeom[i].up * 3.6f;
+					Vector3 smokeVel = mRigidbody.velocity * 0.9f + references.mWheelGeom[i].up * 3.6f;
 
 					if (Main.MaxParticles > 0) {
-						Main.mGlobal.sceneReferences.mSmoke.Emit(smokePos, dt, 1.0f, 2.0f, new Color(0.7f, 0.7f, 0.7f, 0.5f));
+						Main.mGlobal.sceneReferences.mSmoke.Emit(smokePos, smokeVel, 1.0f, 2.0f, new Color(0.7f, 0.7f, 0.7f, 0.5f));
 					}
 				}
 			}
@@ -1814,9 +1813,8 @@ public class mbRacer : MonoBehaviour
 	}
 
 	void SetGhostTimerIcon(Image img) {
-		float top = ((ghostTimer * 100) / lastUsedGhostTimer);
-		float tapHam = top / 100;
-		img.fillAmount = tapHam;
+		float percent = ((ghostTimer * 100) / lastUsedGhostTimer);
+		img.fillAmount = percent / 100;
 	}
 
 	/// <summary>
@@ -1902,9 +1900,8 @@ public class mbRacer : MonoBehaviour
 	}
 
 	void SetShieldTimerIcon(Image img) {
-		float top = ((shieldtimer * 100) / lastUsedShieldtimer);
-		float tapHam = top / 100;
-		img.fillAmount = tapHam;
+		float percent = ((shieldtimer * 100) / lastUsedShieldtimer);
+		img.fillAmount = percent / 100;
 	}
 
 	/// <summary>
@@ -1937,9 +1934,9 @@ public class mbRacer : MonoBehaviour
 		minigunPool.gameObject.SetActive(false);
 		minigunPool.name = "Minigun Pool";
 
-		int pageSize = 50;
+		int poolSize = 50;
 
-		for (int i = 0; i < pageSize; i++) {
+		for (int i = 0; i < poolSize; i++) {
 			GameObject bullet = Instantiate(Main.mGlobal.prefabs.pickups.minigunBullet, minigunPool.position + RandomVector3(-0.25f, 0.25f), transform.rotation, minigunPool) as GameObject;
 			minigunBullets.Add(bullet.transform);
 			Main.mGlobal.missilesInPlay.Add(bullet);
@@ -1947,23 +1944,23 @@ public class mbRacer : MonoBehaviour
 			bullet.name = Main.mGlobal.prefabs.pickups.minigunBullet.name;
 		}
 
-		minigunTimers = new float[pageSize];
+		minigunTimers = new float[poolSize];
 	}
 
 	void SetupUpgrades() {
 		if (IsPlayerControlled()) {
-			string[] finalGo = SaveManager.gameSave.GetSelectedUpgrade(Main.ccLevel, Main.gPlayerInfo[playerIdx].selectedCar, playerIdx);
+			string[] upgrades = SaveManager.gameSave.GetSelectedUpgrade(Main.ccLevel, Main.gPlayerInfo[playerIdx].selectedCar, playerIdx);
 
 			mbCarUpgrade upgrader = GetComponent<mbCarUpgrade>();
 			upgrader.SetID(Main.gPlayerInfo[playerIdx].selectedCar);
 
 			//Only if we get meaningful returns from the selected upgrade (invalid choices return null)
 
-			if (finalGo == null) {
+			if (upgrades == null) {
 				return;
 			}
 
-			upgrader.SetUpgrades(finalGo[0], finalGo[1], finalGo[2], finalGo[3], finalGo[4], finalGo[5], finalGo[6], finalGo[7], finalGo[8], finalGo[9], finalGo[10]);
+			upgrader.SetUpgrades(upgrades[0], upgrades[1], upgrades[2], upgrades[3], upgrades[4], upgrades[5], upgrades[6], upgrades[7], upgrades[8], upgrades[9], upgrades[10]);
 		}
 
 		for (int i = 0; i < transform.GetChild(1).childCount; i++) {
@@ -2097,8 +2094,7 @@ public class mbRacer : MonoBehaviour
 
 		particles.mBurning.emissionRate = ctr * mSmokeRate;
 
-		float str = 0.0f;
-		str = mThrottle;
+		float str = mThrottle;
 		if (str > 1.0f) {
 			str = 1.0f;
 		}
@@ -2113,9 +2109,9 @@ public class mbRacer : MonoBehaviour
 		}
 		else {
 			float pulse = Ont.Perlin(Main.gGameTime * 4 * 7.2f, mRndSeed * 0.1f, mRndSeed * 0.01f);
-			str += pulse * kSlipStreamMaxVol;
+			str += pulse * 0.3f;
 
-			Color burnerCol = new Color(Mathf.Clamp01(str * 2), Mathf.Clamp01(str * kSlipStreamMaxVol), Mathf.Clamp01((str - 1) * 9), Mathf.Clamp01(str * 2));
+			Color burnerCol = new Color(Mathf.Clamp01(str * 2), Mathf.Clamp01(str * 0.3f), Mathf.Clamp01((str - 1) * 9), Mathf.Clamp01(str * 2));
 			mAfterburnerMat.SetColor(mAfterburnerTintIdx, burnerCol);
 		}
 
@@ -2129,13 +2125,13 @@ public class mbRacer : MonoBehaviour
 		//Slider for boost
 		if (Main.IsHumanPlayer(playerIdx, false)) {
 			if (Main.mGlobal.sceneReferences.uiElements.slipstreamSliders[playerIdx] != null) {
-				float realpow = Ont.CurveToOne(mEngine.GetBoostLevel() - 1, kTune_Drag);
+				float realpow = Ont.CurveToOne(mEngine.GetBoostLevel() - 1, 0.2f);
 				if (realpow < 0) {
 					realpow = 0;
 				}
 
 				Slider boostSlider = Main.mGlobal.sceneReferences.uiElements.slipstreamSliders[playerIdx];
-				realpow = Ont.EaseTo(boostSlider.value, realpow, kMaxAngularVelocity, Time.deltaTime);
+				realpow = Ont.EaseTo(boostSlider.value, realpow, 10.0f, Time.deltaTime);
 				boostSlider.value = realpow;
 			}
 		}
@@ -2151,7 +2147,7 @@ public class mbRacer : MonoBehaviour
 					aftPt.emissionRate = 0;
 				}
 
-				aftPt.startLifetime = str * kSlipstreamPulseRate;
+				aftPt.startLifetime = str * 0.1f;
 			}
 		}
 	}
@@ -2237,7 +2233,7 @@ public class mbRacer : MonoBehaviour
 		float steerSens = 0.1f + 160.0f / mSpeed; 
 
 
-		if (mThrottle > kStdSlipstreamStrength) {
+		if (mThrottle > 0.8f) {
 			steerSens *= 0.67f;
 		}
 		else {
@@ -2294,10 +2290,10 @@ public class mbRacer : MonoBehaviour
 			//Tyre Smoke
 			if (tyreSlip > 0.2f && Ont.RndFloat() < kSmokeChance && references.mWheelGeom[i] != null) {
 				Vector3 smokePos = references.mWheelGeom[i].position;
-				Vector3 dt = mRigidbody.velocity * 0.9f + references.mWheelGeom[i].up * 3.6f;
+				Vector3 smokeVel = mRigidbody.velocity * 0.9f + references.mWheelGeom[i].up * 3.6f;
 
 				if (Main.MaxParticles > 0) {
-					Main.mGlobal.sceneReferences.mSmoke.Emit(smokePos, dt, 1.0f, 2.0f, new Color(0.7f, 0.7f, 0.7f, 0.5f));
+					Main.mGlobal.sceneReferences.mSmoke.Emit(smokePos, smokeVel, 1.0f, 2.0f, new Color(0.7f, 0.7f, 0.7f, 0.5f));
 				}
 			}
 		}
@@ -2427,7 +2423,7 @@ public class mbRacer : MonoBehaviour
 	{
 		if (mHasGravity)
 		{
-			mUndercarriageState = Ont.EaseTo(mUndercarriageState, 1.0f, kMaxAngularVelocity, Time.deltaTime);
+			mUndercarriageState = Ont.EaseTo(mUndercarriageState, 1.0f, 10.0f, Time.deltaTime);
 		}
 		else
 		{
@@ -2469,24 +2465,24 @@ public class mbRacer : MonoBehaviour
 		//----- Search for current segment -----
 		mbRoadGen rg = mCurrentSeg.mRoad;
 
-		mbRoadSeg oldSeg = null;
+		mbRoadSeg segAhead = null;
 		mbRoadSeg newSeg = mCurrentSeg;
 		newSeg = rg.IterateToContainingSeg(newSeg, transform.position);
 		if (newSeg == null) {
 			newSeg = mCurrentSeg;
 		}
-		// oldSeg here is the next segment ahead. The two sub-segment positions are used to
+		// segAhead is the segment after newSeg. The two sub-segment positions are used to
 		// interpolate how far through newSeg the car is.
-		oldSeg = rg.GetSeg(newSeg.mSegIdx + 1);
+		segAhead = rg.GetSeg(newSeg.mSegIdx + 1);
 		float pos = newSeg.SubSegPosition(transform.position);
 
 		float f = 0;
 
-		if (oldSeg != null) {
-			float a1 = oldSeg.SubSegPosition(transform.position);
+		if (segAhead != null) {
+			float posAhead = segAhead.SubSegPosition(transform.position);
 			// f is the fraction where the car lies between the two segment planes. For example,
-			// pos 2 and a1 -6 give f = 2/8 = 0.25. If oldSeg is null, f stays 0.
-			f = pos / (pos - a1);
+			// pos 2 and posAhead -6 give f = 2/8 = 0.25. If segAhead is null, f stays 0.
+			f = pos / (pos - posAhead);
 		}
 
 
@@ -2508,11 +2504,11 @@ public class mbRacer : MonoBehaviour
 		// Gravity is blended between the up vectors of the two nearest segment centres. Past the
 		// midpoint the pair shifts one segment ahead; otherwise f is offset by 0.5 so the blend
 		// stays continuous across the boundary.
-		if (f > 0.5f && oldSeg != null) {
-			mbRoadSeg nextSeg = rg.GetSeg(oldSeg.mSegIdx + 1);
+		if (f > 0.5f && segAhead != null) {
+			mbRoadSeg nextSeg = rg.GetSeg(segAhead.mSegIdx + 1);
 			if (nextSeg != null) {
-				newSeg = oldSeg;
-				oldSeg = nextSeg;
+				newSeg = segAhead;
+				segAhead = nextSeg;
 			}
 			else {
 				f = 1.0f;
@@ -2523,11 +2519,11 @@ public class mbRacer : MonoBehaviour
 		}
 
 
-		if (oldSeg == null) {
+		if (segAhead == null) {
 			mGravDir = newSeg.mUp;
 		}
 		else {
-			mGravDir = newSeg.mUp * (1.0f - f) + oldSeg.mUp * f;          // Same as lerp
+			mGravDir = newSeg.mUp * (1.0f - f) + segAhead.mUp * f;          // Same as lerp
 		}
 		// Gravity points opposite the blended road up, so cars stick to banked, vertical or
 		// inverted road.
@@ -2635,14 +2631,14 @@ public class mbRacer : MonoBehaviour
 					continue;
 				}
 
-				float usStr = SlipstreamStr(racerA, racerB);
+				float slipStr = SlipstreamStr(racerA, racerB);
 
-				if (usStr == 0.0f) {
+				if (slipStr == 0.0f) {
 					continue;
 				}
 				
 				mbRacer donor, acceptor;
-				if (usStr > 0.0f) {
+				if (slipStr > 0.0f) {
 					// racerB has the influence on racerA
 					donor = racerB;
 					acceptor = racerA;
@@ -2651,28 +2647,28 @@ public class mbRacer : MonoBehaviour
 					// racerA has the influence on racerB
 					donor = racerA;
 					acceptor = racerB;
-					usStr *= -1.0f;
+					slipStr *= -1.0f;
 				}
 
 				// The receiving car's own class and tuning strength scale the effect, not the
 				// donor's.
-				usStr *= acceptor.mSlipstreamStrength;
+				slipStr *= acceptor.mSlipstreamStrength;
 				
-				// The leading car also gains a little slipstream, scaled by kTune_Drag (0.2). Both
+				// The leading car also gains a little slipstream, scaled by 0.2. Both
 				// cars use the receiver's growth rate as the blend factor of an exponential moving
 				// average.
-				donor.mSlipStream = donor.mSlipStream * (1 - acceptor.mSlipstreamGrowthRate) + acceptor.mSlipstreamGrowthRate * usStr * kTune_Drag;
+				donor.mSlipStream = donor.mSlipStream * (1 - acceptor.mSlipstreamGrowthRate) + acceptor.mSlipstreamGrowthRate * slipStr * 0.2f;
 
 				// The receiver's share is boosted by 4.5 before blending. With a growth rate of
 				// 0.004, each frame moves mSlipStream 0.4% of the way towards that target.
-				usStr *= 0.9f * 5.0f;
-				acceptor.mSlipStream = acceptor.mSlipStream * (1 - acceptor.mSlipstreamGrowthRate) + acceptor.mSlipstreamGrowthRate * usStr;
+				slipStr *= 0.9f * 5.0f;
+				acceptor.mSlipStream = acceptor.mSlipStream * (1 - acceptor.mSlipstreamGrowthRate) + acceptor.mSlipstreamGrowthRate * slipStr;
 				
 				// Only the strongest donor this frame is remembered. It decides where the
 				// slipstream particles are drawn.
-				if (usStr > acceptor.mPrimaryStreameePow) {
+				if (slipStr > acceptor.mPrimaryStreameePow) {
 					acceptor.mPrimaryStreamee = donor;
-					acceptor.mPrimaryStreameePow = usStr;
+					acceptor.mPrimaryStreameePow = slipStr;
 				}
 			}
 		}
@@ -2702,14 +2698,14 @@ public class mbRacer : MonoBehaviour
 					// rhythm steady when a frame overshoots below zero.
 					acceptor.mSlipstreamEmitCtr += kSlipstreamPulseRate;
 
-					float hv = acceptor.mPrimaryStreamee.mTrackPosition - acceptor.mTrackPosition;
-					hv = 0.06f + 2.8f * Ont.CurveToOne(hv, kSlipstreamPulseRate);
+					float life = acceptor.mPrimaryStreamee.mTrackPosition - acceptor.mTrackPosition;
+					life = 0.06f + 2.8f * Ont.CurveToOne(life, 0.1f);
 					
-					Vector3 p = acceptor.mPrimaryStreamee.transform.position + acceptor.mPrimaryStreamee.transform.up * 1.5f;
+					Vector3 emitPos = acceptor.mPrimaryStreamee.transform.position + acceptor.mPrimaryStreamee.transform.up * 1.5f;
 
-					ptclColour = new Color(0.1f * streamee, kTune_Drag * streamee, 0.4f * streamee, streamee);
+					ptclColour = new Color(0.1f * streamee, 0.2f * streamee, 0.4f * streamee, streamee);
 					if (Main.MaxParticles > 0) {
-						Main.mGlobal.sceneReferences.mSlipstream.Emit(p, Vector3.zero, 10.0f, hv, ptclColour);
+						Main.mGlobal.sceneReferences.mSlipstream.Emit(emitPos, Vector3.zero, 10.0f, life, ptclColour);
 					}
 				}
 			}
@@ -2994,14 +2990,14 @@ public class mbRacer : MonoBehaviour
 		for (int i = 0; i < numSparks; i++) {
 			Vector3 point = col.contacts[0].point;
 
-			Vector3 sv;
+			Vector3 sparkVel;
 
-			sv = col.relativeVelocity * 0.65f + mRigidbody.velocity * 0.95f;
-			Ont.Vec3AddNoise(sv, out sv, 20.0f, Ont.Rnd());
-			sv += mGravDir * -13f;
+			sparkVel = col.relativeVelocity * 0.65f + mRigidbody.velocity * 0.95f;
+			Ont.Vec3AddNoise(sparkVel, out sparkVel, 20.0f, Ont.Rnd());
+			sparkVel += mGravDir * -13f;
 
 			if (Main.mGlobal != null && Main.MaxParticles > 0) {
-				Main.mGlobal.sceneReferences.mSparks.Emit(point, sv, 0.6f, 0.4f, Color.white);
+				Main.mGlobal.sceneReferences.mSparks.Emit(point, sparkVel, 0.6f, 0.4f, Color.white);
 			}
 		}
 
@@ -3094,11 +3090,11 @@ public class mbRacer : MonoBehaviour
 		if (projVelDir < 1.4f) {
 			projVelDir = 1.4f;
 		}
-		projVelDir *= 100 * mRigidbody.mass;
+		projVelDir *= kForcefieldStrength * mRigidbody.mass;
 
 
 		Vector3 pushPt = mWheel[0].mTransform.position + mWheel[1].mTransform.position;
-		pushPt = pushPt * 0.0f + mRigidbody.worldCenterOfMass * 1.0f;
+		pushPt = pushPt * kForcefieldTurnAmount + mRigidbody.worldCenterOfMass * 1.0f;
 		mRigidbody.AddForceAtPosition(tgtDir * projVelDir, pushPt);
 		hit = true;
 
@@ -3111,17 +3107,17 @@ public class mbRacer : MonoBehaviour
 		_emitParams.position = sparkPos;
 
 		// Orient the particles against the wall, with a random up direction along its surface.
-		Vector3 junk = ((0.5f - Ont.RndFloat()) * other.transform.up)
+		Vector3 sparkUp = ((0.5f - Ont.RndFloat()) * other.transform.up)
 				+ ((0.5f - Ont.RndFloat()) * other.transform.forward);
 
-		_emitParams.rotation3D = Quaternion.LookRotation(other.transform.right, junk).eulerAngles;
+		_emitParams.rotation3D = Quaternion.LookRotation(other.transform.right, sparkUp).eulerAngles;
 
 		if (Main.MaxParticles > 0) {
 			Main.mGlobal.sceneReferences.mForcefield.Emit(_emitParams, 2);
 		}
 
 		if (hit) {
-			mSlipStream *= kStdSlipstreamStrength;
+			mSlipStream *= 0.8f;
 		}
 
 		mLastForcefieldTime = Time.time;
@@ -3395,8 +3391,7 @@ public class mbRacer : MonoBehaviour
 
 	public int NumGearsForCar()
 	{
-		int gears = Main.mGlobal.variables.cc.NumGears(Main.mGlobal.variables.currentCC);
-		return gears;
+		return Main.mGlobal.variables.cc.NumGears(Main.mGlobal.variables.currentCC);
 	}
 
 
@@ -3411,12 +3406,12 @@ public class mbRacer : MonoBehaviour
 
 		front -= carTuning.mCenterOfMass.z;
 
-		float a = front / wheelBase;
-		float b = a;
-		int oopCtr = 0;
-		while (a < 0.5f || a > 0.6f)
+		float frontShare = front / wheelBase;
+		float firstShare = frontShare;
+		int steps = 0;
+		while (frontShare < 0.5f || frontShare > 0.6f)
 		{
-			if (a > 0.6f) {
+			if (frontShare > 0.6f) {
 				carTuning.mCenterOfMass.z += 0.3f;
 			}
 			else {
@@ -3424,20 +3419,20 @@ public class mbRacer : MonoBehaviour
 			}
 
 			front = mWheel[0].GetForcePoint().z - carTuning.mCenterOfMass.z;
-			a = front / wheelBase;
-			oopCtr++;
+			frontShare = front / wheelBase;
+			steps++;
 
-			if (oopCtr > 10) {
+			if (steps > 10) {
 				break;
 			}
 		}
-		if (b != a) {
+		if (firstShare != frontShare) {
 			mRigidbody.centerOfMass = carTuning.mCenterOfMass;
 		}
 
-		a = Mathf.Clamp01(a);
+		frontShare = Mathf.Clamp01(frontShare);
 
-		float front_weight = a;
+		float front_weight = frontShare;
 		float rear_weight = 1.0f - front_weight;
 
 		mWheel[0].SetSprungMass(mStandardMass * 0.5f * rear_weight);
