@@ -365,30 +365,30 @@ public class mbReplayable : MonoBehaviour
         int a = GetPlaybackAFrameIdx(mChannel);
         int b = GetPlaybackBFrameIdx(mChannel);
 
-        Vector3 A, B;
-        Quaternion AA, aB;
+        Vector3 posA, posB;
+        Quaternion rotA, rotB;
 
-        A.x = gReplayDat[a];
-        A.y = gReplayDat[a + 1];
-        A.z = gReplayDat[a + 2];
-        AA.x = gReplayDat[a + 3];
-        AA.y = gReplayDat[a + 4];
-        AA.z = gReplayDat[a + 5];
-        AA.w = gReplayDat[a + 6];
+        posA.x = gReplayDat[a];
+        posA.y = gReplayDat[a + 1];
+        posA.z = gReplayDat[a + 2];
+        rotA.x = gReplayDat[a + 3];
+        rotA.y = gReplayDat[a + 4];
+        rotA.z = gReplayDat[a + 5];
+        rotA.w = gReplayDat[a + 6];
 
-        B.x = gReplayDat[b];
-        B.y = gReplayDat[b + 1];
-        B.z = gReplayDat[b + 2];
-        aB.x = gReplayDat[b + 3];
-        aB.y = gReplayDat[b + 4];
-        aB.z = gReplayDat[b + 5];
-        aB.w = gReplayDat[b + 6];
+        posB.x = gReplayDat[b];
+        posB.y = gReplayDat[b + 1];
+        posB.z = gReplayDat[b + 2];
+        rotB.x = gReplayDat[b + 3];
+        rotB.y = gReplayDat[b + 4];
+        rotB.z = gReplayDat[b + 5];
+        rotB.w = gReplayDat[b + 6];
 
         Vector3 posTarget;
         Quaternion rotTarget;
 
-        posTarget = Vector3.LerpUnclamped(A, B, gReplaySubFrame);
-        rotTarget = Quaternion.Slerp(AA, aB, gReplaySubFrame);
+        posTarget = Vector3.LerpUnclamped(posA, posB, gReplaySubFrame);
+        rotTarget = Quaternion.Slerp(rotA, rotB, gReplaySubFrame);
 
         // set the rigidbody for velocity-based interpolation
         if (mRigidbody != null)
@@ -410,11 +410,11 @@ public class mbReplayable : MonoBehaviour
 
             // The velocity is scaled by gPlaybackSpeed so physics-based interpolation matches the
             // slowed replay rather than the recorded speed.
-            Vector3 vtarg = gPlaybackSpeed * (B - A) / gRecFrameLen;
+            Vector3 vtarg = gPlaybackSpeed * (posB - posA) / gRecFrameLen;
             mRigidbody.velocity = vtarg;
 
-            Vector3 angpos = Ont.AngleAxisFromQuat(AA);
-            Vector3 angtarg = Ont.AngleAxisFromQuat(aB);
+            Vector3 angpos = Ont.AngleAxisFromQuat(rotA);
+            Vector3 angtarg = Ont.AngleAxisFromQuat(rotB);
             angtarg -= angpos;
 
             // The angle difference is in degrees and the rigidbody expects radians per second,
