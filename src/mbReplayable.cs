@@ -5,7 +5,7 @@ public class mbReplayable : MonoBehaviour
     // time to start playback at, from the beginning of the race
     private const float kReplayBeginTime = 2.0f;
     public const float kStdMaxReplayLen = 180.0f;
-    private const int gFrameSize = 7; // size of each frame in floats. 3 displ, 4 rot
+    private const int kFrameSize = 7; // size of each frame in floats. 3 displ, 4 rot
 
     enum eState { gatherReplayables, playback, record, inactive};
 
@@ -67,10 +67,10 @@ public class mbReplayable : MonoBehaviour
         // With the standard 180 s and 0.0333 s frames this gives 5405 frames, or 37835 floats per
         // channel.
         gMaxFrames = (int)(maxDuration / gRecFrameLen);
-        gChannelSize = gMaxFrames * gFrameSize;
+        gChannelSize = gMaxFrames * kFrameSize;
         // All channels share one flat array, with each channel taking a contiguous block of
         // gChannelSize floats.
-        gDatSize = maxChannels * gMaxFrames * gFrameSize;
+        gDatSize = maxChannels * gMaxFrames * kFrameSize;
         gReplayDat = new float[gDatSize];
 
         gChannelOwner = new mbReplayable[gMaxChannels];
@@ -212,7 +212,7 @@ public class mbReplayable : MonoBehaviour
     {
         // Offset = channel block + frame * 7. Position x, y, z are followed by the rotation
         // quaternion x, y, z, w.
-        return (inChannel * gChannelSize) + (gRecordFrameIdx * gFrameSize);
+        return (inChannel * gChannelSize) + (gRecordFrameIdx * kFrameSize);
     }
     static void PlaybackNewFrame()
     {
@@ -241,11 +241,11 @@ public class mbReplayable : MonoBehaviour
     public static float GetPlaybackTime() { return gCurrentTime; }
     static int GetPlaybackAFrameIdx(int inChannel)
     {
-        return (inChannel * gChannelSize) + (gReplayFrameIdx * gFrameSize);
+        return (inChannel * gChannelSize) + (gReplayFrameIdx * kFrameSize);
     }
     static int GetPlaybackBFrameIdx(int inChannel)
     {
-        return (inChannel * gChannelSize) + ((gReplayFrameIdx + 1) * gFrameSize);
+        return (inChannel * gChannelSize) + ((gReplayFrameIdx + 1) * kFrameSize);
     }
 
 
