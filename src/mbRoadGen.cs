@@ -775,17 +775,17 @@ public class mbRoadGen : MonoBehaviour
 		}
 		// go forward a seg at a time
 		if( reset == false ) {
-			mbRoadSeg previousSeg = probeSeg;
+			mbRoadSeg nextSeg = probeSeg;
 			nextSubSegDist = curSubSegDist;
 			while( nextSubSegDist > 0.0f ) {
-				probeSeg = previousSeg;
+				probeSeg = nextSeg;
 				curSubSegDist = nextSubSegDist; // implied by loop but for clarity
-				previousSeg = GetSeg( previousSeg.mSegIdx + 1 );
-				if( previousSeg == null ) {
+				nextSeg = GetSeg( nextSeg.mSegIdx + 1 );
+				if( nextSeg == null ) {
 					reset = true;
 					return null;
 				}
-				nextSubSegDist = previousSeg.SubSegPosition( pos );
+				nextSubSegDist = nextSeg.SubSegPosition( pos );
 			}
 		}
 		return probeSeg;
