@@ -140,16 +140,16 @@ public class mbRoadGen : MonoBehaviour
 		kVScale = kRoadSegLen * 1.3f / mRoadWidth;
 
 		mSegs = new mbRoadSeg[kNumSegs];
-		GameObject br;
+		GameObject segObject;
 		for( int i = 0; i < kNumSegs; ++i ) {
 			// Every kSegsPerGate-th slot gets the gated prefab, so gates sit at a fixed slot
 			// spacing (every 10 segments by default).
 			if( i % kSegsPerGate == 0 ) {
-				br = Instantiate( gatedRoadSegPrefab, Vector3.zero, Quaternion.identity ) as GameObject;
-				mSegs[ i ] = br.GetComponent<mbRoadSeg>();
+				segObject = Instantiate( gatedRoadSegPrefab, Vector3.zero, Quaternion.identity ) as GameObject;
+				mSegs[ i ] = segObject.GetComponent<mbRoadSeg>();
 			} else {
-				br = Instantiate( roadSegPrefab, Vector3.zero, Quaternion.identity ) as GameObject;
-				mSegs[ i ] = br.GetComponent<mbRoadSeg>();
+				segObject = Instantiate( roadSegPrefab, Vector3.zero, Quaternion.identity ) as GameObject;
+				mSegs[ i ] = segObject.GetComponent<mbRoadSeg>();
 			}
 
 			mSegs[ i ].gameObject.transform.SetParent( transform );
@@ -463,17 +463,17 @@ public class mbRoadGen : MonoBehaviour
 
 		//re-roulette all the pickup here... no skipping parts (every ends up at the same spot)
 		if(!Main.underStartersOrders && RaceEvent.GetCurrentRace().allowedPickups.Count > 0 && UnityEngine.Random.Range(0,100) < pickupRate/100.0f) {
-			float randomIdx = UnityEngine.Random.Range(0,100);
+			float sideRoll = UnityEngine.Random.Range(0,100);
 			Vector3 location = mSegs[newSegIdx].mPos; //random roulette placement
 			// 30% go halfway toward the left barrier, 30% halfway toward the right, and the rest
 			// on the centre line, all lifted 1.5 above the surface.
-			if(randomIdx < 30)
+			if(sideRoll < 30)
 				location = (mSegs[newSegIdx].mEdgeBlockL.position-mSegs[newSegIdx].mPos)*0.5f + mSegs[newSegIdx].mPos;
-			else if(randomIdx < 60)
+			else if(sideRoll < 60)
 				location = (mSegs[newSegIdx].mEdgeBlockR.position-mSegs[newSegIdx].mPos)*0.5f + mSegs[newSegIdx].mPos;
 			location += mSegs[newSegIdx].mUp*1.5f;
-			int byPass = UnityEngine.Random.Range(0, RaceEvent.GetCurrentRace().allowedPickups.Count);
-			string pickupName = RaceEvent.GetCurrentRace().allowedPickups[byPass];
+			int pickupIdx = UnityEngine.Random.Range(0, RaceEvent.GetCurrentRace().allowedPickups.Count);
+			string pickupName = RaceEvent.GetCurrentRace().allowedPickups[pickupIdx];
 			if(pickupName == "Missile") {
 				GameObject pickupInstance = Instantiate(Main.mGlobal.prefabs.pickups.missilePickup, location, mSegs[newSegIdx].mOrient) as GameObject;
 				pickupInstance.name = pickupName;
@@ -829,12 +829,12 @@ public class mbRoadGen : MonoBehaviour
 				return;
 			}
 			// have we reached the next time interval yet?
-			float gStartTimeNext = gRecTrack[ gPlaybackFrame+1 ].mStartTime;
-			if( nuTime < gStartTimeNext ) {
+			float nextStartTime = gRecTrack[ gPlaybackFrame+1 ].mStartTime;
+			if( nuTime < nextStartTime ) {
 				return;
 			}
 			// load until caught up:
-			while( nuTime >= gStartTimeNext ) {
+			while( nuTime >= nextStartTime ) {
 				++gPlaybackFrame;
 				GenSeg( gRecTrack[ gPlaybackFrame ] );
 				if( gPlaybackFrame >= gNumFrames-1 ) {
@@ -842,7 +842,7 @@ public class mbRoadGen : MonoBehaviour
 					gPlaybackFrame = gNumFrames-1;
 					break;
 				}
-				gStartTimeNext = gRecTrack[ gPlaybackFrame+1 ].mStartTime;
+				nextStartTime = gRecTrack[ gPlaybackFrame+1 ].mStartTime;
 			}	
 			mNewestSegIdx = gPlaybackFrame;
 		}
