@@ -215,8 +215,8 @@ public class mbPacer : MonoBehaviour {
             racerSpeed = mThrust * 25;
         }
         
-        float goo = (adjust - 1);
-        adjust = goo + 1;
+        float deviation = (adjust - 1);
+        adjust = deviation + 1;
         
         // Stop the pacer from stopping, so we don't get a divide-by-zero
         if(adjust < 0.001f) {
@@ -477,7 +477,7 @@ public class mbPacer : MonoBehaviour {
             // Only the first car to touch a live pacer kills it and is credited. The hit is
             // launched with force scaled by the pacer's mass.
             if ( mIsAlive ) {
-                Rigidbody carBod = mRigidbody;
+                Rigidbody pacerBod = mRigidbody;
                 mLoveExplosion.Play ();
                 Die ();
              
@@ -486,8 +486,8 @@ public class mbPacer : MonoBehaviour {
                 DropFinishLine ();
                 
                 // send ragdolly flying
-                Ont.PingOff ( gameObject, hitObj.gameObject, 200f * carBod.mass );
-                carBod.AddForce ( carBod.velocity * 10, ForceMode.Acceleration );
+                Ont.PingOff ( gameObject, hitObj.gameObject, 200f * pacerBod.mass );
+                pacerBod.AddForce ( pacerBod.velocity * 10, ForceMode.Acceleration );
             }
 
             // The split-screen result is set on every human car hit, even after the pacer is
