@@ -554,8 +554,7 @@ public class mbPacer : MonoBehaviour {
 
         mIsAlive = false;
 
-        Rigidbody physBod = mRigidbody;
-        physBod.drag = kDeadDrag;
+        mRigidbody.drag = kDeadDrag;
         mRigidbody.isKinematic = false;
     }
 
