@@ -375,7 +375,7 @@ public class mbPacer : MonoBehaviour {
             foreach (Transform t in Main.mGlobal.sceneReferences.startLineBanners) {
                 t.GetChild(0).gameObject.SetActive(true);
                 t.GetChild(1).gameObject.SetActive(false);
-                Main.mGlobal.uiMainMenu.SetTopBarPacer(0);
+                Main.mGlobal.uiMainMenu.SetTopBarPacer(kPandaIdx);
             }
 
         } else if (pacerType == kTigerIdx) { // kTigerIdx
@@ -395,7 +395,7 @@ public class mbPacer : MonoBehaviour {
             foreach (Transform t in Main.mGlobal.sceneReferences.startLineBanners) {
                 t.GetChild(0).gameObject.SetActive(false);
                 t.GetChild(1).gameObject.SetActive(true);
-                Main.mGlobal.uiMainMenu.SetTopBarPacer(1);
+                Main.mGlobal.uiMainMenu.SetTopBarPacer(kTigerIdx);
             }
 
         } else if (pacerType == 2) {
