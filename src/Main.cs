@@ -708,7 +708,7 @@ public static class Main
 		handicap += Mathf.Clamp01((engine + wheels + chassis) / 6.0f);
 
 		Vector3 pos = GridPosition(i);
-		GameObject go = (GameObject)UnityEngine.Object.Instantiate(mGlobal.mRacerTemplate[info.raceCarTemplate], pos, Quaternion.identity);
+		GameObject go = UnityEngine.Object.Instantiate(mGlobal.mRacerTemplate[info.raceCarTemplate], pos, Quaternion.identity);
 		mbRacer racer = go.GetComponent<mbRacer>();
 		racer.playerIdx = i;
 		info.raceCar = racer;

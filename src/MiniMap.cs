@@ -45,13 +45,13 @@ public class MiniMap : MonoBehaviour
 				points[i] = Vector3.zero;
 			}
 
-			pacerMarker	= Instantiate(pacerMarkerPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+			pacerMarker	= Instantiate(pacerMarkerPrefab, Vector3.zero, Quaternion.identity);
 
 			// Marker i follows gPlayerInfo[i], so the last player slot gets no marker.
 			carMarkers	= new GameObject[ Main.gNumPlayers-1 ];
 			for (int i = 0; i < Main.gNumPlayers-1; i++)
 			{
-				GameObject car	= Instantiate(carMakerPrefab, Vector3.zero, Quaternion.identity) as GameObject;
+				GameObject car	= Instantiate(carMakerPrefab, Vector3.zero, Quaternion.identity);
 				Renderer rend	= car.GetComponent<Renderer>();
 				rend.material.SetColor( "_Color", Main.gPlayerInfo[i].uiColour );
 

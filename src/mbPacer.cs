@@ -156,7 +156,7 @@ public class mbPacer : MonoBehaviour {
 
         // The finish line must exist before Reset, which deactivates it.
         GameObject finishlineTemplate = Resources.Load ( "FinishLine" ) as GameObject;
-        mFinishLine = (GameObject)Instantiate ( finishlineTemplate );
+        mFinishLine = Instantiate ( finishlineTemplate );
 
         ParticleSystem[] parts = mFinishLine.GetComponentsInChildren<ParticleSystem> ();
         foreach ( ParticleSystem pc in parts ) {

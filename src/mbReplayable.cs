@@ -329,7 +329,7 @@ public class mbReplayable : MonoBehaviour
                     if (!rstPanel.activeSelf)
                     {
                         // if we've over-ridden the display, take away the button instructions
-                        GameObject button_instruct = (GameObject)Instantiate(Main.mGlobal.sceneReferences.uiElements.showGUIInstruct);
+                        GameObject button_instruct = Instantiate(Main.mGlobal.sceneReferences.uiElements.showGUIInstruct);
                         button_instruct.transform.SetParent(GameObject.Find("UI").transform);
                         RectTransform rt = button_instruct.GetComponent<RectTransform>();
 

@@ -145,10 +145,10 @@ public class mbRoadGen : MonoBehaviour
 			// Every kSegsPerGate-th slot gets the gated prefab, so gates sit at a fixed slot
 			// spacing (every 10 segments by default).
 			if( i % kSegsPerGate == 0 ) {
-				segObject = Instantiate( gatedRoadSegPrefab, Vector3.zero, Quaternion.identity ) as GameObject;
+				segObject = Instantiate( gatedRoadSegPrefab, Vector3.zero, Quaternion.identity );
 				mSegs[ i ] = segObject.GetComponent<mbRoadSeg>();
 			} else {
-				segObject = Instantiate( roadSegPrefab, Vector3.zero, Quaternion.identity ) as GameObject;
+				segObject = Instantiate( roadSegPrefab, Vector3.zero, Quaternion.identity );
 				mSegs[ i ] = segObject.GetComponent<mbRoadSeg>();
 			}
 
@@ -475,45 +475,45 @@ public class mbRoadGen : MonoBehaviour
 			int pickupIdx = UnityEngine.Random.Range(0, RaceEvent.GetCurrentRace().allowedPickups.Count);
 			string pickupName = RaceEvent.GetCurrentRace().allowedPickups[pickupIdx];
 			if(pickupName == "Missile") {
-				GameObject pickupInstance = Instantiate(Main.mGlobal.prefabs.pickups.missilePickup, location, mSegs[newSegIdx].mOrient) as GameObject;
+				GameObject pickupInstance = Instantiate(Main.mGlobal.prefabs.pickups.missilePickup, location, mSegs[newSegIdx].mOrient);
 				pickupInstance.name = pickupName;
 				Main.mGlobal.pickupsInPlay.Add(pickupInstance);
 			}
 			else if(pickupName == "Shield") {
-				GameObject pickupInstance = Instantiate(Main.mGlobal.prefabs.pickups.shieldPickup, location, mSegs[newSegIdx].mOrient) as GameObject;
+				GameObject pickupInstance = Instantiate(Main.mGlobal.prefabs.pickups.shieldPickup, location, mSegs[newSegIdx].mOrient);
 				pickupInstance.name = pickupName;
 				Main.mGlobal.pickupsInPlay.Add(pickupInstance);
 			}
 			else if(pickupName == "Ghost") {
-				GameObject pickupInstance = Instantiate(Main.mGlobal.prefabs.pickups.ghostPickup, location, mSegs[newSegIdx].mOrient) as GameObject;
+				GameObject pickupInstance = Instantiate(Main.mGlobal.prefabs.pickups.ghostPickup, location, mSegs[newSegIdx].mOrient);
 				pickupInstance.name = pickupName;
 				Main.mGlobal.pickupsInPlay.Add(pickupInstance);
 			}
 			else if(pickupName == "Bomb") {
-				GameObject bombInstance = Instantiate(Main.mGlobal.prefabs.pickups.playerBomb, location, mSegs[newSegIdx].mOrient) as GameObject;
+				GameObject bombInstance = Instantiate(Main.mGlobal.prefabs.pickups.playerBomb, location, mSegs[newSegIdx].mOrient);
 				bombInstance.name = pickupName;
 				Main.mGlobal.pickupsInPlay.Add(bombInstance);
 			}
 			else if(pickupName == "PacerBomb1") {
-				GameObject bombInstance = Instantiate(Main.mGlobal.prefabs.pickups.pacerBomb1, location, mSegs[newSegIdx].mOrient) as GameObject;
+				GameObject bombInstance = Instantiate(Main.mGlobal.prefabs.pickups.pacerBomb1, location, mSegs[newSegIdx].mOrient);
 				// Both pacer bomb kinds share the name "PacerBomb" and get a random uniform scale.
 				bombInstance.name = "PacerBomb";
 				Main.mGlobal.pickupsInPlay.Add(bombInstance);
 				bombInstance.transform.localScale = Vector3.one*UnityEngine.Random.Range(Main.mGlobal.prefabs.pickups.minPacerBombScale, Main.mGlobal.prefabs.pickups.maxPacerBombScale);
 			}
 			else if(pickupName == "PacerBomb2") {
-				GameObject bombInstance = Instantiate(Main.mGlobal.prefabs.pickups.pacerBomb2, location, mSegs[newSegIdx].mOrient) as GameObject;
+				GameObject bombInstance = Instantiate(Main.mGlobal.prefabs.pickups.pacerBomb2, location, mSegs[newSegIdx].mOrient);
 				bombInstance.name = "PacerBomb";
 				Main.mGlobal.pickupsInPlay.Add(bombInstance);
 				bombInstance.transform.localScale = Vector3.one*UnityEngine.Random.Range(Main.mGlobal.prefabs.pickups.minPacerBombScale, Main.mGlobal.prefabs.pickups.maxPacerBombScale);
 			}
 			else if(pickupName == "Minigun") {
-				GameObject pickupInstance = Instantiate(Main.mGlobal.prefabs.pickups.minigunPickup, location, mSegs[newSegIdx].mOrient) as GameObject;
+				GameObject pickupInstance = Instantiate(Main.mGlobal.prefabs.pickups.minigunPickup, location, mSegs[newSegIdx].mOrient);
 				pickupInstance.name = pickupName;
 				Main.mGlobal.pickupsInPlay.Add(pickupInstance);
 			}
 			else if(pickupName == "Random") {
-				GameObject pickupInstance = Instantiate(Main.mGlobal.prefabs.pickups.randomPickup, location, mSegs[newSegIdx].mOrient) as GameObject;
+				GameObject pickupInstance = Instantiate(Main.mGlobal.prefabs.pickups.randomPickup, location, mSegs[newSegIdx].mOrient);
 				pickupInstance.name = pickupName;
 				Main.mGlobal.pickupsInPlay.Add(pickupInstance);
 			}
