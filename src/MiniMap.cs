@@ -8,7 +8,7 @@ using UnityEngine.UI;
 public class MiniMap : MonoBehaviour
 {
 	LineRenderer trackLine;
-	GameObject carMakerPrefab;
+	GameObject carMarkerPrefab;
 	GameObject pacerMarkerPrefab;
 	
 	Vector3[] points;
@@ -21,7 +21,7 @@ public class MiniMap : MonoBehaviour
 	// Start is called before the first frame update
     void Start()
     {
-		carMakerPrefab = Resources.Load<GameObject>("CarMarker");
+		carMarkerPrefab = Resources.Load<GameObject>("CarMarker");
 		pacerMarkerPrefab = Resources.Load<GameObject>("PacerMarker");
 
 		trackLine = GetComponent<LineRenderer>();
@@ -51,11 +51,11 @@ public class MiniMap : MonoBehaviour
 			carMarkers	= new GameObject[ Main.gNumPlayers-1 ];
 			for (int i = 0; i < Main.gNumPlayers-1; i++)
 			{
-				GameObject car	= Instantiate(carMakerPrefab, Vector3.zero, Quaternion.identity);
-				Renderer rend	= car.GetComponent<Renderer>();
+				GameObject marker	= Instantiate(carMarkerPrefab, Vector3.zero, Quaternion.identity);
+				Renderer rend	= marker.GetComponent<Renderer>();
 				rend.material.SetColor( "_Color", Main.gPlayerInfo[i].uiColour );
 
-				carMarkers[i]	= car;
+				carMarkers[i]	= marker;
 			}
 			
 			isActive = true;
