@@ -89,12 +89,12 @@ public class Wanderer : iRibbonProvider
     {
         Vector3 fwd = inPose * Vector3.forward;
 
-        Vector3 playerPos = mParent.transform.position;
+        Vector3 pacerPos = mParent.transform.position;
         // Beyond 800 metres from the origin the forward direction is pointed back towards it,
         // keeping the pacer near the course.
-        if ( playerPos.sqrMagnitude > ( 10000.0f * 8.0f * 8.0f ) ) 
+        if ( pacerPos.sqrMagnitude > ( 10000.0f * 8.0f * 8.0f ) ) 
         { 
-            fwd = playerPos.normalized * -3.0f; 
+            fwd = pacerPos.normalized * -3.0f; 
         }
 
         // A random offset bigger than the forward vector gives wide heading changes.
