@@ -148,9 +148,9 @@ public class mbGlobal : MonoBehaviour
     {
         sceneReferences.uiElements.thisCar.ClearOptions();
         List<string> carDebugList = new List<string>();
-        foreach (Main.tCarPrefab tCarPrefab in Main.gCarList)
+        foreach (Main.tCarPrefab car in Main.gCarList)
         {
-            carDebugList.Add(tCarPrefab.mPrettyName);
+            carDebugList.Add(car.mPrettyName);
         }
         sceneReferences.uiElements.thisCar.AddOptions(carDebugList);
 
