@@ -145,7 +145,7 @@ public static class Main
 		}
 	}
 
-	public const float kPi = 3.14159265f;
+	public const float kPi = Mathf.PI;
 
 	// gPlayerInfo holds one player per car the radar can show (mbCarRadar keeps 9 markers).
 	const int kMaxPlayers = 9;
