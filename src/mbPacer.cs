@@ -156,7 +156,7 @@ public class mbPacer : MonoBehaviour {
 
         // The finish line must exist before Reset, which deactivates it.
         GameObject finishlineTemplate = Resources.Load ( "FinishLine" ) as GameObject;
-        mFinishLine = (GameObject)Instantiate ( finishlineTemplate );
+        mFinishLine = Instantiate ( finishlineTemplate );
 
         ParticleSystem[] parts = mFinishLine.GetComponentsInChildren<ParticleSystem> ();
         foreach ( ParticleSystem pc in parts ) {
@@ -215,8 +215,8 @@ public class mbPacer : MonoBehaviour {
             racerSpeed = mThrust * 25;
         }
         
-        float goo = (adjust - 1);
-        adjust = goo + 1;
+        float deviation = (adjust - 1);
+        adjust = deviation + 1;
         
         // Stop the pacer from stopping, so we don't get a divide-by-zero
         if(adjust < 0.001f) {
@@ -375,7 +375,7 @@ public class mbPacer : MonoBehaviour {
             foreach (Transform t in Main.mGlobal.sceneReferences.startLineBanners) {
                 t.GetChild(0).gameObject.SetActive(true);
                 t.GetChild(1).gameObject.SetActive(false);
-                Main.mGlobal.uiMainMenu.SetTopBarPacer(0);
+                Main.mGlobal.uiMainMenu.SetTopBarPacer(kPandaIdx);
             }
 
         } else if (pacerType == kTigerIdx) { // kTigerIdx
@@ -395,7 +395,7 @@ public class mbPacer : MonoBehaviour {
             foreach (Transform t in Main.mGlobal.sceneReferences.startLineBanners) {
                 t.GetChild(0).gameObject.SetActive(false);
                 t.GetChild(1).gameObject.SetActive(true);
-                Main.mGlobal.uiMainMenu.SetTopBarPacer(1);
+                Main.mGlobal.uiMainMenu.SetTopBarPacer(kTigerIdx);
             }
 
         } else if (pacerType == 2) {
@@ -477,7 +477,7 @@ public class mbPacer : MonoBehaviour {
             // Only the first car to touch a live pacer kills it and is credited. The hit is
             // launched with force scaled by the pacer's mass.
             if ( mIsAlive ) {
-                Rigidbody carBod = mRigidbody;
+                Rigidbody pacerBod = mRigidbody;
                 mLoveExplosion.Play ();
                 Die ();
              
@@ -486,8 +486,8 @@ public class mbPacer : MonoBehaviour {
                 DropFinishLine ();
                 
                 // send ragdolly flying
-                Ont.PingOff ( gameObject, hitObj.gameObject, 200f * carBod.mass );
-                carBod.AddForce ( carBod.velocity * 10, ForceMode.Acceleration );
+                Ont.PingOff ( gameObject, hitObj.gameObject, 200f * pacerBod.mass );
+                pacerBod.AddForce ( pacerBod.velocity * 10, ForceMode.Acceleration );
             }
 
             // The split-screen result is set on every human car hit, even after the pacer is
@@ -554,8 +554,7 @@ public class mbPacer : MonoBehaviour {
 
         mIsAlive = false;
 
-        Rigidbody physBod = mRigidbody;
-        physBod.drag = kDeadDrag;
+        mRigidbody.drag = kDeadDrag;
         mRigidbody.isKinematic = false;
     }
 

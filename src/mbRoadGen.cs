@@ -140,16 +140,16 @@ public class mbRoadGen : MonoBehaviour
 		kVScale = kRoadSegLen * 1.3f / mRoadWidth;
 
 		mSegs = new mbRoadSeg[kNumSegs];
-		GameObject br;
+		GameObject segObject;
 		for( int i = 0; i < kNumSegs; ++i ) {
 			// Every kSegsPerGate-th slot gets the gated prefab, so gates sit at a fixed slot
 			// spacing (every 10 segments by default).
 			if( i % kSegsPerGate == 0 ) {
-				br = Instantiate( gatedRoadSegPrefab, Vector3.zero, Quaternion.identity ) as GameObject;
-				mSegs[ i ] = br.GetComponent<mbRoadSeg>();
+				segObject = Instantiate( gatedRoadSegPrefab, Vector3.zero, Quaternion.identity );
+				mSegs[ i ] = segObject.GetComponent<mbRoadSeg>();
 			} else {
-				br = Instantiate( roadSegPrefab, Vector3.zero, Quaternion.identity ) as GameObject;
-				mSegs[ i ] = br.GetComponent<mbRoadSeg>();
+				segObject = Instantiate( roadSegPrefab, Vector3.zero, Quaternion.identity );
+				mSegs[ i ] = segObject.GetComponent<mbRoadSeg>();
 			}
 
 			mSegs[ i ].gameObject.transform.SetParent( transform );
@@ -463,57 +463,57 @@ public class mbRoadGen : MonoBehaviour
 
 		//re-roulette all the pickup here... no skipping parts (every ends up at the same spot)
 		if(!Main.underStartersOrders && RaceEvent.GetCurrentRace().allowedPickups.Count > 0 && UnityEngine.Random.Range(0,100) < pickupRate/100.0f) {
-			float randomIdx = UnityEngine.Random.Range(0,100);
+			float sideRoll = UnityEngine.Random.Range(0,100);
 			Vector3 location = mSegs[newSegIdx].mPos; //random roulette placement
 			// 30% go halfway toward the left barrier, 30% halfway toward the right, and the rest
 			// on the centre line, all lifted 1.5 above the surface.
-			if(randomIdx < 30)
+			if(sideRoll < 30)
 				location = (mSegs[newSegIdx].mEdgeBlockL.position-mSegs[newSegIdx].mPos)*0.5f + mSegs[newSegIdx].mPos;
-			else if(randomIdx < 60)
+			else if(sideRoll < 60)
 				location = (mSegs[newSegIdx].mEdgeBlockR.position-mSegs[newSegIdx].mPos)*0.5f + mSegs[newSegIdx].mPos;
 			location += mSegs[newSegIdx].mUp*1.5f;
-			int byPass = UnityEngine.Random.Range(0, RaceEvent.GetCurrentRace().allowedPickups.Count);
-			string pickupName = RaceEvent.GetCurrentRace().allowedPickups[byPass];
+			int pickupIdx = UnityEngine.Random.Range(0, RaceEvent.GetCurrentRace().allowedPickups.Count);
+			string pickupName = RaceEvent.GetCurrentRace().allowedPickups[pickupIdx];
 			if(pickupName == "Missile") {
-				GameObject pickupInstance = Instantiate(Main.mGlobal.prefabs.pickups.missilePickup, location, mSegs[newSegIdx].mOrient) as GameObject;
+				GameObject pickupInstance = Instantiate(Main.mGlobal.prefabs.pickups.missilePickup, location, mSegs[newSegIdx].mOrient);
 				pickupInstance.name = pickupName;
 				Main.mGlobal.pickupsInPlay.Add(pickupInstance);
 			}
 			else if(pickupName == "Shield") {
-				GameObject pickupInstance = Instantiate(Main.mGlobal.prefabs.pickups.shieldPickup, location, mSegs[newSegIdx].mOrient) as GameObject;
+				GameObject pickupInstance = Instantiate(Main.mGlobal.prefabs.pickups.shieldPickup, location, mSegs[newSegIdx].mOrient);
 				pickupInstance.name = pickupName;
 				Main.mGlobal.pickupsInPlay.Add(pickupInstance);
 			}
 			else if(pickupName == "Ghost") {
-				GameObject pickupInstance = Instantiate(Main.mGlobal.prefabs.pickups.ghostPickup, location, mSegs[newSegIdx].mOrient) as GameObject;
+				GameObject pickupInstance = Instantiate(Main.mGlobal.prefabs.pickups.ghostPickup, location, mSegs[newSegIdx].mOrient);
 				pickupInstance.name = pickupName;
 				Main.mGlobal.pickupsInPlay.Add(pickupInstance);
 			}
 			else if(pickupName == "Bomb") {
-				GameObject bombInstance = Instantiate(Main.mGlobal.prefabs.pickups.playerBomb, location, mSegs[newSegIdx].mOrient) as GameObject;
+				GameObject bombInstance = Instantiate(Main.mGlobal.prefabs.pickups.playerBomb, location, mSegs[newSegIdx].mOrient);
 				bombInstance.name = pickupName;
 				Main.mGlobal.pickupsInPlay.Add(bombInstance);
 			}
 			else if(pickupName == "PacerBomb1") {
-				GameObject bombInstance = Instantiate(Main.mGlobal.prefabs.pickups.pacerBomb1, location, mSegs[newSegIdx].mOrient) as GameObject;
+				GameObject bombInstance = Instantiate(Main.mGlobal.prefabs.pickups.pacerBomb1, location, mSegs[newSegIdx].mOrient);
 				// Both pacer bomb kinds share the name "PacerBomb" and get a random uniform scale.
 				bombInstance.name = "PacerBomb";
 				Main.mGlobal.pickupsInPlay.Add(bombInstance);
 				bombInstance.transform.localScale = Vector3.one*UnityEngine.Random.Range(Main.mGlobal.prefabs.pickups.minPacerBombScale, Main.mGlobal.prefabs.pickups.maxPacerBombScale);
 			}
 			else if(pickupName == "PacerBomb2") {
-				GameObject bombInstance = Instantiate(Main.mGlobal.prefabs.pickups.pacerBomb2, location, mSegs[newSegIdx].mOrient) as GameObject;
+				GameObject bombInstance = Instantiate(Main.mGlobal.prefabs.pickups.pacerBomb2, location, mSegs[newSegIdx].mOrient);
 				bombInstance.name = "PacerBomb";
 				Main.mGlobal.pickupsInPlay.Add(bombInstance);
 				bombInstance.transform.localScale = Vector3.one*UnityEngine.Random.Range(Main.mGlobal.prefabs.pickups.minPacerBombScale, Main.mGlobal.prefabs.pickups.maxPacerBombScale);
 			}
 			else if(pickupName == "Minigun") {
-				GameObject pickupInstance = Instantiate(Main.mGlobal.prefabs.pickups.minigunPickup, location, mSegs[newSegIdx].mOrient) as GameObject;
+				GameObject pickupInstance = Instantiate(Main.mGlobal.prefabs.pickups.minigunPickup, location, mSegs[newSegIdx].mOrient);
 				pickupInstance.name = pickupName;
 				Main.mGlobal.pickupsInPlay.Add(pickupInstance);
 			}
 			else if(pickupName == "Random") {
-				GameObject pickupInstance = Instantiate(Main.mGlobal.prefabs.pickups.randomPickup, location, mSegs[newSegIdx].mOrient) as GameObject;
+				GameObject pickupInstance = Instantiate(Main.mGlobal.prefabs.pickups.randomPickup, location, mSegs[newSegIdx].mOrient);
 				pickupInstance.name = pickupName;
 				Main.mGlobal.pickupsInPlay.Add(pickupInstance);
 			}
@@ -775,17 +775,17 @@ public class mbRoadGen : MonoBehaviour
 		}
 		// go forward a seg at a time
 		if( reset == false ) {
-			mbRoadSeg previousSeg = probeSeg;
+			mbRoadSeg nextSeg = probeSeg;
 			nextSubSegDist = curSubSegDist;
 			while( nextSubSegDist > 0.0f ) {
-				probeSeg = previousSeg;
+				probeSeg = nextSeg;
 				curSubSegDist = nextSubSegDist; // implied by loop but for clarity
-				previousSeg = GetSeg( previousSeg.mSegIdx + 1 );
-				if( previousSeg == null ) {
+				nextSeg = GetSeg( nextSeg.mSegIdx + 1 );
+				if( nextSeg == null ) {
 					reset = true;
 					return null;
 				}
-				nextSubSegDist = previousSeg.SubSegPosition( pos );
+				nextSubSegDist = nextSeg.SubSegPosition( pos );
 			}
 		}
 		return probeSeg;
@@ -829,12 +829,12 @@ public class mbRoadGen : MonoBehaviour
 				return;
 			}
 			// have we reached the next time interval yet?
-			float gStartTimeNext = gRecTrack[ gPlaybackFrame+1 ].mStartTime;
-			if( nuTime < gStartTimeNext ) {
+			float nextStartTime = gRecTrack[ gPlaybackFrame+1 ].mStartTime;
+			if( nuTime < nextStartTime ) {
 				return;
 			}
 			// load until caught up:
-			while( nuTime >= gStartTimeNext ) {
+			while( nuTime >= nextStartTime ) {
 				++gPlaybackFrame;
 				GenSeg( gRecTrack[ gPlaybackFrame ] );
 				if( gPlaybackFrame >= gNumFrames-1 ) {
@@ -842,7 +842,7 @@ public class mbRoadGen : MonoBehaviour
 					gPlaybackFrame = gNumFrames-1;
 					break;
 				}
-				gStartTimeNext = gRecTrack[ gPlaybackFrame+1 ].mStartTime;
+				nextStartTime = gRecTrack[ gPlaybackFrame+1 ].mStartTime;
 			}	
 			mNewestSegIdx = gPlaybackFrame;
 		}
