@@ -9,7 +9,7 @@ using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
-/// J8-J12 through the host, from the start, on typed input. The keyboard player drives as one watching the
+/// Races through the host, from the start, on typed input. The keyboard player drives as one watching the
 /// road would: every tenth of a second it reads its car's lane from the race print and steers back towards
 /// the middle of the road (longer key taps the further out and the faster it drifts). And the rules of the cameras
 /// and of the race tables' loading that a run through the host does not reach.
@@ -20,7 +20,7 @@ public class RaceJobTests
 	// The seventh event on: the drag race (30 s, 4 racers).
 	static readonly string DragRace = string.Concat(Enumerable.Repeat("press RightArrow\n", 7)) + "frames 5\npress Return\nframes 10\n";
 
-	// J8, J11, J12: racers spawned, the throttle pressed between orange and green (start boost), the pacer
+	// Racers spawned, the throttle pressed between orange and green (start boost), the pacer
 	// caught and the line crossed; the standings with their times, the record and plays; the replay under the
 	// director camera, whose results panel Action3 (C) hides and Escape brings back.
 	[Fact]
@@ -57,14 +57,14 @@ public class RaceJobTests
 			Assert.Contains("(director: films ", results);
 			Assert.DoesNotContain("Standing0", hidden);
 			Assert.Contains("Standing0", shown);
-			// J3 by keys: Return on the standings, then on Next race; the drag race has one bout, so the next race is
+			// Back by keys: Return on the standings, then on Next race; the drag race has one bout, so the next race is
 			// the attract race behind the attract screen.
 			Assert.Contains("screens: AttractScreen", back);
 			Assert.Contains("Race start: Banger race 0, 8 racers, 0 humans (attract)", back);
 		}
 	}
 
-	// J3, J11: a cup runs its races in turn. The cosmic cup's first race ends as the player flies off its road
+	// A cup runs its races in turn. The cosmic cup's first race ends as the player flies off its road
 	// (no barriers); Next race (by keys, after a visit to the garage) starts its second, whose cup standings add
 	// to the first's; then Next race leads back to attract.
 	[Fact]
@@ -89,7 +89,7 @@ public class RaceJobTests
 	static (int, int)[] Cup(string screen) => Regex.Matches(screen, @"CupStanding\d: \d+  .*  (\d+)  \(\+(\d+)\)")
 		.Select(m => (int.Parse(m.Groups[1].Value), int.Parse(m.Groups[2].Value))).ToArray();
 
-	// J9: the weapons cup lays pickups of its own kinds only (Missile, Shield, Ghost, Bomb, Minigun) on the road;
+	// The weapons cup lays pickups of its own kinds only (Missile, Shield, Ghost, Bomb, Minigun) on the road;
 	// steered by the print to the lane of the nearest ghost or shield ahead, the player's car drives through it and
 	// picks it up (its icon shows over the car), and the defence key (Z) sets it off: the car goes ghosted (or shielded).
 	[Fact]
@@ -134,7 +134,7 @@ public class RaceJobTests
 		}
 	}
 
-	// J10: through the drag race the minimap and overhead wires lay more of the road, the radar shows the three
+	// Through the drag race the minimap and overhead wires lay more of the road, the radar shows the three
 	// other cars, name tags show over the cars near the start, the start boost fills the slipstream bar and it
 	// drains, the FPS label counts, and the controls reminder stays hidden as the player went.
 	[Fact]
@@ -164,7 +164,7 @@ public class RaceJobTests
 		return Resources.Load<GameObject>("NewCars/Morris1").GetComponent<mbRacer>();
 	}
 
-	// J8: the chase camera seen in first person on a target that is no racer (an observable alone) follows it, also
+	// The chase camera seen in first person on a target that is no racer (an observable alone) follows it, also
 	// in VR; in VR a dying racer's frozen camera coasts on the racer's motion (here none), not down by its raised head.
 	[Fact]
 	public void TheChaseCameraFollowsATargetInFirstPersonAndCoastsOnItsMotion()
@@ -200,7 +200,7 @@ public class RaceJobTests
 		Assert.InRange(go.transform.position.y, y - 1f, y + 1f);
 	}
 
-	// J2, J12: the director camera first switched on while a race runs cuts to a shot at once (its field of view),
+	// The director camera first switched on while a race runs cuts to a shot at once (its field of view),
 	// and gives the camera back its own field of view when switched off.
 	[Fact]
 	public void TheDirectorFirstSwitchedOnInARaceCutsToAShot()
@@ -226,7 +226,7 @@ public class RaceJobTests
 		for (int i = 0; i < n; i++) EngineHost.Frame();
 	}
 
-	// J11: an event's unlocks go onto its own races, found by their ids, so the race it runs gives them.
+	// An event's unlocks go onto its own races, found by their ids, so the race it runs gives them.
 	[Fact]
 	public void AnEventsUnlocksGoOntoTheRacesItLists()
 	{
@@ -256,7 +256,7 @@ public class RaceJobTests
 		}
 	}
 
-	// J8, J12: the road, the pacer's ribbon and cookies, and the gearbox, called directly where no race reaches them.
+	// The road, the pacer's ribbon and cookies, and the gearbox, called directly where no race reaches them.
 
 	// A looping ribbon turns about its own up, whatever its pitch or roll, so its up stays where it was.
 	[Fact]
