@@ -21,7 +21,7 @@ public static class Program
 		}
 		// The platform's remote storage (the cloud copy of the save, the workshop's files): a folder beside the prefs.
 		Steamworks.SteamRemoteStorage.folder = Path.ChangeExtension(EngineHost.PlayerPrefsFile, ".cloud");
-		for (int i = 0; i < layers.Length; i++) EngineHost.LayerNames[8 + i] = layers[i];
+		for (int i = 0; i < layers.Length; i++) EngineHost.LayerNames[global::Main.gRoadsLayer + i] = layers[i];
 		Scenes.Register();
 		Prefabs.Register();
 		EngineHost.LoadFirstScene(scene);
