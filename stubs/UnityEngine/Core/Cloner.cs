@@ -105,7 +105,7 @@ namespace UnityEngine
                 return nl;
             }
             if (!t.IsSerializable || typeof(IEnumerable).IsAssignableFrom(t)) return v;
-            object n = t.IsValueType ? RuntimeHelpers.GetUninitializedObject(t) : RuntimeHelpers.GetUninitializedObject(t);
+            object n = RuntimeHelpers.GetUninitializedObject(t);
             if (!t.IsValueType) map[v] = n;
             for (var bt = t; bt != null && bt != typeof(object) && bt != typeof(ValueType); bt = bt.BaseType)
                 foreach (var f in bt.GetFields(Inst)) f.SetValue(n, Copy(f.GetValue(v), map));
