@@ -468,11 +468,11 @@ public class mbChaseCam : MonoBehaviour {
 		
 		if (targIsDying)
 		{
-			mFreezeMovement += Time.deltaTime * 1f;
+			mFreezeMovement += Time.deltaTime * kFreezeSpeed;
 		}
 		else
 		{
-			mFreezeMovement -= Time.deltaTime * 1f;
+			mFreezeMovement -= Time.deltaTime * kFreezeSpeed;
 		}
 		mFreezeMovement = Mathf.Clamp01(mFreezeMovement);
 	}
