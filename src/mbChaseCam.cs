@@ -99,7 +99,7 @@ public class mbChaseCam : MonoBehaviour {
 		}
 	}
 
-	Quaternion camPrevVec = Quaternion.identity;
+	Quaternion targPrevOrient = Quaternion.identity;
 	public float FirstPeronVRScale = 5.0f;
 	public float OutViewVRScale = 50.0f;
 	public float FarOutVRScale = 50.0f;
@@ -280,7 +280,7 @@ public class mbChaseCam : MonoBehaviour {
 		mViewDiscontinuity = false;
 		if ((mTargetRacer != null))
 		{
-			camPrevVec = mTargetRacer.transform.rotation;
+			targPrevOrient = mTargetRacer.transform.rotation;
 		}
 	}
 	
@@ -353,7 +353,7 @@ public class mbChaseCam : MonoBehaviour {
 		if (mTargetRacer != null) {
 			// Sharp turns above 5 degrees per step, skids or hits drop snap speed to 0.1 so the
 			// camera lags; otherwise it eases back towards 4.
-			if (Quaternion.Angle (camPrevVec, mTargetRacer.transform.rotation) > 5.0f
+			if (Quaternion.Angle (targPrevOrient, mTargetRacer.transform.rotation) > 5.0f
 			    || mTargetRacer.GetSkidState () || mTargetRacer.CheckHit ()) {
 				mOrientSnap = 0.1f;
 			} else {
@@ -423,8 +423,8 @@ public class mbChaseCam : MonoBehaviour {
 		
 		if (mTargetRacer != null)
 		{
-			Vector3 uniScale;
-			mTargetRacer.GetCamPos(out lookPos, out uniScale);
+			Vector3 lookUp;
+			mTargetRacer.GetCamPos(out lookPos, out lookUp);
 		}
 		
 		Vector3 raiseHead = transform.up * extraHeight;
