@@ -176,9 +176,9 @@ public class mbReplayCam : MonoBehaviour {
 	{
 
 		Vector3 camVec = inOrient * Vector3.forward;
-		Vector3 crtFromPacer = Main.mPacer.transform.position - transform.position;
+		Vector3 toPacer = Main.mPacer.transform.position - transform.position;
 		// 57.29578 converts the acos result from radians to degrees.
-		float nAngleFromTarget = 57.29578f * Mathf.Acos(Vector3.Dot(crtFromPacer.normalized,camVec));
+		float nAngleFromTarget = 57.29578f * Mathf.Acos(Vector3.Dot(toPacer.normalized,camVec));
 		float halfFov = mCam.fieldOfView*.5f;
 		float nFovScalar = nAngleFromTarget / halfFov;
 		// Maps angle in half-FOVs to 1..0, e.g. 1.4 half-FOVs gives 0.5 and 2.8 or more gives 0 or
@@ -191,7 +191,7 @@ public class mbReplayCam : MonoBehaviour {
 		nFovScalar = Mathf.Sin( nFovScalar * 3.1415927f );	
 		nFovScalar = Ont.QuadUnitFloat(nFovScalar, 1f );
 		nFovScalar *= inCheatStrength;
-		Quaternion cheatOrient = Quaternion.LookRotation(crtFromPacer,inOrient*Vector3.up);
+		Quaternion cheatOrient = Quaternion.LookRotation(toPacer,inOrient*Vector3.up);
 		
 		Quaternion outOrient = Quaternion.Slerp(inOrient,cheatOrient,nFovScalar);
 		return( outOrient );
@@ -317,10 +317,10 @@ public class mbReplayCam : MonoBehaviour {
 		// Builders return false when their preconditions fail (no road segment, cars too far
 		// apart); the bolt-on shot always succeeds, so the loop ends.
 		while( !bShotSuccessful ) {
-			float poof = Random.value;
-			if( poof<.2f ) bShotSuccessful = NewBoltOnShot();
-			else if( poof<.4 ) bShotSuccessful = NewTrackingShot();
-			else if( poof<.8f ) bShotSuccessful = NewCarTrackingTwoShot();
+			float shotRoll = Random.value;
+			if( shotRoll<.2f ) bShotSuccessful = NewBoltOnShot();
+			else if( shotRoll<.4 ) bShotSuccessful = NewTrackingShot();
+			else if( shotRoll<.8f ) bShotSuccessful = NewCarTrackingTwoShot();
 			else bShotSuccessful = NewTracksideShot();
 		}
 		
@@ -748,8 +748,8 @@ public class mbReplayCam : MonoBehaviour {
 							globalPos += myLocalOffs;
 						}
 					} else {
-						Vector3 target_vel;
-						racer.GetCamPos(out globalPos,out target_vel);
+						Vector3 lookUp;
+						racer.GetCamPos(out globalPos,out lookUp);
 						// The GetCamPos position is overwritten here and the offset is added again
 						// below in track orientation.
 						globalPos = xForm.TransformPoint(localOffset);
