@@ -741,8 +741,7 @@ public class mbReplayCam : MonoBehaviour {
 						orient = xForm.rotation;
 					} else if( smootherFollow && roadSeg!=null) {
 						mbRoadGen kRoad = roadSeg.mRoad;
-						float mTrackPos = racer.mTrackPosition;
-						if( kRoad.CalcSmoothOrient(mTrackPos,out globalPos,out orient)) {
+						if( kRoad.CalcSmoothOrient(racer.mTrackPosition,out globalPos,out orient)) {
 							Vector3 myLocalOffs = localOffset;
 							myLocalOffs = orient * myLocalOffs;
 							globalPos += myLocalOffs;
