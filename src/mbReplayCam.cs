@@ -188,7 +188,7 @@ public class mbReplayCam : MonoBehaviour {
 		nFovScalar = Ont.QuadUnitFloat(nFovScalar, .5f );
 		// The sine hump makes the weight zero at both ends of the range, so a pacer dead centre
 		// gets no extra pull.
-		nFovScalar = Mathf.Sin( nFovScalar * 3.1415927f );	
+		nFovScalar = Mathf.Sin( nFovScalar * Mathf.PI );	
 		nFovScalar = Ont.QuadUnitFloat(nFovScalar, 1f );
 		nFovScalar *= inCheatStrength;
 		Quaternion cheatOrient = Quaternion.LookRotation(toPacer,inOrient*Vector3.up);
@@ -560,7 +560,7 @@ public class mbReplayCam : MonoBehaviour {
 		mSubjA.racer = null;
 		mSubjB.racer = null;
 		
-		float wangle = Random.value * 3.1415927f*2f;
+		float wangle = Random.value * Mathf.PI*2f;
 		mSubjB.localOffset = new Vector3(0f,.5f,2f);
 		mSubjA.localOffset = new Vector3(kLoZoom*Mathf.Sin(wangle),(.7f-Random.value)*.5f*kLoZoom,kLoZoom*Mathf.Cos(wangle));
 		if( !mRightOfTheLine ) mSubjA.localOffset.x *= -1f;
