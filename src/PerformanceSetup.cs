@@ -44,14 +44,14 @@ public class PerformanceSetup : MonoBehaviour
         foreach(ParticleSystem particle in allSystems)
         {
             particle.maxParticles = (int)(particle.maxParticles * amount);
-            SetEmmisionRate(particle, (int)(particle.emission.rate.constantMax * amount));
+            SetEmissionRate(particle, (int)(particle.emission.rate.constantMax * amount));
         }
     }
 
     /// <summary>
     /// This replaces the whole rate curve with a constant, dropping any curve the system had.
     /// </summary>
-    static void SetEmmisionRate(ParticleSystem p, int rate)
+    static void SetEmissionRate(ParticleSystem p, int rate)
     {
         ParticleSystem.MinMaxCurve curve;
         curve = new ParticleSystem.MinMaxCurve();
@@ -158,19 +158,19 @@ public class PerformanceSetup : MonoBehaviour
         foreach (ParticleSystem particle in ParticleSystemsToKill)
         {
             particle.maxParticles = 0;
-            SetEmmisionRate(particle, 0);
+            SetEmissionRate(particle, 0);
         }
 
         foreach (ParticleSystem particle in ParticleSystemsToHalve)
         {
             particle.maxParticles /= 2;
-            SetEmmisionRate(particle, (int)(particle.emission.rate.constantMax / 2));
+            SetEmissionRate(particle, (int)(particle.emission.rate.constantMax / 2));
         }
 
         foreach (ParticleSystem particle in ParticleSystemsToTenth)
         {
             particle.maxParticles = (int)(particle.maxParticles * 0.1);
-            SetEmmisionRate(particle, (int)(particle.emission.rate.constantMax * 0.1));
+            SetEmissionRate(particle, (int)(particle.emission.rate.constantMax * 0.1));
         }
 
         foreach (GameObject obj in GameObjectsToKill)
