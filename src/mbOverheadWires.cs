@@ -92,14 +92,14 @@ public class mbOverheadWires : MonoBehaviour
             mPoints[mIdx] = pos;
             mIdx++;
 
-            Vector3[] visable;
+            Vector3[] visible;
             int s = mIdx;
-            visable = new Vector3[s];
+            visible = new Vector3[s];
             for (int i = 0; i < s; i++)
             {
-                visable[i] = mPoints[i];
+                visible[i] = mPoints[i];
             }
-            mTrackLine.SetPositions(visable);
+            mTrackLine.SetPositions(visible);
         }
     }
 }
