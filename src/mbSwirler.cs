@@ -30,7 +30,7 @@ public class mbSwirler : MonoBehaviour {
 		mSpeed += v*-1 / mRadius;
 		transform.position = transform.position + mSpeed * Time.deltaTime;
 
-		float zSpd = mRotSpd * Time.deltaTime;
-		transform.rotation *= Quaternion.Euler(zSpd, zSpd, 0);
+		float spinStep = mRotSpd * Time.deltaTime;
+		transform.rotation *= Quaternion.Euler(spinStep, spinStep, 0);
 	}
 }
