@@ -1,4 +1,4 @@
-// The host's part of jobs J19-J23 (graphics, dev panel, platform, eyeball talk, small tools).
+// The host's part of the graphics, dev panel, platform, eyeball talk and small tools jobs.
 // Commands: "state" prints what these jobs change that the screen print does not show (quality, particle
 // caps and camera effects, the platform's achievements and workshop items, the location lighting, and what
 // moves, spins, fades or crumbles in the world, the story's portrait); "mouse X Y" puts the pointer on a screen

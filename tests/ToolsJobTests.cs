@@ -5,8 +5,9 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-// J19-J23 through the host (the "state" command prints what the screen print does not show), and the rules
-// of PerformanceSetup, GUIManager, mbIntInputField and RealtimeReflection that a single run does not reach.
+// The graphics, dev panel, platform, eyeball talk and small tools jobs through the host (the "state" command
+// prints what the screen print does not show), and the rules of PerformanceSetup, GUIManager, mbIntInputField
+// and RealtimeReflection that a single run does not reach.
 [Collection("Engine")]
 public class ToolsJobTests
 {
@@ -15,7 +16,7 @@ public class ToolsJobTests
 	static string Between(string output, int n) => output.Split("> screen")[n];
 	static string[] States(string output) => output.Split("> state").Skip(1).ToArray();
 
-	// J19: the pad shortcut (Back + left stick button: Tab held, S) opens the panel; FPS readouts; the cups
+	// The dev panel: the pad shortcut (Back + left stick button: Tab held, S) opens the panel; FPS readouts; the cups
 	// submenu opens and closes; the dropdown's second achievement unlocks on the platform; the slider caps
 	// particles; the sun shafts and bloom toggles switch the cameras' effects.
 	[Fact]
@@ -40,7 +41,7 @@ public class ToolsJobTests
 		Assert.Contains("colour cycle off, reflection probe on", state);
 	}
 
-	// J20 from the options screen, the garage and the dev panel: quality 0 cuts particles and turns the effects and
+	// The graphics from the options screen, the garage and the dev panel: quality 0 cuts particles and turns the effects and
 	// dirty reflections off, quality 5 brings them back; the garage's saved message fades; the colour cycles and the
 	// spinning signs move; GfxToggle flips the effects and its label.
 	[Fact]
@@ -70,7 +71,7 @@ public class ToolsJobTests
 	static string Line(string text, string start) => text.Split('\n').First(l => l.StartsWith(start));
 	static string Changing(string text, string name) => Regex.Match(Line(text, name), @"(?:turned|colour|shafts on) (\(.*?\))").Groups[1].Value;
 
-	// J21: Z (the profile's Action1) leaves the attract screen; T saves the controller config and the next start
+	// Controls: Z (the profile's Action1) leaves the attract screen; T saves the controller config and the next start
 	// loads it (the saved config edited in between); at start GUIManager's touch path hides the button hints and
 	// the touch controls are hidden.
 	[Fact]
@@ -90,10 +91,10 @@ public class ToolsJobTests
 		Assert.Contains("controls: accelerate UpArrow, reverse DownArrow, fire X,", second);
 	}
 
-	// J22 in its own scene: slides wrap both ways; three pandas drop (the first the freak) and rest on the floor;
+	// The eyeball talk in its own scene: slides wrap both ways; three pandas drop (the first the freak) and rest on the floor;
 	// space adds one, T grows the tentacles, down takes the floor away and they fall; the eyes turn to a point of
 	// interest (resting on it when it is within their reach); the cursor and the click marker follow the mouse; the
-	// floor's reflection probe mirrors the camera; the swirlers drift (J20). A freak dropped again (space after down)
+	// floor's reflection probe mirrors the camera; the swirlers drift. A freak dropped again (space after down)
 	// while the first one falls with its tentacles drawn in has its own tentacles drawn in and grown by T.
 	[Fact]
 	public void EyeballTalkSlidesPandasTentaclesFloorAndEyes()
@@ -124,7 +125,7 @@ public class ToolsJobTests
 		Assert.Contains("scale (3, 3, 3)", Line(states[3], "TentacleA"));
 	}
 
-	// J22 with the floor raised: the reflection probe is mirrored about the floor's height (plus its offset).
+	// The eyeball talk with the floor raised: the reflection probe is mirrored about the floor's height (plus its offset).
 	[Fact]
 	public void TheFloorReflectionMirrorsTheCameraAboutARaisedFloor()
 	{
@@ -141,7 +142,7 @@ public class ToolsJobTests
 		Assert.Equal(-129.9f, probe.transform.position.y, 3);
 	}
 
-	// J24: the workshop scene publishes the remote storage's message.dat at its start: not while the storage (the
+	// The workshop scene publishes the remote storage's message.dat at its start: not while the storage (the
 	// folder beside the prefs) lacks it, and once a user puts it there, at the next start.
 	[Fact]
 	public void TheWorkshopSceneStartsByPublishingTheMessageFile()
@@ -160,9 +161,9 @@ public class ToolsJobTests
 
 	static string[] Pandas(string state) => state.Split('\n').Where(l => l.StartsWith("Panda") && l.Contains(": at")).ToArray();
 
-	// In a race: J23's location scenes (the Weapons War event, the fourth ticket, runs at Night, so its location
-	// replaces the attract race's Day and sets the lighting); J20's FOV kick (at the green light the player's
-	// camera widens by 20, a second later it narrows back); J19's telemetry of the player's moving car.
+	// In a race: the location scenes (the Weapons War event, the fourth ticket, runs at Night, so its location
+	// replaces the attract race's Day and sets the lighting); the FOV kick (at the green light the player's
+	// camera widens by 20, a second later it narrows back); the dev panel's telemetry of the player's moving car.
 	[Fact]
 	public void ARaceSwapsTheLocationKicksTheFovAndShowsTheTelemetry()
 	{
@@ -179,7 +180,7 @@ public class ToolsJobTests
 		Assert.Matches(@"CarTelemetry: Speed [1-9][0-9.]* \| Track 0\.[0-9]+", Between(output, 1));
 	}
 
-	// J23 in the dev panel: the numeric field steps and stops at its maximum; an empty entry's exception is logged
+	// The dev panel's tools: the numeric field steps and stops at its maximum; an empty entry's exception is logged
 	// and the program goes on, and a value typed past the maximum is taken as it; a carousel item eases the content to it.
 	[Fact]
 	public void NumericFieldStepsAndClampsAndTheCarouselSnaps()
@@ -331,7 +332,7 @@ public class ToolsJobTests
 		Assert.Equal(1, UnityEngine.SceneManagement.SceneManager.sceneCount);
 	}
 
-	// J21: the touch controls (matched by name) stay hidden at the start and in the menus, show when a race starts,
+	// The touch controls (matched by name) stay hidden at the start and in the menus, show when a race starts,
 	// hide on the pause screen and show again on resuming.
 	[Fact]
 	public void TouchControlsShowAndHideByName()
