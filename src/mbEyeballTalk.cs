@@ -137,7 +137,7 @@ public class mbEyeballTalk : MonoBehaviour {
 			rot = Quaternion.Euler(0, Ont.RndFloat() * 120 - 60, 0);
 		}
 
-		GameObject pandaObj = (GameObject)Instantiate(prefab, pos, rot);
+		GameObject pandaObj = Instantiate(prefab, pos, rot);
 		pandaObj.SetActive(true);
 
 		mbEyeManager.AddPoi_All(pandaObj.transform);

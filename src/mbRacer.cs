@@ -992,11 +992,11 @@ public class mbRacer : MonoBehaviour
 		audio.mEngineSound.enabled = false;
 		audio.mSlipStreamSound.enabled = false;
 
-		GameObject deathES = Instantiate(Main.mGlobal.prefabs.explosionGoQuick, transform.position, transform.rotation) as GameObject;
+		GameObject deathES = Instantiate(Main.mGlobal.prefabs.explosionGoQuick, transform.position, transform.rotation);
 		deathES.transform.SetParent(transform);
 		deathES.transform.localPosition = Vector3.zero;
 
-		GameObject deathE = Instantiate(Main.mGlobal.prefabs.explosionGo, transform.position, transform.rotation) as GameObject;
+		GameObject deathE = Instantiate(Main.mGlobal.prefabs.explosionGo, transform.position, transform.rotation);
 		deathE.transform.SetParent(transform);
 		deathE.transform.localPosition = Vector3.zero;
 
@@ -1271,7 +1271,7 @@ public class mbRacer : MonoBehaviour
 					missilePos += transform.forward * 10.0f;
 					missilePos += transform.up;
 
-					GameObject missile = Instantiate(Main.mGlobal.prefabs.pickups.projectile, missilePos, transform.rotation) as GameObject;
+					GameObject missile = Instantiate(Main.mGlobal.prefabs.pickups.projectile, missilePos, transform.rotation);
 					mbProjectile missileInfo = missile.GetComponent<mbProjectile>();
 					missileInfo.currentSeg = mCurrentSeg;
 					missileInfo.parentCar = gameObject;
@@ -1282,7 +1282,7 @@ public class mbRacer : MonoBehaviour
 					break;
 
 					case OffensivePickups.Bomb:
-					GameObject bomb = Instantiate(Main.mGlobal.prefabs.pickups.playerBomb, missilePos, transform.rotation) as GameObject;
+					GameObject bomb = Instantiate(Main.mGlobal.prefabs.pickups.playerBomb, missilePos, transform.rotation);
 					bomb.name = "PlacedBomb";
 
 					placedBombs.Add(bomb);
@@ -1937,7 +1937,7 @@ public class mbRacer : MonoBehaviour
 		int poolSize = 50;
 
 		for (int i = 0; i < poolSize; i++) {
-			GameObject bullet = Instantiate(Main.mGlobal.prefabs.pickups.minigunBullet, minigunPool.position + RandomVector3(-0.25f, 0.25f), transform.rotation, minigunPool) as GameObject;
+			GameObject bullet = Instantiate(Main.mGlobal.prefabs.pickups.minigunBullet, minigunPool.position + RandomVector3(-0.25f, 0.25f), transform.rotation, minigunPool);
 			minigunBullets.Add(bullet.transform);
 			Main.mGlobal.missilesInPlay.Add(bullet);
 
